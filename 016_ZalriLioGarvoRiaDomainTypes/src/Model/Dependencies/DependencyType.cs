@@ -1,0 +1,12 @@
+namespace ZalriLio.GarvoRia.DomainTypes.Model.Dependencies;
+
+/// <summary>
+/// Dependency equality includes this kind, so new kinds make otherwise equal dependencies distinct.
+/// </summary>
+public enum DependencyType
+{
+    /// <summary>
+    /// Something must exist for other dependent things to work
+    /// </summary>
+    Requires,
+}

@@ -1,0 +1,7 @@
+namespace ZalriLio.GarvoRia.Api.Connection
+{
+	/// <summary>
+	/// Two connections are equal only when URL, username and password all match.
+	/// </summary>
+	public record ConnectionInfo(string JdbcUrl, string Username, string Password);
+}

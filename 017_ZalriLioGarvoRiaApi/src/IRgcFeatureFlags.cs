@@ -1,0 +1,18 @@
+namespace ZalriLio.GarvoRia.Api;
+
+/// <summary>
+/// Getters only, so these switches cannot be changed through this interface.
+/// </summary>
+public interface IRgcFeatureFlags
+{
+    bool LogExecutedSql { get; }
+    bool ShuffleBeforeOrdering { get; }
+    int? ShuffleSeed { get; }
+    bool PostgresPrivileges { get; }
+    bool TimescaleRebuilds { get; }
+    JdbcProxySettings JdbcProxy { get; }
+    bool V2Api { get; }
+    bool Snowflake { get; }
+    bool DisableTelemetry { get; }
+    string[] EventSourcesToLog { get; }
+}

@@ -1,0 +1,11 @@
+using ZalriLio.GarvoRia.Api.Comparison;
+
+namespace ZalriLio.GarvoRia.Api.Output;
+
+public interface IScriptTaskCounter
+{
+    /// <summary>
+    /// Counts the tasks in one script file.
+    /// </summary>
+    int NumberOfTasksInScript(ScriptFile script);
+}

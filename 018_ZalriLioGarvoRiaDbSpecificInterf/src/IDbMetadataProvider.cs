@@ -1,0 +1,15 @@
+using ZalriLio.GarvoRia.Api;
+using ZalriLio.GarvoRia.CompareEngineApi.Engine;
+using ZalriLio.GarvoRia.DomainTypes.Options;
+
+namespace ZalriLio.GarvoRia.DbSpecificInterfaces;
+
+/// <summary>
+/// Reports supported operations, top-level object types and per-command options.
+/// </summary>
+public interface IDbMetadataProvider
+{
+    SupportedOperations GetSupportedOperations();
+    ObjectTypeDescriptor[] GetTopLevelObjectTypes();
+    OptionsPerCommand GetSupportedOptions();
+}

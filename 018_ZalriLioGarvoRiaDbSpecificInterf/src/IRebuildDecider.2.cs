@@ -1,0 +1,51 @@
+using ZalriLio.GarvoRia.Api;
+using ZalriLio.GarvoRia.DomainTypes.Model.Dependencies;
+
+namespace ZalriLio.GarvoRia.DbSpecificInterfaces;
+
+public interface IRebuildDecider
+{
+    /// <summary>
+    /// Feature flags are passed only to this single-difference overload.
+    /// </summary>
+    RebuildDecision RequiresRebuild(DatabaseObjectPropertyDifference difference, RebuildDecisionContext context, IRgcFeatureFlags featureFlags);
+
+    /// <summary>
+    /// Decides whether the consumer must change because of the consumed object's change, told
+    /// whether that object is being rebuilt.
+    /// </summary>
+    RebuildDecision RequiresRebuild(
+        DatabaseObjectPropertyDifference consumerObjectDiff,
+        Dependency dependency,
+        DatabaseObjectPropertyDifference consumedObjectDiff,
+        RebuildDecisionContext context,
+        bool consumedObjectIsBeingRebuilt);
+}
+
+public enum RebuildDecisionType
+{
+    /// <summary>
+    ///     ALTER the object
+    /// </summary>
+    CanAlter,
+
+    /// <summary>
+    ///     UNBIND the consumer from the consumed object, and then REBIND after ALTER / CREATE the consumed object
+    /// </summary>
+    CanUnbindRebind,
+
+    /// <summary>
+    ///     DROP the object and re-CREATE
+    /// </summary>
+    NeedsRebuild,
+
+    /// <summary>
+    ///     DROP the table and recreate it with the new columns
+    /// </summary>
+    NeedsTableRebuild,
+
+    /// <summary>
+    ///     DROP the table and recreate it with the new columns, *and* require a second data-only ALTER
+    /// </summary>
+    NeedsTableDoubleRebuild
+}

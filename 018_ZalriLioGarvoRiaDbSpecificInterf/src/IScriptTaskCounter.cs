@@ -1,0 +1,8 @@
+using ZalriLio.GarvoRia.DomainTypes;
+
+namespace ZalriLio.GarvoRia.DbSpecificInterfaces;
+
+public interface IScriptTaskCounter
+{
+    int NumberOfTasksInScript(ScriptFile script);
+}

@@ -1,0 +1,51 @@
+using ZalriLio.GarvoRia.CompareEngineApi.Output;
+using ZalriLio.GarvoRia.DomainTypes;
+using ZalriLio.GarvoRia.DomainTypes.Model;
+using ZalriLio.GarvoRia.Error;
+using ZalriLio.GarvoRia.FileSystem;
+using ZalriLio.GarvoRia.DomainTypes.Options;
+using ZalriLio.GarvoRia.Reporting;
+using ZalriLio.GarvoRia.Telemetry;
+using System.Diagnostics.CodeAnalysis;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace ZalriLio.GarvoRia.CompareEngineApi.Engine;
+
+/// <summary>
+/// Top-level facade of the Compare Engine. Although still at a low level, it provides useful functionality, providing
+/// complete operations for performing certain tasks (like generating a whole deployment script from a configuration object).
+/// </summary>
+[SuppressMessage("Design", "CA1062:Validate arguments of public methods", Justification = "This is only called across the C++/Cli bridge, and the behaviour is specified in that context.")]
+public interface ICompareEngine
+{
+    ModelResult ModelDefault(GenericOptions options);
+    /// <summary>
+    /// Unlike the other model methods, this returns bare FileContents with no FurData.
+    /// </summary>
+    FileContents ModelFile(ExistingFilePath filePath, GenericOptions options);
+    /// <summary>
+    /// This is the only model method that returns a Task, so its result exists only once awaited.
+    /// </summary>
+    Task<ModelResult> ModelLive(ConnectionInfo connectionInfo, GenericModelLiveOptions options, IRgcProgressReporter progress);
+    ModelResult ModelFolder(ExistingFolderPath sourceFolder, GenericOptions options, IRgcProgressReporter progress);
+
+    ComparisonResult Compare(ExistingFilePath sourceFile, ExistingFilePath targetFile, GenericOptions options, IRgcProgressReporter progress);
+
+    /// <summary>
+    /// Takes both models directly, whereas ICompareEngine2.GenerateScript takes a differences
+    /// stream instead.
+    /// </summary>
+    DeploymentScript GenerateScript(FileContents sourceModel, FileContents targetModel, GenericDeploymentOptions options, IRgcProgressReporter progress);
+    ScriptCollection GenerateFolder(FileContents sourceModel, GenericOptions options, IRgcProgressReporter progress);
+    ScriptCollection GenerateGoalFolder(FileContents sourceModel, FileContents targetModel, GenericDeploymentOptions options, IRgcProgressReporter progress);
+    /// <summary>
+    /// Returns only FurData; no script output or model comes back to the caller.
+    /// </summary>
+    Task<FurData> RunScript(ConnectionInfo target, ScriptFile sql, GenericOptions options, IRgcProgressReporter progress);
+
+    /// <summary>
+    /// Takes no options or progress reporter, unlike every other operation here.
+    /// </summary>
+    EngineMetadata GetMetadata();
+}

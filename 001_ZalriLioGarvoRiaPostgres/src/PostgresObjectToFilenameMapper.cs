@@ -19,7 +19,7 @@ public class PostgresObjectToFilenameMapper : IObjectToFilenameMapper
     private static readonly Dictionary<ObjectType, string> FolderNamesByObjectType =
         PostgresObjectTypes.AllTopLevel.ToDictionary(x => x.Type, x => x.SentenceCasePlural);
 
-    public (bool exportFile, string filepath) GetFilePathForObjectInFolder(DatabaseObject obj)
+    public (bool success, string relativeFilePath) GetFilePathForObjectInFolder(DatabaseObject obj)
     {
         // The schema is the first part and the object the last part of the final name segment.
         var schemaName = obj.FullName.Last().Parts.First();

@@ -154,7 +154,7 @@ public class RgcRunner : IGarvoRia
             _scriptTaskCounter.NumberOfTasksInScript(sql),
             numberSkipped => $"{numberSkipped} more script events received. Next:");
 
-        var connection = _databaseAdapterFactory.GetConnection(target, false, progressReporter);
+        var connection = _databaseAdapterFactory.GetConnection(target, progressReporter);
         // Timing starts after the connection is obtained, so it covers only the USE statement and
         // the script itself.
         var sw = Stopwatch.StartNew();
@@ -223,14 +223,14 @@ public class RgcRunner : IGarvoRia
         {
             if (containsCheckFunction(objectDifference))
             {
-                if (objectDifference.DifferenceType != DifferenceType.Removed)
+                if (objectDifference.DifferenceType != DifferenceType.OnlyInTarget)
                 {
                     var sourceOrEmpty = objectDifference.ReconstructSourceObject();
                     eventCounter.Report($"Adding {sourceOrEmpty.FullName} to goal model");
                     objects.Add(sourceOrEmpty);
                 }
             }
-            else if (objectDifference.DifferenceType != DifferenceType.Added)
+            else if (objectDifference.DifferenceType != DifferenceType.OnlyInSource)
             {
                 var targetOrEquivalent = objectDifference.ReconstructTargetObject();
                 eventCounter.Report($"Adding {targetOrEquivalent.FullName} to goal model");
@@ -266,7 +266,7 @@ public class RgcRunner : IGarvoRia
         // without its dependencies.
         var deploymentOptions = DeploymentOptions.Default with
         {
-            ModelValidationWarningLevel = ModelValidationWarningLevel.None
+            ModelValidationWarningLevel = ModelValidationWarningLevel.Ignore
         };
 
         var plan = _planGenerator.ForObjectDiff(
@@ -309,7 +309,7 @@ public class RgcRunner : IGarvoRia
 
         if (missingIds.Any())
         {
-            throw new RgcException(ErrorCode.TargetDatabaseNameNotSet, $"Could not find the specified difference IDs: {string.Join(",", missingIds)}");
+            throw new RgcException(ErrorCode.ObjectSelectionNotFound, $"Could not find the specified difference IDs: {string.Join(",", missingIds)}");
         }
         // IDs are generated again for each lookup with the same options, so they match the IDs
         // collected above.

@@ -11,14 +11,14 @@ public static class ComparisonFilter
 {
     internal static bool MappingIncludedByFilter(ObjectMapping mapping, Filter filter) =>
         IncludedByFilter(filter,
-            PostFilter.FilterTargets.MappingType, PostFilter.ConditionType.ObjectType, mapping.ObjectType.Type);
+            PostFilter.FilterTargets.Object, PostFilter.ConditionType.ObjectType, mapping.ObjectType.Type);
 
     /// <summary>
     /// A null filter includes every property; mappings always need a filter.
     /// </summary>
     internal static bool PropertyIncludedByFilter(PropertyName propertyName, Filter? filter) =>
         filter is null || IncludedByFilter(filter,
-            PostFilter.FilterTargets.PropertyName, PostFilter.ConditionType.PropertyName, propertyName.Name);
+            PostFilter.FilterTargets.Property, PostFilter.ConditionType.Name, propertyName.Name);
 
     private static bool IncludedByFilter(Filter filter, PostFilter.FilterTargets relevantFilterTarget, PostFilter.ConditionType relevantConditionType, string filterValue) =>
         filter
@@ -35,7 +35,7 @@ public static class ComparisonFilter
     private static bool MatchesCondition(PostFilter condition, PostFilter.ConditionType relevantConditionType, string filterValue)
     {
         // A rule with no condition matches every item of its target.
-        if (condition.FilterBy == PostFilter.ConditionType.None)
+        if (condition.FilterBy == PostFilter.ConditionType.Any)
         {
             return true;
         }

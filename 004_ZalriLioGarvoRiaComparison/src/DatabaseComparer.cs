@@ -43,7 +43,11 @@ public class DatabaseComparer : IDatabaseComparer
         var objectListDifference = CompareDatabaseObjectLists(sourceObjects, targetObjects, null, null, topLevelObjectTypes, progress, options);
         var propertyBagDifference = ComparePropertyBags(source.DatabaseLevelProperties, target.DatabaseLevelProperties, new ObjectType("database"), options);
 
-        return new DatabaseDifference(objectListDifference.DifferenceType, objectListDifference, propertyBagDifference);
+        var engineNameDifference = new StringPropertyDifference(
+            source.EngineName == target.EngineName ? DifferenceType.Equal : DifferenceType.Different,
+            source.EngineName.JdbcString.AsProperty(), target.EngineName.JdbcString.AsProperty());
+
+        return new DatabaseDifference(objectListDifference.DifferenceType, engineNameDifference, objectListDifference, propertyBagDifference);
     }
 
     /// <summary>
@@ -173,17 +177,17 @@ public class DatabaseComparer : IDatabaseComparer
         var targetName = targetRef?.Last().ToString()?.AsProperty();
         if (sourceName is null)
         {
-            return new StringPropertyDifference(DifferenceType.NewInTarget, null, targetName);
+            return new StringPropertyDifference(DifferenceType.OnlyInTarget, null, targetName);
         }
 
         if (targetName is null)
         {
-            return new StringPropertyDifference(DifferenceType.RemovedFromTarget, sourceName, null);
+            return new StringPropertyDifference(DifferenceType.OnlyInSource, sourceName, null);
         }
 
         // Names are compared ordinally and case-sensitively. They do not go through the
         // configurable string comparer.
-        var differenceType = sourceName.String == targetName.String ? DifferenceType.Same : DifferenceType.Different;
+        var differenceType = sourceName.String == targetName.String ? DifferenceType.Equal : DifferenceType.Different;
         return new StringPropertyDifference(differenceType, sourceName.String.AsProperty(), targetName.String.AsProperty());
     }
 
@@ -198,9 +202,9 @@ public class DatabaseComparer : IDatabaseComparer
         // of each object are identical.
         return objectListDifferenceType switch
         {
-            DifferenceType.RemovedFromTarget => DifferenceType.RemovedFromTarget,
-            DifferenceType.NewInTarget => DifferenceType.NewInTarget,
-            _ => visitedDifferences.Any(d => d.DifferenceType != DifferenceType.Same) ? DifferenceType.Different : DifferenceType.Same,
+            DifferenceType.OnlyInSource => DifferenceType.OnlyInSource,
+            DifferenceType.OnlyInTarget => DifferenceType.OnlyInTarget,
+            _ => visitedDifferences.Any(d => d.DifferenceType != DifferenceType.Equal) ? DifferenceType.Different : DifferenceType.Equal,
         };
     }
 
@@ -211,15 +215,15 @@ public class DatabaseComparer : IDatabaseComparer
     {
         if (sourceThing is null)
         {
-            return DifferenceType.NewInTarget;
+            return DifferenceType.OnlyInTarget;
         }
 
         if (targetThing is null)
         {
-            return DifferenceType.RemovedFromTarget;
+            return DifferenceType.OnlyInSource;
         }
 
-        return subDifferences.Select(x => x.DifferenceType).Any(x => x != DifferenceType.Same) ? DifferenceType.Different : DifferenceType.Same;
+        return subDifferences.Select(x => x.DifferenceType).Any(x => x != DifferenceType.Equal) ? DifferenceType.Different : DifferenceType.Equal;
     }
 
     PropertyDifferenceBase CompareProperty(Property? sourceValue, Property? targetValue, ObjectType parentType, PropertyName parentProperty, ComparisonOptions options)
@@ -298,12 +302,12 @@ public class DatabaseComparer : IDatabaseComparer
         // strings.
         if (sourceValue is null)
         {
-            return new StringPropertyDifference(DifferenceType.NewInTarget, null, targetValue);
+            return new StringPropertyDifference(DifferenceType.OnlyInTarget, null, targetValue);
         }
 
         if (targetValue is null)
         {
-            return new StringPropertyDifference(DifferenceType.RemovedFromTarget, sourceValue, null);
+            return new StringPropertyDifference(DifferenceType.OnlyInSource, sourceValue, null);
         }
 
         // Equality rules, such as ones tied to the object type, property or options, are left to

@@ -191,7 +191,7 @@ namespace ZalriLio.GarvoRia.Comparison
         /// </summary>
         public static bool IsEqualIgnoringName(DatabaseObjectPropertyDifference diff)
         {
-            return diff.Properties.Values.All(x => x.DifferenceType == DifferenceType.Identical);
+            return diff.Properties.Values.All(x => x.DifferenceType == DifferenceType.Equal);
         }
 
         public static (List<DatabaseObject> SourceUnmapped, List<DatabaseObject> TargetUnmapped) SeparateSourceFromTargetUnmappedDatabaseObjects(IEnumerable<ObjectMapping> unmappedObjects)

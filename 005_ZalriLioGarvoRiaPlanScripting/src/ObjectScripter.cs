@@ -24,4 +24,6 @@ public abstract partial class ObjectScripter<T> : IObjectScripter where T : Plan
 	/// </summary>
 	public IEnumerable<string> Sql(PlanStep step, PlanScriptingContext context)
 		=> Sql((T)step, context);
+
+	public bool Matches(PlanStep step) => step is T typedStep && Matches(typedStep);
 }

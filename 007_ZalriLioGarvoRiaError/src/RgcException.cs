@@ -18,6 +18,12 @@ public sealed class RgcException : Exception
         }
     }
 
+    /// <summary>
+    /// An unhandled-code exception with the given message.
+    /// </summary>
+    public static RgcException New(SensitiveString.SafeInterpolatedStringHandler message) =>
+        new(ErrorCode.Unhandled, SensitiveString.From(message));
+
     public ErrorCode ErrorCode { get; }
 
     public SensitiveString SensitiveMessage { get; }

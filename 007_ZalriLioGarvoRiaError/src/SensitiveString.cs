@@ -21,6 +21,11 @@ public record SensitiveString(string SafeValue, string UnsafeValue)
         return KnownSafe(value.ToString());
     }
         
+    /// <summary>
+    /// A plain string passed where a SensitiveString is expected is treated as unsafe.
+    /// </summary>
+    public static implicit operator SensitiveString(string value) => Unsafe(value);
+
     public static SensitiveString Unsafe(string value)
     {
         // Only UnsafeValue holds the real text; the safe form is masked.
@@ -97,4 +102,11 @@ public record SensitiveString(string SafeValue, string UnsafeValue)
             return new SensitiveString(_safeBuilder.ToString(), _unsafeBuilder.ToString());
         }
     }
+}
+
+public static class SensitiveStringExtensions
+{
+    public static SensitiveString KnownSafe(this string value) => SensitiveString.KnownSafe(value);
+
+    public static SensitiveString KnownSafe(this int value) => SensitiveString.KnownSafe(value);
 }

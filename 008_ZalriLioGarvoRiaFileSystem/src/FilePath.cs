@@ -11,7 +11,7 @@ public record FilePath(string Value)
         var fullPath = Path.GetFullPath(Value);
         return File.Exists(fullPath)
             ? new ExistingFilePath(fullPath)
-            : throw new RgcException(ErrorCode.Unknown,
+            : throw new RgcException(ErrorCode.InputFileNotFound,
                 SensitiveString.From($"Expected file at {fullPath} to exist, but couldn't find it."));
     }
 

@@ -12,7 +12,7 @@ public record FolderPath(string Value)
         var fullPath = Path.GetFullPath(Value);
         return Directory.Exists(fullPath)
             ? new ExistingFolderPath(fullPath)
-            : throw new RgcException(ErrorCode.Unknown,
+            : throw new RgcException(ErrorCode.InputFileNotFound,
                 SensitiveString.From($"Expected folder at {fullPath} to exist, but couldn't find it."));
     }
 }

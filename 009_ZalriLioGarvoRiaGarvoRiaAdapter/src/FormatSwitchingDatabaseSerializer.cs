@@ -47,7 +47,7 @@ namespace ZalriLio.GarvoRia.GarvoRiaAdapter
             if (SerializationOptions.TryConvertStringToObjectModelFormatOption(modelObject, out ObjectModelFormatOption? chosenModelFormat))
                 return ChooseSerializer(chosenModelFormat.Value, DefaultReadFormat).DatabaseFromFolder(folder, progress);
             else
-                throw new RgcException(ErrorCode.RgctOptionSerializerSetting, SensitiveString.From($"Unknown model serializer {modelObject}"));
+                throw new RgcException(ErrorCode.InvalidScriptsFolder, SensitiveString.From($"Unknown model serializer {modelObject}"));
         }
 
         public FileContents DatabaseToFile(Database database, GenericOptions serializerOptions)
@@ -64,7 +64,7 @@ namespace ZalriLio.GarvoRia.GarvoRiaAdapter
         {
             // Default is resolved here, so the switch below only sees Json, Rgmf or a value this
             // class does not handle.
-            var format = requestedModelFormat == ObjectModelFormatOption.Default ? defaultFormat : requestedModelFormat; 
+            var format = requestedModelFormat == ObjectModelFormatOption.Unspecified ? defaultFormat : requestedModelFormat; 
 
             return format switch {
                 ObjectModelFormatOption.Json => jsonSerializer,

@@ -1,11 +1,8 @@
 using ZalriLio.GarvoRia.DomainTypes;
-using ZalriLio.GarvoRia.DomainTypes.MessageOutput;
 using ZalriLio.GarvoRia.DomainTypes.Model;
 using ZalriLio.GarvoRia.DomainTypes.Options;
 using ZalriLio.GarvoRia.FileSystem;
 using ZalriLio.GarvoRia.Model;
-using ZalriLio.GarvoRia.DomainTypes.Logging;
-using ZalriLio.GarvoRia.FileSystem.Temporary;
 using ZalriLio.GarvoRia.Json;
 using ZalriLio.GarvoRia.Error;
 using System.Diagnostics.CodeAnalysis;

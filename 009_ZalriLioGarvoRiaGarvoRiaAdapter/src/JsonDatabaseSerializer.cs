@@ -21,7 +21,7 @@ namespace ZalriLio.GarvoRia.GarvoRiaAdapter
 
         public override Database DatabaseFromFile(FileContents file)
         {
-            var json = file.Contents;
+            using var json = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(file.Contents));
             var databaseFromJson = DatabaseJsonDeserializer.DatabaseFromJson(json);
             // Deserialized references do not include their parent objects, so they are rebuilt
             // here before the model is returned.

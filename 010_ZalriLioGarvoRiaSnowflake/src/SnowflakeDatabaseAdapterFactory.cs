@@ -1,6 +1,6 @@
 using System.Net.Http;
 using System.Text.RegularExpressions;
-using LoggerType = ZalriLio.GarvoRia.Reporting.IGaltetorLogger;
+using LoggerType = ZalriLio.GarvoRia.Reporting.IRgcLogger;
 using ZalriLio.GarvoRia.Api;
 using ZalriLio.GarvoRia.Connection;
 using System;
@@ -22,7 +22,7 @@ public partial class SnowflakeDatabaseAdapterFactory : DatabaseAdapterFactory
     /// The base factory opens connections through CreateAdoConnection; HandleException is passed as
     /// its exception handler.
     /// </summary>
-    public SnowflakeDatabaseAdapterFactory(LoggerType logger, IGaltetorFeatureFlags featureFlags) : base((info, progress) => CreateAdoConnection(info, logger, progress), logger,
+    public SnowflakeDatabaseAdapterFactory(LoggerType logger, IRgcFeatureFlags featureFlags) : base((info, progress) => CreateAdoConnection(info, logger, progress), logger,
         featureFlags, HandleException)
     {
     }
@@ -43,7 +43,7 @@ public partial class SnowflakeDatabaseAdapterFactory : DatabaseAdapterFactory
         var snowflakeMatch = SnowflakeUrlRegex().Match(connectionInfo.JdbcUrl);
         if (!snowflakeMatch.Success)
         {
-            throw GaltetorAssertions.UnhandledException(SensitiveString.From($"Failed to parse {connectionInfo.JdbcUrl}"));
+            throw RgcAssertions.UnhandledException(SensitiveString.From($"Failed to parse {connectionInfo.JdbcUrl}"));
         }
 
         // A repeated group keeps one capture per key=value pair, and the keys and values line up

@@ -15,7 +15,7 @@ public static class SnowflakeDbEngineFactory
     /// Builds the Snowflake engine from Snowflake parts and default or no-op parts for everything
     /// else.
     /// </summary>
-    public static DbSpecifics CreateEngine(IGaltetorLogger logger, IGaltetorFeatureFlags featureFlags,
+    public static DbSpecifics CreateEngine(IRgcLogger logger, IRgcFeatureFlags featureFlags,
         IDatabaseAdapterFactory? databaseAdapterFactory = null)
     {
         var populator = new SnowflakeDatabasePopulator(featureFlags);

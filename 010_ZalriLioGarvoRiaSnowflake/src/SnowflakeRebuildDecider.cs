@@ -13,7 +13,7 @@ namespace ZalriLio.GarvoRia.Snowflake;
 public class SnowflakeRebuildDecider : IRebuildDecider
 {
     public RebuildDecision RequiresRebuild(DatabaseObjectPropertyDifference difference,
-        RebuildDecisionContext context, IGaltetorFeatureFlags featureFlags)
+        RebuildDecisionContext context, IRgcFeatureFlags featureFlags)
     {
         return RebuildDecision.CanAlter();
     }

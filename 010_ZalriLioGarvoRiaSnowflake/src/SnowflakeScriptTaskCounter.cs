@@ -1,18 +1,16 @@
-using ZalriLio.GarvoRia.DbSpecificInterfaces;
-
 namespace ZalriLio.GarvoRia.Snowflake;
 
 using DbSpecificInterfaces;
 using DomainTypes;
-using Error;
 
 public class SnowflakeScriptTaskCounter : IScriptTaskCounter
 {
     /// <summary>
-    /// Any call throws.
+    /// Counts one task per statement terminator ';', including any found inside comments or
+    /// strings.
     /// </summary>
     public int NumberOfTasksInScript(ScriptFile script)
     {
-        throw GaltetorAssertions.NotImplemented();
+        return script.ScriptContents.Count(c => c == ';');
     }
 }

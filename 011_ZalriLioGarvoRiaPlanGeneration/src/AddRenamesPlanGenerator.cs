@@ -37,10 +37,10 @@ namespace ZalriLio.GarvoRia.PlanGeneration
             // stop a parent from counting as name-only.
             var onlyNameDifference = diff.Properties
                 .Where(x => x.Value is not (DatabaseObjectListPropertyDifference or DatabaseObjectPropertyDifference))
-                .All(p => p.Value.DifferenceType == DifferenceType.NoDifference);
+                .All(p => p.Value.DifferenceType == DifferenceType.Equal);
 
             var hasNameDifference = DatabaseComparer.CalculateNameDiff(diff.SourceReference, diff.TargetReference).DifferenceType
-                 != DifferenceType.NoDifference;
+                 != DifferenceType.Equal;
 
             // A name change together with any other scalar property change cannot be expressed as
             // a single rename, so it fails rather than silently dropping either change.

@@ -97,13 +97,13 @@ internal static class DifferenceConsumerGraphBuilder
         // treated as ignore.
         switch (deploymentOptions.ModelValidationWarningLevel)
         {
-            case ModelValidationWarningLevel.IgnoreErrors:
+            case ModelValidationWarningLevel.Ignore:
                 return;
-            case ModelValidationWarningLevel.LogWarnings:
+            case ModelValidationWarningLevel.Log:
                 logger.LogSupportInfoForRgDevelopers(failure);
                 return;
-            case ModelValidationWarningLevel.ThrowErrors:
-                throw new RgcException(ErrorCode.Unspecified, failure);
+            case ModelValidationWarningLevel.Fail:
+                throw new RgcException(ErrorCode.InvalidModelFile, failure);
             default:
                 throw RgcAssertions.UnhandledException(SensitiveString.KnownSafe($"Unsupported model validation warning level \"{deploymentOptions.ModelValidationWarningLevel}\""));
         }

@@ -32,7 +32,7 @@ static class ObjectReferenceToPlanStepsMapping
     /// Used where a step must stand for exactly one object; unbind, rebind and data transfer steps
     /// are not handled here and throw.
     /// </summary>
-    internal static ObjectReference GetSingleObjectReferredToByPlanStep(PlanStep planStep)
+    internal static ObjectReference GetSingleObjectReferredToByPlanStep(this PlanStep planStep)
     {
         return planStep switch
         {
@@ -40,7 +40,7 @@ static class ObjectReferenceToPlanStepsMapping
             CreateStep{ ToCreate: var create } => create.FullName,
             DropStep{ ToDrop: var drop } => drop.FullName,
             RenameStep{ NewName: var newName } => newName,
-            _ => throw GaltetorAssertions.UnhandledException(
+            _ => throw RgcAssertions.UnhandledException(
                 SensitiveString.KnownSafe($"Unsupported step type: {planStep}"))
         };
     }
@@ -64,7 +64,7 @@ static class ObjectReferenceToPlanStepsMapping
             RebindStep{ ToRebind: var rebind } => GetAllNestedReferences.Run(rebind),
             TransferDataStep => Array.Empty<ObjectReference>(),
             RenameStep{ NewName: var newName, OldName: var oldName} => GetNestedReferencesFromRename(newName, oldName, differenceLookup),
-            _ => throw GaltetorAssertions.UnhandledException(
+            _ => throw RgcAssertions.UnhandledException(
                 SensitiveString.KnownSafe($"Unsupported step type: {planStep}")),
         };
     }

@@ -9,10 +9,10 @@ namespace ZalriLio.GarvoRia.PlanGeneration;
 sealed class OrderedPlanGenerator : IPlanGenerator
 {
     private readonly IPlanGenerator _next;
-    private readonly IGaltetorLogger _log;
+    private readonly IRgcLogger _log;
     private readonly ICyclicDependencyResolver _cyclicDependencyResolver;
 
-    public OrderedPlanGenerator(IPlanGenerator next, IGaltetorLogger log,
+    public OrderedPlanGenerator(IPlanGenerator next, IRgcLogger log,
         ICyclicDependencyResolver cyclicDependencyResolver)
     {
         _next = next;
@@ -21,7 +21,7 @@ sealed class OrderedPlanGenerator : IPlanGenerator
     }
 
     public IEnumerable<PlanStep> Plan(DatabaseDifference differences, DeploymentOptions options,
-        IDependencies sourceDependencies, IDependencies targetDependencies, IGaltetorProgressReporter progress)
+        IDependencies sourceDependencies, IDependencies targetDependencies, IRgcProgressReporter progress)
     {
         // The inner generator gets the first 40 percent of progress; the steps after it report
         // from 45 up to 76.
@@ -62,7 +62,7 @@ sealed class OrderedPlanGenerator : IPlanGenerator
                 {
                     _log.DumpGraphEdges(cyclicGraph);
                     var cyclicStepsDescriptions = string.Join(", ", cyclicGraph.Vertices.Select(s=> $"[{s.StepDescription()}]"));
-                    throw GaltetorAssertions.UnhandledException(SensitiveString.KnownSafe($"Unable to resolve cyclic dependencies between plan steps {cyclicStepsDescriptions}."));
+                    throw RgcAssertions.UnhandledException(SensitiveString.KnownSafe($"Unable to resolve cyclic dependencies between plan steps {cyclicStepsDescriptions}."));
                 }
 
             }
@@ -121,7 +121,7 @@ sealed class OrderedPlanGenerator : IPlanGenerator
                 case RenameStep:
                     break;
                 default:
-                    throw GaltetorAssertions.UnhandledException(SensitiveString.From($"Unsupported plan step type \"{planStep}\""));
+                    throw RgcAssertions.UnhandledException(SensitiveString.From($"Unsupported plan step type \"{planStep}\""));
             }
         }
 

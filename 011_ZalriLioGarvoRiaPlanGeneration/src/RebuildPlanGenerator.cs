@@ -4,13 +4,13 @@ using ZalriLio.GarvoRia.Api.Model.Properties;
 using ZalriLio.GarvoRia.DomainTypes.Model;
 using ZalriLio.GarvoRia.DomainTypes.Model.Dependencies;
 using ZalriLio.GarvoRia.DomainTypes.Model.Properties;
-using ZalriLio.GarvoRia.DomainTypes.Tsqlhelpers;
 using ZalriLio.GarvoRia.Error;
 using ZalriLio.GarvoRia.Model;
 using ZalriLio.GarvoRia.Model.Comparison;
 using ZalriLio.GarvoRia.Model.Properties;
 using ZalriLio.GarvoRia.Reporting;
 using static ZalriLio.GarvoRia.Error.RgcAssertions;
+using static ZalriLio.GarvoRia.Error.SensitiveString;
 using RebuildDecision = ZalriLio.GarvoRia.DbSpecificInterfaces.RebuildDecision;
 using RebuildDecisionContext = ZalriLio.GarvoRia.DbSpecificInterfaces.RebuildDecisionContext;
 
@@ -56,7 +56,7 @@ internal sealed class RebuildPlanGenerator(
         // the plan, and the unbind and rebind steps are added around them rather than replacing
         // them.
         var allRebuilds = objectsToRebuild
-            .Where(x => x.Value.Type != RebuildDecisionType.RebuildAsUnbindRebind)
+            .Where(x => x.Value.Type != RebuildDecisionType.CanUnbindRebind)
             .Select(x => x.Key)
             .ToHashSet();
 
@@ -90,27 +90,27 @@ internal sealed class RebuildPlanGenerator(
             IEnumerable<PlanStep> items;
             switch (decision.Type)
             {
-                case RebuildDecisionType.RebuildAsCreateDrop:
+                case RebuildDecisionType.NeedsRebuild:
                     items = Rebuild(
                         containingDifferences[toRebuild],
                         targetDependencies,
                         toRebuild);
                     break;
-                case RebuildDecisionType.RebuildAsTransfer:
+                case RebuildDecisionType.NeedsTableRebuild:
                     items = TableRebuild(containingDifferences[toRebuild],
                         targetDependencies,
                         toRebuild,
                         [decision.Because],
                         directlyContainedChanges);
                     break;
-                case RebuildDecisionType.RebuildAsDoubleTransfer:
+                case RebuildDecisionType.NeedsTableDoubleRebuild:
                     items = TableDoubleRebuild(containingDifferences[toRebuild],
                         targetDependencies,
                         toRebuild,
                         [decision.Because],
                         directlyContainedChanges);
                     break;
-                case RebuildDecisionType.RebuildAsUnbindRebind:
+                case RebuildDecisionType.CanUnbindRebind:
                     items = UnbindRebind(containingDifferences[toRebuild], decision.BindTarget);
                     break;
                 default:
@@ -252,7 +252,7 @@ internal sealed class RebuildPlanGenerator(
             new TransferDataStep(differenceForTargetTable, [createSourceTable]);
         var dropTempTable =
             new DropStep(sourceObjectWithTempTableName, [transferDataToSource],
-                new TableRebuildInfo(allSubObjectTargetChanges, reasons, DropTempTable: true));
+                new TableRebuildInfo(allSubObjectTargetChanges, reasons, SuppressWarnings: true));
 
         yield return createTempTable;
         yield return transferDataToTemp;
@@ -271,20 +271,20 @@ internal sealed class RebuildPlanGenerator(
     {
         return property switch
         {
-            StringProperty sp => new StringPropertyDifference(DifferenceType.Identical, sp, sp),
+            StringProperty sp => new StringPropertyDifference(DifferenceType.Equal, sp, sp),
             DatabaseObjectListProperty dolp => new DatabaseObjectListPropertyDifference(
-                DifferenceType.Identical,
+                DifferenceType.Equal,
                 dolp.Objects.Select(x => (PropertyDifferenceBase)CompareWithSelf(x.AsProperty()))
                     .Cast<DatabaseObjectPropertyDifference>().ToArray()),
             DatabaseObjectProperty dop => new DatabaseObjectPropertyDifference(
-                DifferenceType.Identical,
+                DifferenceType.Equal,
                 dop.DatabaseObject.FullName, dop.DatabaseObject.FullName,
                 dop.DatabaseObject.Properties.ToDictionary(
                     kvp => kvp.Key,
                     kvp => CompareWithSelf(kvp.Value))),
-            PropertyArray pa => new PropertyArrayDifference(DifferenceType.Identical,
+            PropertyArray pa => new PropertyArrayDifference(DifferenceType.Equal,
                 pa.Array.Select(CompareWithSelf).ToArray()),
-            PropertyBag pb => new PropertyBagDifference(DifferenceType.Identical,
+            PropertyBag pb => new PropertyBagDifference(DifferenceType.Equal,
                 pb.Properties.ToDictionary(
                     kvp => kvp.Key,
                     kvp => CompareWithSelf(kvp.Value))),
@@ -300,9 +300,9 @@ internal sealed class RebuildPlanGenerator(
     {
         var sourceObject = difference.ReconstructSourceObject();
 
-        // ShouldNotBeRenamed keeps this drop as a real drop. Rebuilding depends on the old object
+        // IsRebuild keeps this drop as a real drop. Rebuilding depends on the old object
         // going away before the create.
-        var dropStep = new DropStep(difference.ReconstructTargetObject(), ShouldNotBeRenamed: true);
+        var dropStep = new DropStep(difference.ReconstructTargetObject(), IsRebuild: true);
         var createStep = new CreateStep(sourceObject, [dropStep]);
 
         yield return dropStep;
@@ -375,7 +375,7 @@ internal sealed class RebuildPlanGenerator(
                     _featureFlags
                 );
 
-            if (rebuildDecision.Type != RebuildDecisionType.None)
+            if (rebuildDecision.Type != RebuildDecisionType.CanAlter)
             {
                 // Rebuild decisions are keyed by the source reference, which an AlterStep is
                 // expected to have.
@@ -447,7 +447,7 @@ internal sealed class RebuildPlanGenerator(
         var traversedObject = diff.SourceReference ?? diff.TargetReference;
         foreach (var (dependency, reference, consumerDiff) in consumerGraph
                      .ConsumingDifferences(diff, traversedObject)
-                     .Where(x => x.Item3.DifferenceType is DifferenceType.Modified or DifferenceType.Identical))
+                     .Where(x => x.Item3.DifferenceType is DifferenceType.Different or DifferenceType.Equal))
         {
             var rebuildDecision = _rebuildDecider
                 .RequiresRebuild(
@@ -457,14 +457,14 @@ internal sealed class RebuildPlanGenerator(
                     context,
                     consumedObjectIsBeingRebuilt);
 
-            if (rebuildDecision.Type != RebuildDecisionType.None)
+            if (rebuildDecision.Type != RebuildDecisionType.CanAlter)
             {
                 yield return (reference, rebuildDecision);
                 // An unbind/rebind leaves the consumer in place, so its own consumers are not
                 // affected and the search stops here. Every other rebuild replaces the consumer,
                 // so its consumers are checked in turn with consumedObjectIsBeingRebuilt set to
                 // true.
-                if (rebuildDecision.Type != RebuildDecisionType.RebuildAsUnbindRebind)
+                if (rebuildDecision.Type != RebuildDecisionType.CanUnbindRebind)
                 {
                     foreach (var item in
                              FindObjectsToRebuildDueToDependencyChanges(consumerGraph, consumerDiff, true, context))

@@ -64,17 +64,17 @@ internal sealed class UnorderedPlanGenerator : IPlanGenerator
     {
         switch (difference.DifferenceType)
         {
-            case DifferenceType.Added:
+            case DifferenceType.OnlyInSource:
                 progress.Report($"Generating plan step to create {difference.SourceName}");
                 DatabaseObject source = difference.ReconstructSourceObject();
                 yield return new CreateStep(source, null);
                 break;
-            case DifferenceType.Deleted:
+            case DifferenceType.OnlyInTarget:
                 progress.Report($"Generating plan step to drop {difference.TargetName}");
                 DatabaseObject target = difference.ReconstructTargetObject();
                 yield return new DropStep(target, null);
                 break;
-            case DifferenceType.Changed:
+            case DifferenceType.Different:
                 progress.Report($"Generating plan steps to alter {difference.TargetName}");
 
                 // Nested object and list differences are excluded here because they are planned as

@@ -19,9 +19,8 @@ public class DetectRenamesOption : IEngineOption<string>
     public OptionMetadata Metadata { get; } = new("detect-table-and-column-renames",
       "Detect table and column renames",
       "Attempt to detect renamed tables and columns, then deploy renames in the resulting script rather than dropping and creating those objects.",
-      NamedValueMustBePresent: true,
+      IsOptional: true,
       DefaultValue: Values.Off,
-      ValueRequired: false,
       AllowedValues: [Values.Off, Values.IdenticalOnly]
     );
 

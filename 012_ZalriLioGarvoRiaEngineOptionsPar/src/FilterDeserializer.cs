@@ -50,7 +50,7 @@ public static class FilterDeserializer
             SensitiveString? validationError = filter.PostFilters.ElementAt(i).Validate(i);
             if (validationError != null)
             {
-                throw new RgcException(ErrorCode.EngineOptionValueInvalid, validationError);
+                throw new RgcException(ErrorCode.InvalidFilterFile, validationError);
             }
         }
 
@@ -61,14 +61,14 @@ public static class FilterDeserializer
     {
         if (!root.TryGetProperty("version", out JsonElement versionElement))
         {
-            throw new RgcException(ErrorCode.EngineOptionValueInvalid,
+            throw new RgcException(ErrorCode.InvalidFilterFile,
                 SensitiveString.KnownSafe("Filter file missing version property"));
         }
 
         string versionString = versionElement.GetString();
         if (!Version.TryParse(versionString, out Version version))
         {
-            throw new RgcException(ErrorCode.EngineOptionValueInvalid,
+            throw new RgcException(ErrorCode.InvalidFilterFile,
                 $"Filter file version property has invalid value: \"{versionString}\"");
         }
 
@@ -76,7 +76,7 @@ public static class FilterDeserializer
         // malformed file.
         if (version > currentVersion)
         {
-            throw new RgcException(ErrorCode.UnsupportedFileVersion,
+            throw new RgcException(ErrorCode.InvalidFilterFile,
                 $"Filter file version \"{versionString}\" is unsupported -- please update Zalrilio Compare");
         }
     }
@@ -85,7 +85,7 @@ public static class FilterDeserializer
     {
         if (!root.TryGetProperty("postFilters", out JsonElement postFiltersElement))
         {
-            throw new RgcException(ErrorCode.EngineOptionValueInvalid,
+            throw new RgcException(ErrorCode.InvalidFilterFile,
                 SensitiveString.KnownSafe("Filter file missing postFilters property"));
         }
 
@@ -106,7 +106,7 @@ public static class FilterDeserializer
                         .OrderBy(x => x)
                         .Select(x => $"\"{x}\"")
                         .Aggregate((a, b) => $"{a}, {b}");
-                    throw new RgcException(ErrorCode.EngineOptionValueInvalid,
+                    throw new RgcException(ErrorCode.InvalidFilterFile,
                         $"Invalid filterBy value: \"{filterByValue}\". Valid values are: {SensitiveString.KnownSafe(validValuesList)}");
                 }
             }

@@ -19,7 +19,7 @@ public class FilterFileOption : IEngineOption<Filter>
     public OptionMetadata Metadata { get; } = new("filter-file",
        "comparison filter",
        "The path to a filter file. The file format is currently documented at https://github.com/zalrilio/GarvoRia/blob/main/docs/filters-howto.md",
-       NamedValueMustBePresent: true
+       IsOptional: true
     );
 
     public bool TryParse(GenericOptions input,
@@ -36,7 +36,7 @@ public class FilterFileOption : IEngineOption<Filter>
         if (string.IsNullOrWhiteSpace(filterFile))
         {
             result = null;
-            error = (ErrorCode.InvalidArgument,
+            error = (ErrorCode.InvalidEngineOption,
                 SensitiveString.KnownSafe($"Engine option {Metadata.Name} ({Metadata.Key}) requires a value if specified."));
             return false;
         }
@@ -51,7 +51,7 @@ public class FilterFileOption : IEngineOption<Filter>
         catch (Exception e)
         {
             result = null;
-            error = (ErrorCode.FileReadFailure,
+            error = (ErrorCode.InvalidFilterFile,
                 $"Failed to read filter file: {e.Message}");
             return false;
         }

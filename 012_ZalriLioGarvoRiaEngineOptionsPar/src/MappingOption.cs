@@ -30,8 +30,8 @@ public class MappingOption : IEngineOption<string[]>
             return new OptionMetadata(_optionName,
                 _name,
                 "A list of container names (often known as schemas). GarvoRia will map each SourceSchema in the list to the TargetSchema at the same position in the list.",
-                NamedValueMustBePresent: true,
-                MultipleValues: true
+                IsOptional: true,
+                IsArray: true
             );
         }
     }

@@ -16,9 +16,8 @@ public class ModelFormatOption : IEngineOption<string>
         "experimental-format",
         "Experimental format",
         "The format used to serialize database objects when generating a model folder.",
-        NamedValueMustBePresent: true,
-        AllowedValues: SerializationOptions.ModelFormatValidNames.ToArray(),
-        ValueRequired: false
+        IsOptional: true,
+        AllowedValues: SerializationOptions.ModelFormatValidNames.ToArray()
     );
 
     public bool TryParse(GenericOptions input,

@@ -19,7 +19,7 @@ public class NewlineHandlingOption : IEngineOption<string>
     public OptionMetadata Metadata { get; } = new("ignore-newlines-in-text-objects",
         "Ignore newlines in text objects",
         "How to compare text objects with differing newline styles (Windows vs Linux).",
-        NamedValueMustBePresent: true,
+        IsOptional: true,
         DefaultValue: Values.Off,
         AllowedValues: [Values.All, Values.Off]
     );

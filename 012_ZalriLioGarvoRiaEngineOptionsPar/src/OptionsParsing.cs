@@ -1,5 +1,6 @@
 using System.Linq;
 using ZalriLio.GarvoRia.Api;
+using ZalriLio.GarvoRia.DomainTypes;
 using ZalriLio.GarvoRia.DomainTypes.Options;
 using ZalriLio.GarvoRia.EngineShared.Options;
 using ZalriLio.GarvoRia.Error;
@@ -17,7 +18,7 @@ public static class OptionsParsing
         "include-comment-header",
         "Include comment header",
         "Include a comment in the header of generated scripts (e.g. version number)",
-        NamedValueMustBePresent: true,
+        IsOptional: true,
         DefaultValue: "true"
     ));
     public static readonly ModelFormatOption ModelFormatOption = new();
@@ -27,7 +28,7 @@ public static class OptionsParsing
         "omit-schema-names",
         "Omit schema names",
         "Omit schema names from comparisons and deployment scripts",
-        NamedValueMustBePresent: true,
+        IsOptional: true,
         DefaultValue: "false"
     ));
     public static readonly NewlineHandlingOption NewlineHandlingOption = new();
@@ -99,7 +100,7 @@ public static class OptionsParsing
         if ((sourceSchemaList == null) != (targetSchemaList == null))
         {
             throw new RgcException(
-                ErrorCode.ArgumentCountMismatch,
+                ErrorCode.InvalidSchemaMappings,
                 SensitiveString.KnownSafe($"Source and target schemas must both be specified or both be omitted")
             );
         }
@@ -112,7 +113,7 @@ public static class OptionsParsing
             if (sourceSchemaList.Any(string.IsNullOrEmpty) || targetSchemaList.Any(string.IsNullOrEmpty))
             {
                 throw new RgcException(
-                    ErrorCode.ArgumentCountMismatch,
+                    ErrorCode.InvalidSchemaMappings,
                     SensitiveString.KnownSafe($"You must specify a non-empty string for each source and target schema")
                 );
             }
@@ -120,7 +121,7 @@ public static class OptionsParsing
             if (sourceSchemaList.Length != targetSchemaList.Length)
             {
                 throw new RgcException(
-                    ErrorCode.ArgumentCountMismatch,
+                    ErrorCode.InvalidSchemaMappings,
                     SensitiveString.KnownSafe($"You must specify the same number of source and target schemas")
                 );
             }

@@ -13,7 +13,7 @@ public class UseDatabaseOption : IEngineOption<string>
     public OptionMetadata Metadata { get; } = new("use-database",
         "Use database",
         "Specifies a database to run generated scripts against.",
-        NamedValueMustBePresent: true
+        IsOptional: true
     );
 
     public bool TryParse(GenericOptions input,

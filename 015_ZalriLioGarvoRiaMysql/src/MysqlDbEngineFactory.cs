@@ -32,6 +32,7 @@ public static class MysqlDbEngineFactory
         new MysqlSchemaMapper(),
         new MysqlStringComparer(),
         new NullPlanModifier(),
+        new DefaultScriptExecutor(),
         new NullSectionMarkerGenerator()
     );
 }

@@ -1,7 +1,7 @@
 using ZalriLio.GarvoRia.Api;
 using ZalriLio.GarvoRia.DbSpecificInterfaces;
 using ZalriLio.GarvoRia.DomainTypes.Options;
-using ZalriLio.GarvoRia.EngineOptionsParsing.OptionsParsing;
+using static ZalriLio.GarvoRia.EngineOptionsParsing.OptionsParsing;
 using ZalriLio.GarvoRia.Mysql.Model;
 
 namespace ZalriLio.GarvoRia.Mysql

@@ -12,7 +12,7 @@ namespace ZalriLio.GarvoRia.Mysql
 		private static readonly Dictionary<ObjectType, string> FolderNamesByObjectType =
 			MysqlObjectTypes.AllTopLevel.ToDictionary(x => x.Type, x => x.SentenceCasePlural);
 
-		public (bool successfullyGenerated, string path) GetFilePathForObjectInFolder(DatabaseObject obj)
+		public (bool success, string relativeFilePath) GetFilePathForObjectInFolder(DatabaseObject obj)
 		{
 			var generateSucceeded = true;
 

@@ -15,7 +15,7 @@ namespace ZalriLio.GarvoRia.Mysql
     /// </summary>
     public class MysqlRebuildDecider : BaseRebuildDecider
     {
-        public override RebuildDecision RequiresRebuild(DatabaseObjectPropertyDifference difference, RebuildDecisionContext context)
+        public override RebuildDecision RequiresRebuild(DatabaseObjectPropertyDifference difference, RebuildDecisionContext context, IRgcFeatureFlags featureFlags)
         {
             if (difference.ObjectType == MysqlObjectTypes.OTIndex)
             {

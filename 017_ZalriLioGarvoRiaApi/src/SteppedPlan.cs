@@ -14,7 +14,7 @@ namespace ZalriLio.GarvoRia.Api
     /// <summary>
     /// Passes null for its dependencies, so a section marker only labels part of the plan.
     /// </summary>
-    public record SectionMarkerStep(string SectionTitle, ObjectReference Name) : PlanStep(null);
+    public record SectionMarkerStep(string SectionTitle, ObjectReference Name) : PlanStep(DependentOn: null);
 
     /// <summary>
     /// Record equality compares these arrays by reference, so two infos with equal contents but

@@ -18,7 +18,7 @@ public class BasicStringComparer : IStringComparer
 
         // Ordinal, case-sensitive comparison.
         return new StringPropertyDifference(
-            !Equals(left, right) ? DifferenceType.Alter : DifferenceType.Identical,
+            !Equals(left, right) ? DifferenceType.Different : DifferenceType.Equal,
             left.AsProperty(),
             right.AsProperty());
     }

@@ -43,7 +43,10 @@ public record DbSpecifics(
     ISchemaMapper SchemaMapper,
     IStringComparer StringComparer,
     IPlanModifier PlanModifier,
-    IScriptExecutor ScriptExecutor,
-    ISectionMarkerGenerator SectionMarkerGenerator,
-    IDefaultFilter DefaultFilter,
-    IAutomaticallyHandledDifferencesFilter AutomaticallyHandledDifferencesFilter);
+    IScriptExecutor ScriptExecutor = null,
+    ISectionMarkerGenerator SectionMarkerGenerator = null,
+    IDefaultFilter DefaultFilter = null,
+    IAutomaticallyHandledDifferencesFilter AutomaticallyHandledDifferencesFilter = null)
+{
+    public ISectionMarkerGenerator SectionMarkerGenerator { get; init; } = SectionMarkerGenerator ?? new NullSectionMarkerGenerator();
+}

@@ -5,11 +5,10 @@ using ZalriLio.GarvoRia.DomainTypes.Options;
 namespace ZalriLio.GarvoRia.DbSpecificInterfaces;
 
 /// <summary>
-/// Reports supported operations, top-level object types and per-command options.
+/// Reports top-level object types and per-command options.
 /// </summary>
 public interface IDbMetadataProvider
 {
-    SupportedOperations GetSupportedOperations();
     ObjectTypeDescriptor[] GetTopLevelObjectTypes();
     OptionsPerCommand GetSupportedOptions();
 }

@@ -13,7 +13,7 @@ public class NullObjectToFilenameMapper : NullObjectToTrueTopLevelObjectMapper, 
     /// Always reports the object as in a folder, named by the last part of its full name. Last()
     /// throws if FullName is empty.
     /// </summary>
-    public (bool inFolder, string filepath) GetFilePathForObjectInFolder(DatabaseObject obj)
+    public (bool success, string relativeFilePath) GetFilePathForObjectInFolder(DatabaseObject obj)
         => (true, obj.FullName.Last().ToHumanReadableString());
 
 }

@@ -7,7 +7,7 @@ namespace ZalriLio.GarvoRia.DbSpecificInterfaces;
 /// <summary>
 /// Check success before using relativeFilePath; the tuple carries no not-null promise for the path.
 /// </summary>
-public interface IObjectToFilenameMapper : IObjectToTrueTopLevelObjectMapper
+public interface IObjectToFilenameMapper
 {
     (bool success, string relativeFilePath) GetFilePathForObjectInFolder(DatabaseObject obj);
 }

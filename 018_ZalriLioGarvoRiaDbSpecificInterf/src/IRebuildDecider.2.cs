@@ -3,23 +3,8 @@ using ZalriLio.GarvoRia.DomainTypes.Model.Dependencies;
 
 namespace ZalriLio.GarvoRia.DbSpecificInterfaces;
 
-public interface IRebuildDecider
+public partial interface IRebuildDecider
 {
-    /// <summary>
-    /// Feature flags are passed only to this single-difference overload.
-    /// </summary>
-    RebuildDecision RequiresRebuild(DatabaseObjectPropertyDifference difference, RebuildDecisionContext context, IRgcFeatureFlags featureFlags);
-
-    /// <summary>
-    /// Decides whether the consumer must change because of the consumed object's change, told
-    /// whether that object is being rebuilt.
-    /// </summary>
-    RebuildDecision RequiresRebuild(
-        DatabaseObjectPropertyDifference consumerObjectDiff,
-        Dependency dependency,
-        DatabaseObjectPropertyDifference consumedObjectDiff,
-        RebuildDecisionContext context,
-        bool consumedObjectIsBeingRebuilt);
 }
 
 public enum RebuildDecisionType

@@ -6,7 +6,7 @@ namespace ZalriLio.GarvoRia.DbSpecificInterfaces;
 
 #nullable enable
 
-public interface IRebuildDecider
+public partial interface IRebuildDecider
 {
     /// <summary>
     /// Decides whether a difference for a specific database object can be (or must be) handled by the generic 

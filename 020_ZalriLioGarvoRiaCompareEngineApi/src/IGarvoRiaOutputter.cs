@@ -18,25 +18,13 @@ public interface IGarvoRiaOutputter
     void OutputVersion(VersionInformation versionInformation);
     void OutputSupportedEngines(IEnumerable<EngineName> engines);
     void OutputSerializedModel(string result);
-    /// <summary>
-    /// This overload takes FurData as part of its input tuple.
-    /// </summary>
-    void OutputDeploymentScript((string Script, DeploymentWarning[] Warnings, FurData FurData) result);
-    /// <summary>
-    /// The FilePath overload is the only output method that returns a value, handing FurData back
-    /// to the caller.
-    /// </summary>
-    FurData OutputDeploymentScript(FilePath outputFilename, DeploymentScript result);
-    void OutputSummaryWithDiffText(IEnumerable<Difference> result);
-    void OutputSummary(DiffSummary[] comparisonResultSummary);
+    void OutputDeploymentScript(DeploymentScript result);
+    void OutputDifferences(IEnumerable<Difference> result);
     void OutputPatch(Patch result);
-    void OutputPatchSummary(PatchSummary result);
     void OutputEngineMetadata(CliEngineMetadata data);
     void OutputTerminatingError(Exception e);
     /// <summary>
     /// Errors arrive as SensitiveString rather than plain strings.
     /// </summary>
     void OutputCliParseErrors(SensitiveString[] errors);
-    void OutputSerializedDifferences(EngineName engineName, Serializable toWrite, DiffSummary[] comparisonResultSummary, FilePath outputFilename);
-    void OutputTables(StaticDataCandidate[] tables);
 }

@@ -37,7 +37,7 @@ public class ExceptionHandler
         {
             // Socket failures become a connection error with only the message kept; the original
             // exception is not attached.
-            throw new RgcException(ErrorCode.DatabaseConnectionError, SensitiveString.From($"Failed to connect to database: {exception.Message}"));
+            throw new RgcException(ErrorCode.ConnectionToDatabaseFailed, SensitiveString.From($"Failed to connect to database: {exception.Message}"));
         }
     }
 }

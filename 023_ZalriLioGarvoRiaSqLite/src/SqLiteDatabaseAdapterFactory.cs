@@ -8,7 +8,7 @@ using ZalriLio.GarvoRia.Reporting;
 
 namespace ZalriLio.GarvoRia.SqLite;
 
-public class SqLiteDatabaseAdapterFactory(IGaltetorLogger logger, IGaltetorFeatureFlags featureFlags)
+public class SqLiteDatabaseAdapterFactory(IRgcLogger logger, IRgcFeatureFlags featureFlags)
     : DatabaseAdapterFactory(CreateAdoConnection,
         logger,
         featureFlags,

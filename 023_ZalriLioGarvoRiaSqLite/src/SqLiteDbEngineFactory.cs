@@ -16,8 +16,8 @@ public static class SqLiteDbEngineFactory
     /// feature flags are then used only by that default.
     /// </summary>
     public static DbSpecifics CreateEngine(
-        IGaltetorLogger logger,
-        IGaltetorFeatureFlags featureFlags,
+        IRgcLogger logger,
+        IRgcFeatureFlags featureFlags,
         IDatabaseAdapterFactory? databaseAdapterFactory = null)
     {
         // Arguments are positional and must follow the DbSpecifics constructor order. The named

@@ -118,7 +118,7 @@ internal class PrivilegePlanGenerator : IPlanGenerator
             {
                 // A grantee with both added and removed types yields a grant then a revoke, both
                 // tied to the same alter step.
-                yield return new StepTypes.DropStep(privilegeObject2, Array.Empty<Dependency>(), dependentOn);
+                yield return new StepTypes.DropStep(privilegeObject2, dependentOn);
             }
         }
     }
@@ -134,9 +134,9 @@ internal class PrivilegePlanGenerator : IPlanGenerator
             DatabaseComparer.CalculateNameDiff(alterStep.ObjectDifference.SourceReference,
                     alterStep.ObjectDifference.TargetReference)
                 .DifferenceType !=
-            DifferenceType.NotDifferent;
+            DifferenceType.Equal;
 
-        if (objectDifferenceWithoutPrivileges.DifferenceType == DifferenceType.NotDifferent && !canAlterObject)
+        if (objectDifferenceWithoutPrivileges.DifferenceType == DifferenceType.Equal && !canAlterObject)
         {
             return null;
         }
@@ -161,7 +161,7 @@ internal class PrivilegePlanGenerator : IPlanGenerator
         // grants are incremental.
         var privilegeTypesFromSource = ((PropertyArrayDifference)privilegeDifference
                 .Properties[PropertyNames.PrivilegeTypes]).Members
-            .Where(x => x.DifferenceType == DifferenceType.Added)
+            .Where(x => x.DifferenceType == DifferenceType.OnlyInSource)
             .Cast<StringPropertyDifference>()
             .Select(x => x.ValueInSource.AsString())
             .ToArray();
@@ -193,7 +193,7 @@ internal class PrivilegePlanGenerator : IPlanGenerator
 
         // Applies only when the object is added or different and the source owner equals the
         // target grantee.
-        if (objectDifference.Properties.TryGetValue(PropertyNames.Owner, out var ownerProperty) && objectDifference.DifferenceType is DifferenceType.Added or DifferenceType.Different &&
+        if (objectDifference.Properties.TryGetValue(PropertyNames.Owner, out var ownerProperty) && objectDifference.DifferenceType is DifferenceType.OnlyInSource or DifferenceType.Different &&
             Equals(((StringPropertyDifference)ownerProperty).ValueInSource, granteeProperty))
         {
             // Don't try to revoke privileges for the owner, this will make an error. This will also revoke the owners
@@ -204,7 +204,7 @@ internal class PrivilegePlanGenerator : IPlanGenerator
         // Only privilege types present in the target and missing from the source are revoked.
         var privilegeTypesFromTarget = ((PropertyArrayDifference)privilegeDifference
                 .Properties[PropertyNames.PrivilegeTypes]).Members
-            .Where(x => x.DifferenceType == DifferenceType.Removed)
+            .Where(x => x.DifferenceType == DifferenceType.OnlyInTarget)
             .Cast<StringPropertyDifference>()
             .Select(x => x.ValueInTarget.AsString())
             .ToArray();

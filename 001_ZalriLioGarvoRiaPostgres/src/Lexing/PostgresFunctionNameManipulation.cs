@@ -9,7 +9,7 @@ namespace ZalriLio.GarvoRia.Postgres.Lexing;
 
 public static class PostgresFunctionNameManipulation
 {
-    public static string FormatFunctionName(ObjectReference function) => FormatFunctionName(function.Single());
+    public static string FormatFunctionName(this ObjectReference function) => FormatFunctionName(function.Single());
 
     // Format result e.g. schema.functionName(arg1, arg2)
     public static string FormatFunctionName(ObjectName function)
@@ -22,14 +22,14 @@ public static class PostgresFunctionNameManipulation
         return $"{name}({trimIdentifier})";
     }
 
-    public static (ObjectName, TypeName[]) SplitFunctionName(ObjectReference function) => SplitFunctionName(function.Single());
+    public static (ObjectName functionName, TypeName[] arguments) SplitFunctionName(ObjectReference function) => SplitFunctionName(function.Single());
 
     /// <summary>
     /// The last part holds the name with its argument list. For example, ["public", "add(integer,
     /// integer)"] splits into ["public", "add"] and two type names. Earlier parts are kept as they
     /// are.
     /// </summary>
-    public static (ObjectName, TypeName[]) SplitFunctionName(ObjectName name)
+    public static (ObjectName functionName, TypeName[] arguments) SplitFunctionName(ObjectName name)
     {
         var nameWithoutArgs = name.Parts.SkipLast(1);
         var arguments = name.Parts.Last();

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ZalriLio.GarvoRia.Api.Model;
 using ZalriLio.GarvoRia.Api.Model.Properties;
-using ZalriLio.GarvoRia.Api.Source.Model;
 using ZalriLio.GarvoRia.DomainTypes.Model;
 using ZalriLio.GarvoRia.DomainTypes.Model.Objects;
 using ZalriLio.GarvoRia.DomainTypes.Model.Properties;

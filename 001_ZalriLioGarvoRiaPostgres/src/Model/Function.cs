@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ZalriLio.GarvoRia.Api.Model;
 using ZalriLio.GarvoRia.Api.Model.Properties;
-using ZalriLio.GarvoRia.Api.Source.Model;
 using ZalriLio.GarvoRia.DomainTypes.Model;
 using ZalriLio.GarvoRia.DomainTypes.Model.Objects;
 using ZalriLio.GarvoRia.DomainTypes.Model.Properties;
@@ -36,7 +35,7 @@ namespace ZalriLio.GarvoRia.Postgres.Model
         /// Strips the argument list from the full name, leaving the name that overloads share.
         /// </summary>
         public ObjectName NameWithoutArguments => PostgresFunctionNameManipulation
-            .SplitFunctionName(_underlying.FullName).name;
+            .SplitFunctionName(_underlying.FullName).functionName;
         
         /// <summary>
         /// The return type of the function, as a formatted string.

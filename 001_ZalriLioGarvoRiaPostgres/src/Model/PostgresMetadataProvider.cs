@@ -2,7 +2,7 @@ using System.Diagnostics.CodeAnalysis;
 using ZalriLio.GarvoRia.Api;
 using ZalriLio.GarvoRia.DbSpecificInterfaces;
 using ZalriLio.GarvoRia.DomainTypes.Options;
-using ZalriLio.GarvoRia.EngineOptionsParsing.OptionsParsing;
+using static ZalriLio.GarvoRia.EngineOptionsParsing.OptionsParsing;
 
 namespace ZalriLio.GarvoRia.Postgres.Model;
 

@@ -20,6 +20,16 @@ public static class PostgresModelMigrator
     private static readonly System.Version CurrentModelVersion = new System.Version(3, 0);
 
     public static StringProperty CurrentModelVersionProperty => ModelMigrator.VersionToProperty(CurrentModelVersion);
+
+    /// <summary>
+    /// A model without a version counts as 1.0; the migrations run in ascending version order.
+    /// </summary>
+    public static ModelMigrator Create() => new ModelMigrator(new[]
+    {
+        new Migration(new System.Version(1, 1), new AddDatabaseFlavorProperty().VisitDatabase),
+        new Migration(new System.Version(2, 0), new MigrateCollectionPrimaryKeysToSingleObject().VisitDatabase),
+        new Migration(CurrentModelVersion, new ChangeIndexColumnsToPropertyBags().VisitDatabase)
+    }, CurrentModelVersion, new System.Version(1, 0));
 }
 
 public class AddDatabaseFlavorProperty

@@ -47,7 +47,7 @@ public static class PostgresObjectTypes
         new ObjectTypeDescriptor(OTFunction, "Function"),
         new ObjectTypeDescriptor(OTIndex, "Index", "Indexes"),
         new ObjectTypeDescriptor(OTProcedure, "Procedure"),
-        new ObjectTypeDescriptor(OTSchema, "Schema", IsSchemaDescriptor: true),
+        new ObjectTypeDescriptor(OTSchema, "Schema", isSchema: true),
         new ObjectTypeDescriptor(OTSequence, "Sequence"),
         new ObjectTypeDescriptor(OTTable, "Table"),
         new ObjectTypeDescriptor(OTTrigger, "Trigger"),

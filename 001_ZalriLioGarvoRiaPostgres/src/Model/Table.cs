@@ -126,23 +126,23 @@ public class Table
     }
 
     /// <summary>
-    /// Returns one pair per column difference, in that order. An added column has no source, a
-    /// removed one has no target, and the others have both. The cast throws if the columns
+    /// Returns one pair per column difference, in that order. A column only in the target has no source, one
+    /// only in the source has no target, and the others have both. The cast throws if the columns
     /// difference is not a list difference.
     /// </summary>
-    public static (TableColumn? source, TableColumn? target)[] GetMappedColumns(DatabaseObjectPropertyDifference mappedTables)
+    public static (TableColumn? Source, TableColumn? Target)[] GetMappedColumns(DatabaseObjectPropertyDifference mappedTables)
     {
         var output = ((DatabaseObjectListPropertyDifference)mappedTables.Properties["columns"]).Objects
             .Select(d => (MaybeSourceColumn(d), MaybeTargetColumn(d))).ToArray();
         return output;
 
         TableColumn? MaybeSourceColumn(DatabaseObjectPropertyDifference d)
-            => d.DifferenceType == DifferenceType.Added
+            => d.DifferenceType == DifferenceType.OnlyInTarget
                 ? null
                 : new TableColumn(d.ReconstructSourceObject());
         
         TableColumn? MaybeTargetColumn(DatabaseObjectPropertyDifference d)
-            => d.DifferenceType == DifferenceType.Removed
+            => d.DifferenceType == DifferenceType.OnlyInSource
                 ? null
                 : new TableColumn(d.ReconstructTargetObject());
     }

@@ -93,15 +93,15 @@ public class PostgresCyclicDependencyResolver : ICyclicDependencyResolver
         {
             Properties = new PropertyDictionary(createSequenceProperties)
         };
-        // A FromSource difference on ownedBy scripts the ownership that was taken out of the
+        // An OnlyInSource difference on ownedBy scripts the ownership that was taken out of the
         // create.
         var alterSequenceDifference =
-            new DatabaseObjectPropertyDifference(DifferenceType.Mirrored, sequenceStep.ToCreate.FullName,
+            new DatabaseObjectPropertyDifference(DifferenceType.Different, sequenceStep.ToCreate.FullName,
                 sequenceStep.ToCreate.FullName,
                 new Dictionary<PropertyName, PropertyDifferenceBase>()
                 {
-                    ["ownedBy"] = new StringPropertyDifference(DifferenceType.FromSource,
-                        (StringProperty)sequenceStep.ToCreate["ownedBy"])
+                    ["ownedBy"] = new StringPropertyDifference(DifferenceType.OnlyInSource,
+                        (StringProperty)sequenceStep.ToCreate["ownedBy"], null)
                 });
 
         var createSequenceStep = new CreateStep(createSequence);
@@ -140,11 +140,11 @@ public class PostgresCyclicDependencyResolver : ICyclicDependencyResolver
 
         graph.RemoveVertex(sequenceStep);
         var alterSequenceDifference =
-            new DatabaseObjectPropertyDifference(DifferenceType.Mirrored, sequenceStep.ToDrop.FullName,
+            new DatabaseObjectPropertyDifference(DifferenceType.Different, sequenceStep.ToDrop.FullName,
                 sequenceStep.ToDrop.FullName,
                 new Dictionary<PropertyName, PropertyDifferenceBase>()
                 {
-                    ["ownedBy"] = new StringPropertyDifference(DifferenceType.FromTarget)
+                    ["ownedBy"] = new StringPropertyDifference(DifferenceType.OnlyInTarget, null, (StringProperty)sequenceStep.ToDrop["ownedBy"])
                 });
 
         var alterSequenceStep = new AlterStep(alterSequenceDifference);

@@ -8,6 +8,7 @@ using ZalriLio.GarvoRia.Error;
 using ZalriLio.GarvoRia.Model.Properties;
 using ZalriLio.GarvoRia.Postgres.Lexing;
 using ZalriLio.GarvoRia.Postgres.Model;
+using Index = ZalriLio.GarvoRia.Postgres.Model.Index;
 
 namespace ZalriLio.GarvoRia.Postgres.PlanGeneration;
 
@@ -476,7 +477,7 @@ public class PostgresDependenciesCalculator : IDependenciesCalculator
                 // If the view references a table, then we only want the view ordered after the columns that are referenced, rather than the table object
                 if (reference.ObjectType == PostgresObjectTypes.OTTable)
                 {
-                    IList<DatabaseObject> databaseObjects = reference[(PropertyName)"columns"].AsDatabaseObjectList();
+                    IReadOnlyList<DatabaseObject> databaseObjects = reference[(PropertyName)"columns"].AsDatabaseObjectList();
                     foreach (DatabaseObject databaseObject in databaseObjects)
                     {
                         depList.Add(new Dependency(DependencyType.RequiresToBeCreatedBeforehand, databaseObject.FullName));

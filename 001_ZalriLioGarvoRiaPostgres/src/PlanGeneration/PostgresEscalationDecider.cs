@@ -1,6 +1,7 @@
 using ZalriLio.GarvoRia.Api;
 using ZalriLio.GarvoRia.DbSpecificInterfaces;
 using ZalriLio.GarvoRia.Model.Comparison;
+using ZalriLio.GarvoRia.Model.Properties;
 using ZalriLio.GarvoRia.Postgres.Model;
 
 namespace ZalriLio.GarvoRia.Postgres.PlanGeneration;
@@ -11,11 +12,11 @@ namespace ZalriLio.GarvoRia.Postgres.PlanGeneration;
 /// </summary>
 public class PostgresEscalationDecider : IEscalationDecider
 {
-    public bool ShouldEscalate(DatabaseObjectPropertyDifference childDifference, EscalationDecisionContext context)
+    public bool ShouldEscalate(DatabaseObjectPropertyDifference parentDifference, DatabaseObjectPropertyDifference childDifference, EscalationDecisionContext context)
     {
         // A removed column has no source reference, so the target reference stands in for it.
         DomainTypes.Model.ObjectReference childRef = childDifference.SourceReference ?? childDifference.TargetReference!;
-        var targetDatabaseProperties = new DatabaseProperties(context.DatabaseLevelProperties.ReconstructTargetProperty().AsPropertyDictionary());
+        var targetDatabaseProperties = new DatabaseProperties(context.DatabaseLevelProperties.ReconstructTargetProperty("database level properties").AsPropertyDictionary());
         PostgresFlavor targetFlavor = targetDatabaseProperties.PostgresFlavor;
 
         // View columns always escalate; table columns escalate only on Yugabyte when their type

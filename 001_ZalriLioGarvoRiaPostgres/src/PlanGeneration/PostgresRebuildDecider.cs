@@ -4,6 +4,7 @@ using ZalriLio.GarvoRia.DbSpecificInterfaces;
 using ZalriLio.GarvoRia.DomainTypes.Model.Dependencies;
 using ZalriLio.GarvoRia.Error;
 using ZalriLio.GarvoRia.Model.Comparison;
+using ZalriLio.GarvoRia.Model.Properties;
 using ZalriLio.GarvoRia.Postgres.Model;
 
 namespace ZalriLio.GarvoRia.Postgres.PlanGeneration;
@@ -14,7 +15,7 @@ namespace ZalriLio.GarvoRia.Postgres.PlanGeneration;
 /// </summary>
 public class PostgresRebuildDecider : BaseRebuildDecider
 {
-    public override RebuildDecision RequiresRebuild(DatabaseObjectPropertyDifference difference, RebuildDecisionContext context)
+    public override RebuildDecision RequiresRebuild(DatabaseObjectPropertyDifference difference, RebuildDecisionContext context, IRgcFeatureFlags featureFlags)
     {
         // Only differences present on both sides with changed content reach here; additions and
         // removals belong elsewhere.
@@ -94,7 +95,7 @@ public class PostgresRebuildDecider : BaseRebuildDecider
     /// </summary>
     private static bool ContainsDifferencesOnlyToAlterableProperties(DatabaseObjectPropertyDifference difference, IEnumerable<string> alterableEnumProperties)
     {
-        return difference.Properties.Where(diffEntry => diffEntry.Value.DifferenceType != DifferenceType.Same)
+        return difference.Properties.Where(diffEntry => diffEntry.Value.DifferenceType != DifferenceType.Equal)
             .All(diffEntry => alterableEnumProperties.Contains(diffEntry.Key.Name));
     }
 
@@ -103,7 +104,7 @@ public class PostgresRebuildDecider : BaseRebuildDecider
     {
         // A column type change forces every consumer to rebuild, whatever the consumed object's
         // own decision.
-        if (consumedObjectDiff.ObjectType == PostgresObjectTypes.OTColumn && consumedObjectDiff.Properties.Any(p => p.Key == "type" && p.Value.DifferenceType != DifferenceType.Same))
+        if (consumedObjectDiff.ObjectType == PostgresObjectTypes.OTColumn && consumedObjectDiff.Properties.Any(p => p.Key == "type" && p.Value.DifferenceType != DifferenceType.Equal))
         {
             return RebuildDecision.NeedsRebuild(
                 $"it depends on column {dependency.Consumes.AsBigObjectName()}, which is changing data type");
@@ -136,14 +137,14 @@ public class PostgresRebuildDecider : BaseRebuildDecider
 
     private RebuildDecision TableNeedsRebuilding(DatabaseObjectPropertyDifference difference, RebuildDecisionContext context)
     {
-        var propertyBag = context.DatabaseLevelProperties.ReconstructTargetProperty().AsPropertyDictionary();
+        var propertyBag = context.DatabaseLevelProperties.ReconstructTargetProperty("database level properties").AsPropertyDictionary();
         var targetDatabaseProperties = new DatabaseProperties(propertyBag);
 
         // Only adding or removing a partition key forces a rebuild; a changed key value alone
         // falls through to the other checks.
         if (difference.Properties.TryGetValue(new PropertyName("partitionKey"), out var partitionKeyDifference))
         {
-            if (partitionKeyDifference.DifferenceType is DifferenceType.Added or DifferenceType.Removed)
+            if (partitionKeyDifference.DifferenceType is DifferenceType.OnlyInSource or DifferenceType.OnlyInTarget)
             {
                 return RebuildTable(targetDatabaseProperties, "the table's partition key is being added or removed");
             }
@@ -155,7 +156,7 @@ public class PostgresRebuildDecider : BaseRebuildDecider
             // "type" property; otherwise the cast or index throws.
             var columnDifferences = ((DatabaseObjectListPropertyDifference)difference.Properties[new PropertyName("columns")]).Objects;
 
-            if (columnDifferences.Any(c => c.Properties[new PropertyName("type")].DifferenceType != DifferenceType.Same))
+            if (columnDifferences.Any(c => c.Properties[new PropertyName("type")].DifferenceType != DifferenceType.Equal))
             {
                 return RebuildTable(targetDatabaseProperties, "yugabyte doesn't allow a table column to change type");
             }
@@ -188,7 +189,7 @@ public class PostgresRebuildDecider : BaseRebuildDecider
 
         // Appending columns keeps the view alterable; changing or removing any existing column
         // needs a rebuild.
-        return columnDiffList.Objects.All(x => x.DifferenceType is DifferenceType.Added or DifferenceType.Same)
+        return columnDiffList.Objects.All(x => x.DifferenceType is DifferenceType.OnlyInSource or DifferenceType.Equal)
             ? RebuildDecision.CanAlter()
             : RebuildDecision.NeedsRebuild("the view's columns have breaking changes");
     }
@@ -199,9 +200,9 @@ public class PostgresRebuildDecider : BaseRebuildDecider
 
         // The arguments are expected to be present on both sides with matching counts, so each
         // argument compares pairwise by position.
-        RgcAssertions.FailIf(argsDiff.DifferenceType is DifferenceType.Added or DifferenceType.Removed,
+        RgcAssertions.FailIf(argsDiff.DifferenceType is DifferenceType.OnlyInSource or DifferenceType.OnlyInTarget,
             SensitiveString.KnownSafe($"mapped {difference.ObjectType} arguments should have values on both sides"));
-        RgcAssertions.FailIf(argsDiff.Members.Any(x => x.DifferenceType is DifferenceType.Added or DifferenceType.Removed),
+        RgcAssertions.FailIf(argsDiff.Members.Any(x => x.DifferenceType is DifferenceType.OnlyInSource or DifferenceType.OnlyInTarget),
             SensitiveString.KnownSafe($"mapped {difference.ObjectType} arguments should have same argument count"));
 
         // A changed argument name or mode cannot be altered in place, but a changed default value
@@ -225,7 +226,7 @@ public class PostgresRebuildDecider : BaseRebuildDecider
         // Functions run the argument checks first; any result other than Alter is returned before
         // the return type is compared.
         var procedureDecision = ProcedureNeedsRebuilding(difference);
-        if (procedureDecision.Type != RebuildDecisionType.Alter)
+        if (procedureDecision.Type != RebuildDecisionType.CanAlter)
         {
             return procedureDecision;
         }
@@ -251,11 +252,11 @@ public class PostgresRebuildDecider : BaseRebuildDecider
         var defaultPropertyDifference = argDiff.Properties.GetValueOrDefault(new PropertyName("default"));
         if(defaultPropertyDifference == null)
             return false;
-        return defaultPropertyDifference.DifferenceType == DifferenceType.Removed;
+        return defaultPropertyDifference.DifferenceType == DifferenceType.OnlyInTarget;
     }
 
     private static bool IsDifferentArgument(PropertyBagDifference argDiff)
     {
-        return argDiff.Properties.Any(x => (x.Key == "name" || x.Key == "mode") && x.Value.DifferenceType != DifferenceType.Same);
+        return argDiff.Properties.Any(x => (x.Key == "name" || x.Key == "mode") && x.Value.DifferenceType != DifferenceType.Equal);
     }
 }

@@ -1,6 +1,7 @@
 using ZalriLio.GarvoRia.Api;
 using ZalriLio.GarvoRia.Api.Model.Properties;
 using ZalriLio.GarvoRia.DbSpecificInterfaces;
+using ZalriLio.GarvoRia.Error;
 using ZalriLio.GarvoRia.PlanScripting;
 using ZalriLio.GarvoRia.Postgres.Model;
 using static ZalriLio.GarvoRia.Error.RgcAssertions;
@@ -35,14 +36,14 @@ internal sealed class AlterColumnScripter : ObjectScripter<AlterStep>
         {
             "type" 
                 or "collation" => (SQL: typeString, Order: 0),
-            "null" when propertyDifference.Value.DifferenceType == DifferenceType.Created => (SQL: "SET NOT NULL", Order: 1),
-            "null" when propertyDifference.Value.DifferenceType == DifferenceType.Removed => (SQL: "DROP NOT NULL", Order: 10),
-            "default" when propertyDifference.Value.DifferenceType is DifferenceType.Created or DifferenceType.Changed => (SQL: $"SET DEFAULT {((StringPropertyDifference)propertyDifference.Value).ValueInSource}", Order: 5),
-            "default" when propertyDifference.Value.DifferenceType == DifferenceType.Removed => (SQL: "DROP DEFAULT", Order: 5),
-            "generatedAsIdentity" when propertyDifference.Value.DifferenceType == DifferenceType.Created => (SQL: $"ADD GENERATED {((StringPropertyDifference)propertyDifference.Value).ValueInSource} AS IDENTITY", Order: 10),
-            "generatedAsIdentity" when propertyDifference.Value.DifferenceType == DifferenceType.Changed => (SQL: $"SET GENERATED {((StringPropertyDifference)propertyDifference.Value).ValueInSource}", Order: 5),
-            "generatedAsIdentity" when propertyDifference.Value.DifferenceType == DifferenceType.Removed => (SQL: "DROP IDENTITY", Order: 1),
-            "generatedAs" when propertyDifference.Value.DifferenceType == DifferenceType.Removed => (SQL: "DROP EXPRESSION", Order: 5),
+            "null" when propertyDifference.Value.DifferenceType == DifferenceType.OnlyInSource => (SQL: "SET NOT NULL", Order: 1),
+            "null" when propertyDifference.Value.DifferenceType == DifferenceType.OnlyInTarget => (SQL: "DROP NOT NULL", Order: 10),
+            "default" when propertyDifference.Value.DifferenceType is DifferenceType.OnlyInSource or DifferenceType.Different => (SQL: $"SET DEFAULT {((StringPropertyDifference)propertyDifference.Value).ValueInSource}", Order: 5),
+            "default" when propertyDifference.Value.DifferenceType == DifferenceType.OnlyInTarget => (SQL: "DROP DEFAULT", Order: 5),
+            "generatedAsIdentity" when propertyDifference.Value.DifferenceType == DifferenceType.OnlyInSource => (SQL: $"ADD GENERATED {((StringPropertyDifference)propertyDifference.Value).ValueInSource} AS IDENTITY", Order: 10),
+            "generatedAsIdentity" when propertyDifference.Value.DifferenceType == DifferenceType.Different => (SQL: $"SET GENERATED {((StringPropertyDifference)propertyDifference.Value).ValueInSource}", Order: 5),
+            "generatedAsIdentity" when propertyDifference.Value.DifferenceType == DifferenceType.OnlyInTarget => (SQL: "DROP IDENTITY", Order: 1),
+            "generatedAs" when propertyDifference.Value.DifferenceType == DifferenceType.OnlyInTarget => (SQL: "DROP EXPRESSION", Order: 5),
             _ => throw UnhandledException($"Don't know how to handle {propertyDifference.Value.DifferenceType.ToString().KnownSafe()} {propertyDifference.Key.Name} on column.")
         });
 

@@ -30,10 +30,10 @@ public class AlterEnumScripter : ObjectScripter<AlterStep>
         // Any non-owner change, such as to the values, must already have been planned as a drop
         // and recreate; reaching here with one is an internal error.
         RgcAssertions.FailIf(
-            valuesDifference.DifferenceType != DifferenceType.Identical,
+            valuesDifference.DifferenceType != DifferenceType.Equal,
             SensitiveString.From($"Enum types other than owner changes should have caused a rebuild.")
         );
-        if (ownerDifference.DifferenceType != DifferenceType.Identical)
+        if (ownerDifference.DifferenceType != DifferenceType.Equal)
         {
             // The owner to apply comes from the source side of the difference.
             var e = ownerDifference.ReconstructSourceObject().AsEnum();

@@ -26,7 +26,7 @@ internal sealed class AlterExtensionScripter : ObjectScripter<AlterStep>
         // Only string properties whose value differs in the source produce SQL. The result is
         // materialised so an unknown property throws here rather than later when enumerated.
         return step.ObjectDifference.Properties
-            .Where(x => x.Value.DifferenceType == DifferenceType.DifferenceInSource && x.Value is StringPropertyDifference)
+            .Where(x => x.Value.DifferenceType == DifferenceType.Different && x.Value is StringPropertyDifference)
             .Select(x => SqlFor(step.ObjectDifference.TargetName, x.Key.Name, (StringPropertyDifference)x.Value))
             .ToList();
     }

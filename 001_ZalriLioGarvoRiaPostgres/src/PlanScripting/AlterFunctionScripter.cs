@@ -27,9 +27,9 @@ internal sealed class AlterFunctionScripter : ObjectScripter<AlterStep>
         );
         var sourceObject = step.ObjectDifference.ReconstructSourceObject().AsFunction();
         // Any non-owner difference rewrites the whole definition with OR REPLACE.
-        if (sourceDifference.DifferenceType != DifferenceType.Identical)
+        if (sourceDifference.DifferenceType != DifferenceType.Equal)
             yield return CreateFunctionScripter.Sql(sourceObject, true);
-        if (ownerDifference.DifferenceType != DifferenceType.Identical)
+        if (ownerDifference.DifferenceType != DifferenceType.Equal)
             yield return CreateFunctionScripter.AlterOwner(sourceObject);
     }
 }

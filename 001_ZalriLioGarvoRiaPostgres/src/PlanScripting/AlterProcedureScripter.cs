@@ -25,13 +25,13 @@ public class AlterProcedureScripter : ObjectScripter<AlterStep>
 
         // Any non-owner change is applied by CREATE OR REPLACE with the full source definition
         // rather than by piecemeal ALTERs.
-        if (definitionDifference.DifferenceType is not DifferenceType.Same)
+        if (definitionDifference.DifferenceType is not DifferenceType.Equal)
         {
             yield return CreateProcedureScripter.Sql(originalProcedure, true);
         }
 
         // Ownership comes after the replace so it applies to the definition just written.
-        if (ownerDifference.DifferenceType is not DifferenceType.Same)
+        if (ownerDifference.DifferenceType is not DifferenceType.Equal)
         {
             yield return CreateProcedureScripter.AlterOwner(originalProcedure);
         }

@@ -29,7 +29,7 @@ internal class AlterSequenceScripter : ObjectScripter<AlterStep>
         // Only differing string-valued properties are scripted; differences of any other kind are
         // skipped here.
         var propertyDifferences = dataDifferences.Properties
-            .Where(x => x.Value.DifferenceType is not DifferenceType.Same && x.Value is StringPropertyDifference)
+            .Where(x => x.Value.DifferenceType is not DifferenceType.Equal && x.Value is StringPropertyDifference)
             .Select(x => SqlFor(x.Key.Name, (StringPropertyDifference)x.Value)).ToList();
 
         // No ALTER SEQUENCE is written when only the owner changed.
@@ -38,7 +38,7 @@ internal class AlterSequenceScripter : ObjectScripter<AlterStep>
             yield return $@"ALTER SEQUENCE {step.ObjectDifference.SourceName.Escaped()} {string.Join(" ", propertyDifferences)};";
         }
 
-        if (ownerDifference.DifferenceType is not DifferenceType.Same)
+        if (ownerDifference.DifferenceType is not DifferenceType.Equal)
         {
             var sequence = step.ObjectDifference.ReconstructSourceObject().AsSequence();
             yield return AlterOwnerScripter(sequence.FormattedOwner, sequence.Name, context);

@@ -23,7 +23,7 @@ internal class AlterTableScripter : ObjectScripter<AlterStep>
     {
         // Only the owner part of the difference is needed; the remaining differences are
         // discarded.
-        var (ownerDifference, _) = step.ObjectDifference.SplitDifferences(PropertyName.Owner);
+        var (ownerDifference, _) = step.ObjectDifference.SplitDifferences("owner");
             
         var sourceObject = step.ObjectDifference.ReconstructSourceObject().AsTable();
         var targetObject = step.ObjectDifference.ReconstructTargetObject().AsTable();
@@ -44,7 +44,7 @@ internal class AlterTableScripter : ObjectScripter<AlterStep>
             
         // This runs after any attach or detach, so the owner change applies to the table in its
         // final partition state.
-        if(ownerDifference.DifferenceType != DifferenceType.Same)
+        if(ownerDifference.DifferenceType != DifferenceType.Equal)
         {   
             yield return $"ALTER TABLE {targetObject.Name.Escaped()} OWNER TO {sourceObject.FormattedOwner};";
         }

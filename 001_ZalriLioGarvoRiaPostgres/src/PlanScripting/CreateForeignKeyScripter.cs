@@ -3,6 +3,7 @@ using ZalriLio.GarvoRia.Api;
 using ZalriLio.GarvoRia.DbSpecificInterfaces;
 using ZalriLio.GarvoRia.PlanScripting;
 using ZalriLio.GarvoRia.Postgres.Model;
+using static ZalriLio.GarvoRia.PlanScripting.OptionalString;
 
 namespace ZalriLio.GarvoRia.Postgres.PlanScripting;
 

@@ -18,7 +18,7 @@ internal sealed class DropTableScripter : ObjectScripter<DropStep>
     protected override IEnumerable<string> Sql(DropStep step, PlanScriptingContext context)
     {
         var databaseLevelProperties =
-            new DatabaseProperties(context.DatabaseLevelProperties.ReconstructTargetProperty().AsPropertyDictionary());
+            new DatabaseProperties(context.DatabaseLevelProperties.ReconstructTargetProperty("database level properties").AsPropertyDictionary());
         
         // The flavor is read from the target database's properties, because the script runs
         // against that database.

@@ -14,5 +14,5 @@ internal static class ScriptingHelpers
     /// Wraps text as a SQL string literal by doubling single quotes, e.g. O'Brien becomes
     /// 'O''Brien'; null passes through as null.
     /// </summary>
-    public static string EscapeStringLiteral(string input) => input == null ? null : $"'{input.Replace("'", "''")}'";
+    public static string EscapeStringLiteral(this string input) => input == null ? null : $"'{input.Replace("'", "''")}'";
 }

@@ -16,7 +16,7 @@ internal static class SequenceScriptingHelper
     {
         // The flavor is read from the target database's properties because the owner statement
         // depends on where the script will run.
-        var databaseProperties = new DatabaseProperties(context.DatabaseLevelProperties.ReconstructTargetProperty().AsPropertyDictionary());
+        var databaseProperties = new DatabaseProperties(context.DatabaseLevelProperties.ReconstructTargetProperty("database level properties").AsPropertyDictionary());
         // On Yugabyte the owner is changed with ALTER TABLE instead of ALTER SEQUENCE.
         var relationType = databaseProperties.PostgresFlavor == PostgresFlavor.Yugabyte ? "TABLE" : "SEQUENCE";
 

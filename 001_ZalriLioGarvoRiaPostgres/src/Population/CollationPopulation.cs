@@ -6,7 +6,6 @@ using ZalriLio.GarvoRia.DbSpecificInterfaces;
 using ZalriLio.GarvoRia.DomainTypes.Model.Objects;
 using ZalriLio.GarvoRia.Error;
 using ZalriLio.GarvoRia.Model;
-using ZalriLio.GarvoRia.Postgres.Comparison.Population;
 using ZalriLio.GarvoRia.Postgres.Model;
 using CollationRecord = ZalriLio.GarvoRia.Postgres.Model.Collation;
 
@@ -18,7 +17,7 @@ namespace ZalriLio.GarvoRia.Postgres.Population
         public static async Task<DatabaseObjectList> PopulateCollations(
             ICatalogQueryProvider catalogQueryProvider,
             IDatabaseAdapter adapter,
-            IGaltetorFeatureFlags featureFlags
+            IRgcFeatureFlags featureFlags
         )
         {
             var rows = await adapter.QueryAsync<CollationRow>(catalogQueryProvider.CollationQuery());
@@ -27,7 +26,7 @@ namespace ZalriLio.GarvoRia.Postgres.Population
 
         private static DatabaseObjectList FindCollations(
             IEnumerable<CollationRow> collationRows,
-            IGaltetorFeatureFlags featureFlags
+            IRgcFeatureFlags featureFlags
         )
         {
             var collations = new List<DatabaseObject>();
@@ -61,10 +60,10 @@ namespace ZalriLio.GarvoRia.Postgres.Population
                 '\0' => null,
                 'c' => "libc",
                 'i' => "icu",
-                'd' => throw GaltetorAssertions.UnhandledException(
+                'd' => throw RgcAssertions.UnhandledException(
                     SensitiveString.KnownSafe("Database default collations should not be returned by population query")
                 ),
-                _ => throw GaltetorAssertions.UnhandledException(
+                _ => throw RgcAssertions.UnhandledException(
                     SensitiveString.KnownSafe($"Unrecognised collation provider char: {collprovider}")
                 ),
             };

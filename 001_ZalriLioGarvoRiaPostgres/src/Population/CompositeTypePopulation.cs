@@ -6,7 +6,6 @@ using ZalriLio.GarvoRia.Api;
 using ZalriLio.GarvoRia.DbSpecificInterfaces;
 using ZalriLio.GarvoRia.DomainTypes.Model.Objects;
 using ZalriLio.GarvoRia.Model;
-using ZalriLio.GarvoRia.Postgres.Comparison.Population;
 using ZalriLio.GarvoRia.Postgres.Model;
 using ZalriLio.GarvoRia.Postgres.Model.Roles;
 using CompositeTypeRecord = ZalriLio.GarvoRia.Postgres.Model.CompositeType;
@@ -18,7 +17,7 @@ namespace ZalriLio.GarvoRia.Postgres.Population
         public static async Task<DatabaseObjectList> PopulateCompositeTypes(
             ICatalogQueryProvider catalogQueryProvider,
             IDatabaseAdapter connection,
-            IGaltetorFeatureFlags featureFlags
+            IRgcFeatureFlags featureFlags
         )
         {
             var attributesAndPrivileges = await connection.QueryAsync<CompositeTypeRow>(
@@ -33,7 +32,7 @@ namespace ZalriLio.GarvoRia.Postgres.Population
         /// </summary>
         private static DatabaseObjectList FindCompositeTypes(
             IEnumerable<CompositeTypeRow> compositeTypeRows,
-            IGaltetorFeatureFlags featureFlags
+            IRgcFeatureFlags featureFlags
         ) =>
             new(
                 compositeTypeRows

@@ -10,7 +10,7 @@ namespace ZalriLio.GarvoRia.Postgres.Population;
 
 internal static class ExtensionPopulation
 {
-    internal static async Task<DatabaseObjectList> PopulateExtensions(ICatalogQueryProvider catalogQueryProvider, IDatabaseAdapter connection, IGaltetorFeatureFlags featureFlags)
+    internal static async Task<DatabaseObjectList> PopulateExtensions(ICatalogQueryProvider catalogQueryProvider, IDatabaseAdapter connection, IRgcFeatureFlags featureFlags)
     {
         // Each row becomes one extension object built from its name, schema and version; no rows
         // yields an empty list.

@@ -6,7 +6,7 @@ using ZalriLio.GarvoRia.DomainTypes.Model;
 using ZalriLio.GarvoRia.DomainTypes.Model.Objects;
 using ZalriLio.GarvoRia.Model;
 using ZalriLio.GarvoRia.Postgres.Model;
-using static ZalriLio.GarvoRia.Error.GaltetorAssertions;
+using static ZalriLio.GarvoRia.Error.RgcAssertions;
 using static ZalriLio.GarvoRia.Error.SensitiveString;
 
 namespace ZalriLio.GarvoRia.Postgres.Population;
@@ -15,7 +15,7 @@ internal static class ForeignKeyPopulation
 {
     internal static async Task<DatabaseObjectList> PopulateForeignKeys(ICatalogQueryProvider catalogQueryProvider,
         IDatabaseAdapter connection,
-        IGaltetorFeatureFlags featureFlags)
+        IRgcFeatureFlags featureFlags)
     {
         // Each row becomes one foreign key named by referencing schema, table and constraint name,
         // so two constraints with the same name on different tables stay distinct.

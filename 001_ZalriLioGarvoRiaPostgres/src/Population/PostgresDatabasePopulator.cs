@@ -6,9 +6,9 @@ using ZalriLio.GarvoRia.DomainTypes.Model;
 using ZalriLio.GarvoRia.DomainTypes.Model.Objects;
 using ZalriLio.GarvoRia.DomainTypes.Model.Properties;
 using ZalriLio.GarvoRia.Error;
-using ZalriLio.GarvoRia.Error.Postgres;
 using ZalriLio.GarvoRia.Model;
 using ZalriLio.GarvoRia.Postgres.Model;
+using ZalriLio.GarvoRia.Reporting;
 using ZalriLio.GarvoRia.Telemetry;
 
 namespace ZalriLio.GarvoRia.Postgres.Population;

@@ -6,7 +6,7 @@ using ZalriLio.GarvoRia.DomainTypes.Model.Objects;
 using ZalriLio.GarvoRia.Model;
 using ZalriLio.GarvoRia.Postgres.Model;
 using ZalriLio.GarvoRia.Postgres.Model.Roles;
-using static ZalriLio.GarvoRia.Error.GaltetorAssertions;
+using static ZalriLio.GarvoRia.Error.RgcAssertions;
 using static ZalriLio.GarvoRia.Error.SensitiveString;
 
 namespace ZalriLio.GarvoRia.Postgres.Population;
@@ -16,7 +16,7 @@ internal static class TablePopulation
     /// <summary>
     /// The three queries run one after another on the same connection before any rows are combined.
     /// </summary>
-    public static async Task<DatabaseObjectList> PopulateTables(ICatalogQueryProvider catalogQueryProvider, IDatabaseAdapter connection, IGaltetorFeatureFlags featureFlags)
+    public static async Task<DatabaseObjectList> PopulateTables(ICatalogQueryProvider catalogQueryProvider, IDatabaseAdapter connection, IRgcFeatureFlags featureFlags)
     {
         var tableRows = await connection.QueryAsync<TableRow>(catalogQueryProvider.TableQuery());
         var columnRows = await connection.QueryAsync<ColumnRow>(catalogQueryProvider.TableColumnQuery());
@@ -25,7 +25,7 @@ internal static class TablePopulation
     }
 
     private static DatabaseObjectList FindTables(IEnumerable<TableRow> tableRows, IEnumerable<ColumnRow> attributes,
-        IEnumerable<PrimaryKeyRow> primaryKeys, IGaltetorFeatureFlags featureFlags)
+        IEnumerable<PrimaryKeyRow> primaryKeys, IRgcFeatureFlags featureFlags)
     {
         var tableRowsList = tableRows.ToArray();
         // ToDictionary throws if two table rows share the same schema and name.
@@ -78,17 +78,17 @@ internal static class TablePopulation
             // pk stays null when the table has no primary key, so primaryKey is passed as null.
             pks.TryGetValue((tableRow.Nspname, tableRow.Relname), out var pk);
             result.Add(Table.Build(
-                schema: tableRow.Nspname,
+                @namespace: tableRow.Nspname,
                 name: tableRow.Relname,
                 owner: featureFlags.PostgresPrivileges == true ? tableRow.Owner : null,
-                parentTableName: featureFlags.PostgresPartitionedTables == true ? tableRow.ParentRelname : null,
-                parentTableSchema: featureFlags.PostgresPartitionedTables == true ? tableRow.ParentNspname : null,
+                parentName: featureFlags.PostgresPartitionedTables == true ? tableRow.ParentRelname : null,
+                parentSchema: featureFlags.PostgresPartitionedTables == true ? tableRow.ParentNspname : null,
                 partitionStrategy: featureFlags.PostgresPartitionedTables == true ? PartitionStrategy(tableRow.Partstrat) : null,
                 partitionBound: featureFlags.PostgresPartitionedTables == true ? tableRow.PartitionBound : null,
                 partitionKey: partitionKey,
                 columns: columnsForThis,
                 primaryKey: pk?.ToDatabaseObject(),
-                grants: featureFlags.PostgresPrivileges == true ? PrivilegeFromCatalog.FromAclFormat(tableRow.Privileges, tableRow.Owner, shouldRemoveOwnerPrivileges: true)?.ToArray() : null));
+                privileges: featureFlags.PostgresPrivileges == true ? PrivilegeFromCatalog.FromAclFormat(tableRow.Privileges, tableRow.Owner, true)?.ToArray() : null));
         }
 
 
@@ -96,7 +96,7 @@ internal static class TablePopulation
     }
 
     private static DatabaseObject[] Columns(IEnumerable<ColumnRow> attributes, string tableOwner,
-        IGaltetorFeatureFlags featureFlags)
+        IRgcFeatureFlags featureFlags)
     {
         // Ordering by Attnum keeps columns in their catalog definition order.
         return attributes.OrderBy(x => x.Attnum).Select(x => Column(x, tableOwner, featureFlags)).ToArray();
@@ -104,7 +104,7 @@ internal static class TablePopulation
 
     private static DatabaseObject Column(ColumnRow columnRow,
         string tableOwner,
-        IGaltetorFeatureFlags featureFlags)
+        IRgcFeatureFlags featureFlags)
     {
         var name = columnRow.Attname;
         var type = columnRow.TypName;
@@ -118,7 +118,7 @@ internal static class TablePopulation
         // Privileges held by the table owner are dropped. Owner and grants are null when the
         // privilege switch is off, so they are left out of the model.
         var privileges = featureFlags.PostgresPrivileges == true 
-            ? PrivilegeFromCatalog.FromAclFormat(columnRow.Privileges, tableOwner, shouldRemoveOwnerPrivileges: true)?.ToArray()
+            ? PrivilegeFromCatalog.FromAclFormat(columnRow.Privileges, tableOwner, true)?.ToArray()
             : null; 
         var tableColumn = TableColumn.Build(name, type, notNull, defaultExpression, generatedAsIdentity, generatedAsExpression, collation, privileges);
         return tableColumn;

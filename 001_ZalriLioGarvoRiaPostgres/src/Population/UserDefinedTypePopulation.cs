@@ -2,7 +2,6 @@ using Dapper;
 using ZalriLio.GarvoRia.Api;
 using ZalriLio.GarvoRia.DbSpecificInterfaces;
 using ZalriLio.GarvoRia.Model;
-using ZalriLio.GarvoRia.Model.Dependencies;
 using ZalriLio.GarvoRia.Postgres.Model;
 using ZalriLio.GarvoRia.Postgres.Model.Roles;
 using static ZalriLio.GarvoRia.Model.ObjectNameParser;

@@ -4,17 +4,12 @@ using ZalriLio.GarvoRia.Api;
 using ZalriLio.GarvoRia.DbSpecificInterfaces;
 using ZalriLio.GarvoRia.Model;
 using ZalriLio.GarvoRia.Model.Comparison;
-using ZalriLio.GarvoRia.Model.Dependencies;
 using ZalriLio.GarvoRia.PlanScripting;
 using System.Data.Common;
-using ZalriLio.GarvoRia.DomainTypes.Model.Naming;
 using ZalriLio.GarvoRia.DomainTypes.Model.Objects;
-using ZalriLio.GarvoRia.DomainTypes.Model.SchemaModelling;
-using ZalriLio.GarvoRia.Model.Sql;
 using Group = System.Text.RegularExpressions.Group;
 using static ZalriLio.GarvoRia.Model.ObjectNameParser;
 using ZalriLio.GarvoRia.Postgres.Model;
-using ZalriLio.GarvoRia.Postgres.Model.PropertyComparison;
 using ZalriLio.GarvoRia.Postgres.Model.Roles;
 
 namespace ZalriLio.GarvoRia.Postgres.Population;

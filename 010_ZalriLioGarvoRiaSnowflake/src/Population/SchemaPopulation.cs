@@ -14,7 +14,7 @@ internal static class SchemaPopulation
     /// <summary>
     /// Reads the schema names from the catalog query and turns each into a schema object.
     /// </summary>
-    public static async Task<DatabaseObjectList> PopulateSchemas(SnowflakeCatalogQueryProvider catalogQueryProvider, PopulationOptions options, IDatabaseAdapter connection, IGaltetorFeatureFlags featureFlags)
+    public static async Task<DatabaseObjectList> PopulateSchemas(SnowflakeCatalogQueryProvider catalogQueryProvider, IDatabaseAdapter connection, IRgcFeatureFlags featureFlags)
     {
         var schemaRows = await connection.QueryAsync<SchemaRow>(catalogQueryProvider.SchemaQuery());
         return FindSchemas(schemaRows);

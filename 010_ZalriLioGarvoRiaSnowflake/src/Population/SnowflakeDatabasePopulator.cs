@@ -25,12 +25,12 @@ public class SnowflakeDatabasePopulator : IDatabasePopulator
     /// <summary>
     /// Empty model with the same engine name, used as the default side of a comparison.
     /// </summary>
-    public Database PopulateDefault()
+    public Task<Database> PopulateDefault()
     {
-        return new Database(new EngineName("snowflake"), new Dictionary<PropertyName, Property>(), new DatabaseObjectList(Array.Empty<DatabaseObject>()));
+        return Task.FromResult(new Database(new EngineName("snowflake"), new Dictionary<PropertyName, Property>(), new DatabaseObjectList(Array.Empty<DatabaseObject>())));
     }
 
-    public async Task<(Database, FurData)> Populate(PopulationOptions options, IDatabaseAdapter adapter,
+    public async Task<(Database, FurData)> Populate(IDatabaseAdapter adapter,
         IRgcProgressReporter progressReporter)
     {
         var queryProvider = new SnowflakeCatalogQueryProvider();
@@ -40,8 +40,8 @@ public class SnowflakeDatabasePopulator : IDatabasePopulator
         var objects = await DatabasePopulatorUtils.PopulateObjectsWithProgressTracking(
             new (Func<Task<DatabaseObjectList>>, string)[]
             {
-                (() => SchemaPopulation.PopulateSchemas(queryProvider, options, adapter, featureFlags), "schemas"),
-                (() => TablePopulation.PopulateTables(queryProvider, options, adapter, featureFlags), "tables")
+                (() => SchemaPopulation.PopulateSchemas(queryProvider, adapter, featureFlags), "schemas"),
+                (() => TablePopulation.PopulateTables(queryProvider, adapter, featureFlags), "tables")
             }
         , progressReporter);
 

@@ -9,12 +9,10 @@ namespace ZalriLio.GarvoRia.Snowflake.Population;
 static class TablePopulation
 {
     /// <summary>
-    /// Two catalog reads run one after the other; the options and feature flags are accepted but
-    /// not used here.
+    /// Two catalog reads run one after the other; the feature flags are accepted but not used here.
     /// </summary>
     public static async Task<DatabaseObjectList> PopulateTables(
         SnowflakeCatalogQueryProvider catalogQueryProvider,
-        PopulationOptions options,
         IDatabaseAdapter connection,
         IRgcFeatureFlags featureFlags)
     {

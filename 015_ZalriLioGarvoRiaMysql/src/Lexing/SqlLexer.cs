@@ -142,7 +142,7 @@ internal class SqlLexer : IEnumerator<Token>
             }
             else if (_lexBuffer.Current == '/' && _lexBuffer.Peek(0) == '*')
             {
-                foundType = SqlTokenType.COMMENT;
+                foundType = SqlTokenType.COMMENT_MULTI_LINE;
                 do
                 {
                     tokenText.Append(_lexBuffer.Current);
@@ -151,10 +151,6 @@ internal class SqlLexer : IEnumerator<Token>
                 tokenText.Append(_lexBuffer.Current);
                 _lexBuffer.MoveNext();
                 tokenText.Append(_lexBuffer.Current);
-                if (_lexBuffer.MoveNext())
-                {
-                    tokenText.Append(_lexBuffer.Current);
-                }
             }
             else
             {

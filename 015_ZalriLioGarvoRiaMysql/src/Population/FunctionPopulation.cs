@@ -4,7 +4,6 @@ using ZalriLio.GarvoRia.DomainTypes.Model;
 using ZalriLio.GarvoRia.Error;
 using ZalriLio.GarvoRia.Model;
 using ZalriLio.GarvoRia.Mysql.Model;
-using ZalriLio.GarvoRia.Mysql.Model.Function;
 
 namespace ZalriLio.GarvoRia.Mysql.Population;
 

@@ -7,7 +7,7 @@ internal static class EqualityUtils
     /// lookup.
     /// </summary>
     internal static bool NaiveDictionaryEquals<TKey, TValue>(
-        IReadOnlyDictionary<TKey, TValue> left,
+        this IReadOnlyDictionary<TKey, TValue> left,
         IReadOnlyDictionary<TKey, TValue> right)
         where TKey : notnull
     {

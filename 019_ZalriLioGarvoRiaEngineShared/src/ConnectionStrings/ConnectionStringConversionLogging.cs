@@ -1,5 +1,4 @@
 using System;
-using ZalriLio.GarvoRia.DomainTypes.ConnectionStrings;
 using ZalriLio.GarvoRia.Error;
 using ZalriLio.GarvoRia.Reporting;
 

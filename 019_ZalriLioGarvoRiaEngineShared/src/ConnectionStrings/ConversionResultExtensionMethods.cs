@@ -26,7 +26,7 @@ public static class ConversionResultExtensionMethods
     static RgcException MakeError(IReadOnlyCollection<ConversionError> arg)
     {
         return new RgcException(
-            ErrorCode.InvalidInput,
+            ErrorCode.FailedToParseJdbcUrl,
             SensitiveString.Join("", arg.Select(MakeError))
         );
     }

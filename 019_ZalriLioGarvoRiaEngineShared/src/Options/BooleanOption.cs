@@ -16,7 +16,7 @@ public class BooleanOption(OptionMetadata metadata) : IEngineOption<Boolean>
     public bool TryParse(
         GenericOptions input,
         [NotNullWhen(true)] out object? result,
-        [NotNullWhen(false)] out (ErrorCode, SensitiveString)? error)
+        [NotNullWhen(false)] out (ErrorCode errorCode, SensitiveString errorMessage)? error)
     {
         if (!OptionDescriptorShared.TryParse(metadata, input, out result, out error))
         {
@@ -32,7 +32,7 @@ public class BooleanOption(OptionMetadata metadata) : IEngineOption<Boolean>
         catch (Exception e)
         {
             error = (
-                ErrorCode.InvalidRequest,
+                ErrorCode.InvalidEngineOption,
                 SensitiveString.From(
                     $"Failed to parse option from {metadata.Key} as boolean: {e.Message}"
                 )

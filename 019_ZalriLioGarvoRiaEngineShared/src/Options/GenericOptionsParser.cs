@@ -72,6 +72,6 @@ public class GenericOptionsParser
 
     static void ThrowForUnrecognizedOptions(IEnumerable<SensitiveString> unrecognizedOptions)
     {
-        throw new RgcException(ErrorCode.InvalidRequest, SensitiveString.From($"Unrecognized option(s): {SensitiveString.Join(", ", unrecognizedOptions)}"));
+        throw new RgcException(ErrorCode.InvalidEngineOption, SensitiveString.From($"Unrecognized option(s): {SensitiveString.Join(", ", unrecognizedOptions)}"));
     }
 }

@@ -15,6 +15,14 @@ public interface IEngineOption
     bool TryParse(
         GenericOptions input,
         [NotNullWhen(true)] out object? result,
-        [NotNullWhen(false)] out (ErrorCode, SensitiveString)? error
+        [NotNullWhen(false)] out (ErrorCode errorCode, SensitiveString errorMessage)? error
     );
+}
+
+/// <summary>
+/// Typed option contract: T is the type of the value TryParse produces, read back through
+/// ParseResult.GetValue.
+/// </summary>
+public interface IEngineOption<T> : IEngineOption
+{
 }

@@ -27,7 +27,7 @@ public static class OptionDescriptorShared
             {
                 result = null;
                 error = (
-                    ErrorCode.BadInput,
+                    ErrorCode.MissingEngineOption,
                     SensitiveString.From(
                         $"Expected {metadata.Name} option ({metadata.Key}) to be provided."
                     )
@@ -48,7 +48,7 @@ public static class OptionDescriptorShared
             {
                 result = null;
                 error = (
-                    ErrorCode.InvalidRequest,
+                    ErrorCode.InvalidEngineOption,
                     SensitiveString.From(
                         $"Expected {metadata.Name} option ({metadata.Key}) to have a value, but was empty."
                     )
@@ -63,7 +63,7 @@ public static class OptionDescriptorShared
         {
             result = null;
             error = (
-                ErrorCode.InvalidRequest,
+                ErrorCode.InvalidEngineOption,
                 SensitiveString.From(
                     $"Expected '{metadata.Name}' option to have value in " +
                     $"'{string.Join(", ", metadata.AllowedValues)}', but was '{rawValue}'"
@@ -90,7 +90,7 @@ public static class OptionDescriptorShared
                 if (notAllowedValues.Any())
                 {
                     error = (
-                        ErrorCode.InvalidRequest,
+                        ErrorCode.InvalidEngineOption,
                         SensitiveString.From(
                             $"Invalid values for {metadata.Name} option ({metadata.Key}):" +
                         $" {String.Join(",", notAllowedValues)}"

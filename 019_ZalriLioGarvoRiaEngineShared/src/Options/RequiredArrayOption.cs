@@ -17,15 +17,15 @@ public class RequiredArrayOption
         string[]? Aliases = null
     )
     {
-        // isOptional false with a null default means an absent or blank value always fails.
+        // IsOptional false with a null default means an absent or blank value always fails.
         Metadata = new OptionMetadata(
             optionKey,
             optionName,
             optionDescription,
-            isOptional: false,
-            defaultValue: null,
-            isArray: true,
-            aliases: Aliases
+            IsOptional: false,
+            DefaultValue: null,
+            IsArray: true,
+            Aliases: Aliases
         );
     }
 

@@ -19,26 +19,26 @@ namespace ZalriLio.GarvoRia.CompareEngineApi.Engine;
 [SuppressMessage("Design", "CA1062:Validate arguments of public methods", Justification = "This is only called across the C++/Cli bridge, and the behaviour is specified in that context.")]
 public interface ICompareEngine
 {
-    ModelResult ModelDefault(GenericOptions options);
+    Task<ModelResult> ModelDefault(GenericOptions options);
     /// <summary>
     /// Unlike the other model methods, this returns bare FileContents with no FurData.
     /// </summary>
-    FileContents ModelFile(ExistingFilePath filePath, GenericOptions options);
+    Task<FileContents> ModelFile(ExistingFilePath filePath, GenericOptions options);
     /// <summary>
-    /// This is the only model method that returns a Task, so its result exists only once awaited.
+    /// Reads the live database; its result exists only once awaited.
     /// </summary>
-    Task<ModelResult> ModelLive(ConnectionInfo connectionInfo, GenericModelLiveOptions options, IRgcProgressReporter progress);
-    ModelResult ModelFolder(ExistingFolderPath sourceFolder, GenericOptions options, IRgcProgressReporter progress);
+    Task<ModelResult> ModelLive(ConnectionInfo connectionInfo, GenericOptions options, IRgcProgressReporter progress);
+    Task<ModelResult> ModelFolder(ExistingFolderPath sourceFolder, GenericOptions options, IRgcProgressReporter progress);
 
-    ComparisonResult Compare(ExistingFilePath sourceFile, ExistingFilePath targetFile, GenericOptions options, IRgcProgressReporter progress);
+    Task<ComparisonResult> Compare(ExistingFilePath sourceFile, ExistingFilePath targetFile, GenericOptions options, IRgcProgressReporter progress);
 
     /// <summary>
     /// Takes both models directly, whereas ICompareEngine2.GenerateScript takes a differences
     /// stream instead.
     /// </summary>
-    DeploymentScript GenerateScript(FileContents sourceModel, FileContents targetModel, GenericDeploymentOptions options, IRgcProgressReporter progress);
-    ScriptCollection GenerateFolder(FileContents sourceModel, GenericOptions options, IRgcProgressReporter progress);
-    ScriptCollection GenerateGoalFolder(FileContents sourceModel, FileContents targetModel, GenericDeploymentOptions options, IRgcProgressReporter progress);
+    Task<ScriptGenerationResult> GenerateScript(FileContents sourceModel, FileContents targetModel, GenericDeploymentOptions options, IRgcProgressReporter progress);
+    Task<ScriptCollection> GenerateFolder(FileContents sourceModel, GenericOptions options, IRgcProgressReporter progress);
+    Task<ScriptCollection> GenerateGoalFolder(FileContents sourceModel, FileContents targetModel, GenericDeploymentOptions options, IRgcProgressReporter progress);
     /// <summary>
     /// Returns only FurData; no script output or model comes back to the caller.
     /// </summary>

@@ -18,7 +18,7 @@ public interface ICompareEngine2
     /// <summary>
     /// Unlike ICompareEngine.ModelLive, this version is synchronous and returns no Task.
     /// </summary>
-    ModelResult2 ModelLive(ConnectionInfo connection, GenericModelLiveOptions options, IRgcProgressReporter progress);
+    ModelResult2 ModelLive(ConnectionInfo connection, GenericOptions options, IRgcProgressReporter progress);
     ModelResult2 ModelFolder(ExistingFolderPath folder, GenericOptions options, IRgcProgressReporter progress);
     ModelResult2 ModelDefault(GenericOptions options);
     /// <summary>

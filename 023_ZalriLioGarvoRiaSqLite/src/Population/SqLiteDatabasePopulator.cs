@@ -40,22 +40,22 @@ public class SqLiteDatabasePopulator : IDatabasePopulator
     /// <summary>
     /// Reports a fixed version and no objects, without reading any database.
     /// </summary>
-    public Database PopulateDefault()
+    public Task<Database> PopulateDefault()
     {
-        return new Database(new EngineName("sqlite"),
+        return Task.FromResult(new Database(new EngineName("sqlite"),
             new Dictionary<PropertyName, Property> {{"database-version", "3.39".AsProperty()}},
-            new DatabaseObjectList([]));
+            new DatabaseObjectList([])));
     }
 
-    public async Task<(Database, FurData)> Populate(PopulationOptions options, IDatabaseAdapter adapter,
-        IGaltetorProgressReporter progressReporter)
+    public async Task<(Database, FurData)> Populate(IDatabaseAdapter adapter, IRgcProgressReporter progressReporter)
     {
         var tables = await PopulateTables(adapter);
         var version = await GetVersion(adapter);
 
+        // Columns are built with one-part names; the fix-up prefixes them with their table.
         return (new Database(new EngineName("sqlite"),
                 new Dictionary<PropertyName, Property> {{"database-version", version.AsProperty()}},
-                tables),
+                tables).FixUpObjectReferencesToIncludeParentObjects(),
             FurData.None);
     }
 
@@ -67,7 +67,8 @@ public class SqLiteDatabasePopulator : IDatabasePopulator
 
     private async Task<DatabaseObjectList> PopulateTables(IDatabaseAdapter database)
     {
-        // Only table rows are read, so indexes, views and triggers never reach the model.
+        // Only table rows are read, so indexes, views and triggers never reach the model. SQLite's
+        // own tables, such as sqlite_sequence, are left out.
         var sql = @"
 SELECT
     type,
@@ -78,6 +79,7 @@ FROM
     sqlite_schema
 WHERE
     type = 'table'
+    AND name NOT LIKE 'sqlite\_%' ESCAPE '\'
     ";
         var result = await database.QueryAsync<SchemaRow>(sql);
         var lexer = new SqLiteLexer();

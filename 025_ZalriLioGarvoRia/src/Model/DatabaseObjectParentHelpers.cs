@@ -5,7 +5,7 @@ namespace ZalriLio.GarvoRia.Model;
 
 public static class DatabaseObjectParentHelpers
 {
-    public static Database FixUpObjectReferencesToIncludeParentObjects(Database input)
+    public static Database FixUpObjectReferencesToIncludeParentObjects(this Database input)
     {
         var v = new FullyQualifyObjectReferences();
         return v.VisitDatabase(input);

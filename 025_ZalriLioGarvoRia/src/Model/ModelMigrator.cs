@@ -39,7 +39,7 @@ public class ModelMigrator : IDatabaseModelMigrator
 
         if (actualVersion > targetVersion)
         {
-            throw new RgcException(ErrorCode.GarvoRiaVersionRequestedIsNotSupported, SensitiveString.From($"Database model version {actualVersionProperty} not supported by this version of GarvoRia - please upgrade."));
+            throw new RgcException(ErrorCode.InputTooNew, SensitiveString.From($"Database model version {actualVersionProperty} not supported by this version of GarvoRia - please upgrade."));
         }
 
         // Runs each migration whose version is above the stored one and at most the target, in the

@@ -58,7 +58,7 @@ public static class ObjectNameParser
         if (!match.Success)
         {
             // A name that does not match throws rather than returning partial parts.
-            throw new RgcException(ErrorCode.GarvoRiaInternalError, SensitiveString.From($"Could not parse {name}"));
+            throw new RgcException(ErrorCode.Unhandled, SensitiveString.From($"Could not parse {name}"));
         }
 
         // Every repetition captures into the same "part" group, so Captures lists the parts in

@@ -89,8 +89,8 @@ public class ReverseDifferences : DifferenceVisitor
     private DifferenceType Reverse(DifferenceType input)
         => input switch
         {
-            DifferenceType.Added => DifferenceType.Removed,
-            DifferenceType.Removed => DifferenceType.Added,
+            DifferenceType.OnlyInSource => DifferenceType.OnlyInTarget,
+            DifferenceType.OnlyInTarget => DifferenceType.OnlyInSource,
             _ => input,
         };
 

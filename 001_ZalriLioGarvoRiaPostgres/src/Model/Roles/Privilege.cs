@@ -35,12 +35,12 @@ public record Privilege(string FormattedGrantee, IEnumerable<string> Types)
     /// </summary>
     public static Privilege PrivilegeFromSourceDifference(PropertyDifferenceBase privilegeDifference)
     {
-        var privilege = privilegeDifference.ReconstructSourceProperty();
+        var privilege = privilegeDifference.ReconstructSourceProperty("privilege");
         return PrivilegesFromProperty(new PropertyArray(new[] { privilege })).Single();
     }
     public static Privilege PrivilegeFromTargetDifference(PropertyDifferenceBase privilegeDifference)
     {
-        var privilege = privilegeDifference.ReconstructTargetProperty();
+        var privilege = privilegeDifference.ReconstructTargetProperty("privilege");
         return PrivilegesFromProperty(new PropertyArray(new[] { privilege })).Single();
     }
 

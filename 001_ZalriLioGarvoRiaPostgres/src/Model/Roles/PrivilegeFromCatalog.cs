@@ -75,13 +75,13 @@ public record PrivilegeFromCatalog(string FormattedGrantee, string[] Types)
 
 public static class RoleProperties
 {
-    public static string? GetFormattedOwner(DatabaseObject obj) =>
+    public static string? GetFormattedOwner(this DatabaseObject obj) =>
         obj.Properties.TryGetValue((PropertyName)"owner", out var value) ? value.AsString() : null;
 
     /// <summary>
     /// Returns null when the property is absent, as distinct from an empty array.
     /// </summary>
-    public static Privilege[]? GetPrivileges(DatabaseObject obj) =>
+    public static Privilege[]? GetPrivileges(this DatabaseObject obj) =>
         obj.Properties.TryGetValue((PropertyName)"privileges", out var value)
             ? Privilege.PrivilegesFromProperty(value).ToArray() : null;
 

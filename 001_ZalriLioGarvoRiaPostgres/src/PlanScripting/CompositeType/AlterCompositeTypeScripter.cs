@@ -20,9 +20,9 @@ namespace ZalriLio.GarvoRia.Postgres.PlanScripting.CompositeType
         }
         protected override IEnumerable<string> Sql(AlterStep step, PlanScriptingContext context)
         {
-            var (ownerDifference, _) = step.ObjectDifference.SplitDifferences(PropertyName.Owner);
+            var (ownerDifference, _) = step.ObjectDifference.SplitDifferences("owner");
             // The new owner comes from the source side; the type is named using the target's name.
-            if (ownerDifference.DifferenceType != DifferenceType.Same)
+            if (ownerDifference.DifferenceType != DifferenceType.Equal)
                 yield return $"ALTER TYPE {step.ObjectDifference.TargetName.Escaped()} OWNER TO {ownerDifference.ReconstructSourceObject().AsCompositeType().FormattedOwner};";
         }
     }

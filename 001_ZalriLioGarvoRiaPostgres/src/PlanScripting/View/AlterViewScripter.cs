@@ -19,17 +19,17 @@ namespace ZalriLio.GarvoRia.Postgres.PlanScripting.View
         {
             var source = step.ObjectDifference.ReconstructSourceObject().AsView();
 
-            var (ownerDifference, remaining) = step.ObjectDifference.SplitDifferences(PropertyName.Owner);
+            var (ownerDifference, remaining) = step.ObjectDifference.SplitDifferences("owner");
 
             // Any difference besides the owner is applied by recreating the view in place with
             // CREATE OR REPLACE.
-            if (remaining.DifferenceType != DifferenceType.Same)
+            if (remaining.DifferenceType != DifferenceType.Equal)
             {
                 yield return  CreateViewScripter.Sql(source, orReplace: true);
             }
             
             // Owner-only changes skip the recreate and emit just the ALTER ... OWNER statement.
-            if (ownerDifference.DifferenceType != DifferenceType.Same)
+            if (ownerDifference.DifferenceType != DifferenceType.Equal)
             {                    
                 yield return CreateViewScripter.AlterOwner(source, context);
             }

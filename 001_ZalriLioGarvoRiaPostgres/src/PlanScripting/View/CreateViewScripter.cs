@@ -45,7 +45,7 @@ namespace ZalriLio.GarvoRia.Postgres.PlanScripting.View
         {
            // The flavor is read from the target database's properties, the same way
            // DropTableScripter reads it.
-           var databaseLevelProperties = new DatabaseProperties(context.DatabaseLevelProperties.ReconstructTargetProperty().AsPropertyDictionary());
+           var databaseLevelProperties = new DatabaseProperties(context.DatabaseLevelProperties.ReconstructTargetProperty("database level properties").AsPropertyDictionary());
              
              // YugabyteDB creates all views, including materialized views, as tables
              // ALTER TABLE on a view would break, since YugabyteDB wouldn't recognise this as a view

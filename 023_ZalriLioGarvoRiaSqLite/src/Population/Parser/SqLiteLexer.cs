@@ -1,5 +1,3 @@
-using ZalriLio.GarvoRia.Error;
-
 namespace ZalriLio.GarvoRia.SqLite.Population.Parser;
 
 /// <summary>
@@ -34,9 +32,13 @@ class SqLiteLexer
             {
                 ScanNumber();
             }
-            else if (c == '"')
+            else if (c is '"' or '`')
             {
-                ScanQuotedIdentifier();
+                ScanQuotedIdentifier(c);
+            }
+            else if (c == '[')
+            {
+                ScanQuotedIdentifier(']');
             }
             else if (c == '\'')
             {
@@ -71,10 +73,23 @@ class SqLiteLexer
                 // Semicolons are skipped like whitespace, so a trailing ";" yields no token.
                 _result.offset += 1;
             }
+            else if (input.AsSpan(i).StartsWith("--"))
+            {
+                // A line comment is skipped like whitespace, up to the end of its line.
+                var end = input.IndexOf('\n', i);
+                _result.offset = end < 0 ? input.Length : end;
+            }
+            else if (input.AsSpan(i).StartsWith("/*"))
+            {
+                var end = input.IndexOf("*/", i + 2, StringComparison.Ordinal);
+                _result.offset = end < 0 ? input.Length : end + 2;
+            }
             else
             {
-                // Any other character, such as '-' or '[', stops lexing with an exception.
-                throw GaltetorAssertions.UnhandledException(SensitiveString.KnownSafe($"Unhandled char {c}"));
+                // Any other character, such as '-' in DEFAULT -1, is a token of its own.
+                _result.length++;
+                _result.kind = SqLiteTokenKind.other;
+                SaveToken();
             }
 
             // After SaveToken the cursor length is 0, so i becomes the start of the next token.
@@ -94,9 +109,34 @@ class SqLiteLexer
         return char.IsLetterOrDigit(x) || x == '_';
     }
 
+    /// <summary>
+    /// True while the cursor's next character exists and passes the test; a word or number may end
+    /// the statement, as in WITHOUT ROWID.
+    /// </summary>
+    private bool NextCharacterIs(Func<char, bool> test)
+    {
+        var next = _result.offset + _result.length;
+        return next < _result.originalString.Length && test(_result.originalString[next]);
+    }
+
+    /// <summary>
+    /// Steps over the first of two quotes in a row and reports whether it did.
+    /// </summary>
+    private bool NextCharacterIsDoubled(char quote)
+    {
+        var at = _result.offset + _result.length;
+        if (at + 1 >= _result.originalString.Length || _result.originalString[at + 1] != quote)
+        {
+            return false;
+        }
+
+        _result.length++;
+        return true;
+    }
+
     private void ScanIdentifier()
     {
-        while (IsIdentifierCharacter(_result.originalString[_result.offset + _result.length]))
+        while (NextCharacterIs(IsIdentifierCharacter))
         {
             _result.length++;
         }
@@ -116,14 +156,20 @@ class SqLiteLexer
         SaveToken();
     }
 
-    private void ScanQuotedIdentifier()
+    /// <summary>
+    /// Reads a name quoted as "x", `x` or [x]. A doubled closing quote inside the name, as in
+    /// "a""b", stays doubled in the token.
+    /// </summary>
+    private void ScanQuotedIdentifier(char closingQuote)
     {
         // Skips the opening quote so the token covers only the name: "my col" yields my col.
         _result.offset++;
-        do
+        var text = _result.originalString;
+        while (text[_result.offset + _result.length] != closingQuote
+               || closingQuote != ']' && NextCharacterIsDoubled(closingQuote))
         {
             _result.length++;
-        } while (_result.originalString[_result.offset + _result.length] != '"');
+        }
 
         _result.kind = SqLiteTokenKind.identifier;
         SaveToken();
@@ -151,7 +197,7 @@ class SqLiteLexer
     /// </summary>
     private void ScanNumber()
     {
-        while (char.IsDigit(_result.originalString[_result.offset + _result.length]))
+        while (NextCharacterIs(char.IsDigit))
         {
             _result.length++;
         }

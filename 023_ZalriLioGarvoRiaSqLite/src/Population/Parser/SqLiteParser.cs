@@ -3,8 +3,8 @@ using ZalriLio.GarvoRia.Error;
 namespace ZalriLio.GarvoRia.SqLite.Population.Parser;
 
 /// <summary>
-/// Recursive-descent parser for a single CREATE TABLE statement. It supports columns with a name, a
-/// type with an optional single size, and the constraints NOT NULL, PRIMARY KEY and DEFAULT (...).
+/// Recursive-descent parser for a single CREATE TABLE statement as SQLite stores it. Each column
+/// gives its name and its type, if any; column and table constraints are read past and dropped.
 /// </summary>
 class SqLiteParser
 {
@@ -15,11 +15,11 @@ class SqLiteParser
     {
         _tokens = tokensToParse;
         _tokenOffset = 0;
-        // Checks the first token early so other statement kinds get an unsupported-option error
+        // Checks the first token early so other statement kinds get an unsupported-feature error
         // instead of a parse assertion.
         if (Peek().kind != SqLiteTokenKind.CREATE)
         {
-            throw new GaltetorException(ErrorCode.UnsupportedOption,
+            throw new RgcException(ErrorCode.UnsupportedDatabaseFeature,
                 SensitiveString.KnownSafe("Unable to parse statement. Only CREATE TABLE is supported at this time"));
         }
 
@@ -36,11 +36,22 @@ class SqLiteParser
         Eat(SqLiteTokenKind.lparen);
         var columns = new List<ColumnDefSyntax>();
         var finished = false;
-        // Every entry in the list is parsed as a column. A table constraint such as PRIMARY KEY
-        // (a, b) fails, because PRIMARY is not an identifier.
         while (!finished)
         {
-            columns.Add(ColumnDef());
+            // A table constraint such as PRIMARY KEY (a, b) is read past like a column's
+            // constraints and adds no column.
+            if (Peek().kind is SqLiteTokenKind.CONSTRAINT or SqLiteTokenKind.PRIMARY or SqLiteTokenKind.UNIQUE
+                or SqLiteTokenKind.CHECK or SqLiteTokenKind.FOREIGN)
+            {
+                while (MaybeColumnConstraint() is not null)
+                {
+                }
+            }
+            else
+            {
+                columns.Add(ColumnDef());
+            }
+
             switch (Peek().kind)
             {
                 case SqLiteTokenKind.comma:
@@ -51,108 +62,106 @@ class SqLiteParser
                     finished = true;
                     break;
                 default:
-                    GaltetorAssertions.Fail(
+                    RgcAssertions.Fail(
                         SensitiveString.From($"Expected comma or rparen to delimit column list, but got {Peek()}"));
                     break;
             }
         }
 
         // The name is wrapped in a one-element array, which the populator reads as Name[0].
-        return new CreateTableSyntax(new[] {tableName.AsMemory().ToString()}, columns.ToArray());
+        return new CreateTableSyntax(new[] {Name(tableName)}, columns.ToArray());
     }
 
     private ColumnDefSyntax ColumnDef()
     {
         var columnName = Eat(SqLiteTokenKind.identifier);
-        // A type is required here; a column with no type fails inside TypeName.
         var typeName = TypeName();
         // Constraints are consumed and discarded until a comma or rparen follows.
         while (MaybeColumnConstraint() is not null)
         {
         }
 
-        return new ColumnDefSyntax(columnName.AsMemory().ToString(), typeName.AsMemory().ToString());
+        return new ColumnDefSyntax(Name(columnName), typeName);
     }
 
     /// <summary>
-    /// Only the first identifier is kept. VARCHAR(20) yields "VARCHAR", and the size is dropped.
+    /// A quoted name keeps its doubled quotes in the token, so "a""b" is read back as a"b.
     /// </summary>
-    private SqLiteToken TypeName()
+    private static string Name(SqLiteToken token)
     {
-        var name = Eat(SqLiteTokenKind.identifier);
-        if (Peek().kind == SqLiteTokenKind.lparen)
-        {
-            Eat(SqLiteTokenKind.lparen);
-            // Exactly one number is accepted, so DECIMAL(10,2) fails at the comma.
-            Eat(SqLiteTokenKind.number);
-            Eat(SqLiteTokenKind.rparen);
-        }
-
-        return name;
+        var text = token.AsMemory().ToString();
+        var quote = token.offset > 0 ? token.originalString[token.offset - 1] : ' ';
+        return quote is '"' or '`' ? text.Replace(new string(quote, 2), quote.ToString()) : text;
     }
 
+    /// <summary>
+    /// The words of the type are kept, joined by one space, and a size is dropped: VARCHAR(20)
+    /// yields "VARCHAR", UNSIGNED BIG INT yields "UNSIGNED BIG INT". A column declared without a
+    /// type, as SQLite allows, yields null.
+    /// </summary>
+    private string? TypeName()
+    {
+        var words = new List<string>();
+        while (Peek().kind == SqLiteTokenKind.identifier)
+        {
+            words.Add(Eat(SqLiteTokenKind.identifier).AsMemory().ToString());
+        }
+
+        if (words.Count == 0)
+        {
+            return null;
+        }
+
+        if (Peek().kind == SqLiteTokenKind.lparen)
+        {
+            // One or two sizes, such as (20) or (10, 2).
+            SkipParenthesized();
+        }
+
+        return string.Join(" ", words);
+    }
+
+    /// <summary>
+    /// Reads past one constraint token, or a whole parenthesised part so that the commas in
+    /// CHECK (a IN (1, 2)) or REFERENCES p(a, b) don't end the column. NOT NULL, PRIMARY KEY,
+    /// DEFAULT 'x' or COLLATE NOCASE are all read this way. Returns null at the comma or rparen
+    /// that ends the column.
+    /// </summary>
     private ColumnConstraintSyntax? MaybeColumnConstraint()
     {
-        var token = Peek();
-        switch (token.kind)
+        switch (Peek().kind)
         {
             case SqLiteTokenKind.comma:
             case SqLiteTokenKind.rparen:
                 return null;
-            case SqLiteTokenKind.NOT:
-                Eat(SqLiteTokenKind.NOT);
-                Eat(SqLiteTokenKind.NULL);
-                return new ColumnConstraintSyntax();
-            case SqLiteTokenKind.PRIMARY:
-                Eat(SqLiteTokenKind.PRIMARY);
-                Eat(SqLiteTokenKind.KEY);
-                return new ColumnConstraintSyntax();
-            case SqLiteTokenKind.DEFAULT:
-                Eat(SqLiteTokenKind.DEFAULT);
-                // The default value must be in parentheses, for example DEFAULT ('x') or DEFAULT
-                // (f('x')).
-                Eat(SqLiteTokenKind.lparen);
-                Expr();
-                Eat(SqLiteTokenKind.rparen);
+            case SqLiteTokenKind.lparen:
+                SkipParenthesized();
                 return new ColumnConstraintSyntax();
             default:
-                throw GaltetorAssertions.UnhandledException(
-                    SensitiveString.From($"Unexpected token in place of column constraint: {Peek()}"));
+                Discard();
+                return new ColumnConstraintSyntax();
         }
     }
 
     /// <summary>
-    /// Accepts a function call or a single-quoted string. Any other token is left unconsumed.
+    /// Reads past a parenthesised part together with any parts nested in it.
     /// </summary>
-    private void Expr()
+    private void SkipParenthesized()
     {
-        var token = Peek();
-        switch (token.kind)
+        Eat(SqLiteTokenKind.lparen);
+        while (Peek().kind != SqLiteTokenKind.rparen)
         {
-            case SqLiteTokenKind.identifier:
-                Eat(SqLiteTokenKind.identifier);
-                Eat(SqLiteTokenKind.lparen);
-                var needComma = false;
-                while (true)
-                {
-                    if (needComma)
-                    {
-                        Eat(SqLiteTokenKind.comma);
-                        Expr();
-                    }
-                    Expr();
-                    needComma = true;
-                    if (Peek().kind != SqLiteTokenKind.comma)
-                    {
-                        break;
-                    }
-                }
-                Eat(SqLiteTokenKind.rparen);
-                return;
-                case SqLiteTokenKind.singleQuoteStr:
-                    Eat(SqLiteTokenKind.singleQuoteStr);
-                    return;
+            if (Peek().kind == SqLiteTokenKind.lparen)
+            {
+                SkipParenthesized();
+            }
+            else
+            {
+                Discard();
+            }
         }
+
+        Eat(SqLiteTokenKind.rparen);
     }
 
     private SqLiteToken Eat(SqLiteTokenKind expected)
@@ -160,14 +169,14 @@ class SqLiteParser
         // Running past the last token throws an index exception rather than a parse error; Peek
         // does the same.
         var peek = _tokens![_tokenOffset];
-        GaltetorAssertions.FailIf(peek.kind != expected,
+        RgcAssertions.FailIf(peek.kind != expected,
             SensitiveString.KnownSafe($"Parse error: expected {expected} but got {peek.kind} at offset {peek.offset}"));
         _tokenOffset++;
         return peek;
     }
 
     /// <summary>
-    /// Advances without checking the kind. It is only called after Peek has confirmed it.
+    /// Advances without checking the kind.
     /// </summary>
     private void Discard()
     {
@@ -180,6 +189,6 @@ class SqLiteParser
     }
 }
 
-internal record ColumnDefSyntax(string Name, string TypeName);
+internal record ColumnDefSyntax(string Name, string? TypeName);
 
 internal record ColumnConstraintSyntax();

@@ -59,7 +59,7 @@ public static class DifferenceExtensions
         );
 
         var reconstructedProperties = objectDifference
-            .Properties.Where(x => x.Value.DifferenceType != DifferenceType.Add)
+            .Properties.Where(x => x.Value.DifferenceType != DifferenceType.OnlyInTarget)
             .ToDictionary(
                 p => p.Key,
                 p => p.Value.ReconstructSourceProperty(p.Key.Name)
@@ -77,7 +77,7 @@ public static class DifferenceExtensions
     )
     {
         RgcAssertions.FailIf(
-            objectDifference.DifferenceType == DifferenceType.Add,
+            objectDifference.DifferenceType == DifferenceType.OnlyInTarget,
             () =>
                 SensitiveString.From(
                     $"ReconstructSourceProperty() called on difference without source property "
@@ -94,7 +94,7 @@ public static class DifferenceExtensions
                     new DatabaseObjectList(
                         objectsCollection
                             .Objects.Where(c =>
-                                c.DifferenceType != DifferenceType.Add
+                                c.DifferenceType != DifferenceType.OnlyInTarget
                             )
                             .Select(ReconstructSourceObject)
                             .ToArray()
@@ -108,7 +108,7 @@ public static class DifferenceExtensions
                 => new PropertyBag(
                     bagProperty
                         .Properties.Where(p =>
-                            p.Value.DifferenceType != DifferenceType.Add
+                            p.Value.DifferenceType != DifferenceType.OnlyInTarget
                         )
                         .ToDictionary(
                             property => property.Key,
@@ -124,7 +124,7 @@ public static class DifferenceExtensions
                         .Members.Select(
                             (element, index) => new { element, index }
                         )
-                        .Where(x => x.element.DifferenceType != DifferenceType.Add)
+                        .Where(x => x.element.DifferenceType != DifferenceType.OnlyInTarget)
                         .Select(x =>
                             x.element.ReconstructSourceProperty($"{propertyName}[{x.index}]")
                         )
@@ -186,7 +186,7 @@ public static class DifferenceExtensions
         );
 
         var reconstructedProperties = objectDifference.Properties.Where(x =>
-                x.Value.DifferenceType != DifferenceType.Drop)
+                x.Value.DifferenceType != DifferenceType.OnlyInSource)
             .ToDictionary(
                 p => p.Key,
                 p => p.Value.ReconstructTargetProperty(p.Key.Name)
@@ -201,7 +201,7 @@ public static class DifferenceExtensions
     )
     {
         RgcAssertions.FailIf(
-            objectDifference.DifferenceType == DifferenceType.Drop,
+            objectDifference.DifferenceType == DifferenceType.OnlyInSource,
             () =>
                 SensitiveString.From(
                     $"ReconstructTargetProperty() called on difference without target property "
@@ -218,7 +218,7 @@ public static class DifferenceExtensions
                     new DatabaseObjectList(
                         objectsCollection
                             .Objects.Where(c =>
-                                c.DifferenceType != DifferenceType.Drop
+                                c.DifferenceType != DifferenceType.OnlyInSource
                             )
                             .Select(ReconstructTargetObject)
                             .ToArray()
@@ -232,7 +232,7 @@ public static class DifferenceExtensions
                 => new PropertyBag(
                     bagProperty
                         .Properties.Where(p =>
-                            p.Value.DifferenceType != DifferenceType.Drop
+                            p.Value.DifferenceType != DifferenceType.OnlyInSource
                         )
                         .ToDictionary(
                             property => property.Key,
@@ -249,7 +249,7 @@ public static class DifferenceExtensions
                             (element, index) => new { element, index }
                         )
                         .Where(x =>
-                            x.element.DifferenceType != DifferenceType.Drop
+                            x.element.DifferenceType != DifferenceType.OnlyInSource
                         )
                         .Select(x =>
                             x.element.ReconstructTargetProperty(

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Text;
 
-namespace ZalriLio.GarvoRia.Api.Comparison;
+namespace ZalriLio.GarvoRia.DomainTypes;
 
 /// <summary>
 /// Ordered set of scripts produced by folder generation.

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using ZalriLio.GarvoRia.Api.Options;
+using ZalriLio.GarvoRia.DomainTypes.Options;
 
-namespace ZalriLio.GarvoRia.Api.Engine;
+namespace ZalriLio.GarvoRia.DomainTypes;
 
 /// <summary>
 /// Represents deployment options that have not been parsed into an IOptions&lt;T&gt;-derived object.

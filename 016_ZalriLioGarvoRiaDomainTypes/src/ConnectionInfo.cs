@@ -1,4 +1,4 @@
-namespace ZalriLio.GarvoRia.Api.Connection
+namespace ZalriLio.GarvoRia.DomainTypes
 {
 	/// <summary>
 	/// Two connections are equal only when URL, username and password all match.

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Text;
 
-namespace ZalriLio.GarvoRia.Api.Comparison;
+namespace ZalriLio.GarvoRia.DomainTypes;
 
 /// <summary>
 /// One named script and its full text. Either string may be null, and equality and hashing treat

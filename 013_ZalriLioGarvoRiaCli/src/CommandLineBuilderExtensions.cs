@@ -64,7 +64,7 @@ public static class CommandLineBuilderExtensions
 
                 // Each parse error is sent to telemetry separately under "cli-parse" before being
                 // shown to the user.
-                foreach (var cliError in context.ParseResult.Errors.Select(x => new RgcException(ErrorCode.CliError, SensitiveString.Unsafe(x.Message))))
+                foreach (var cliError in context.ParseResult.Errors.Select(x => new RgcException(ErrorCode.BadCliArguments, SensitiveString.Unsafe(x.Message))))
                 {
                     telemetry.TrackExceptionWithEvent("cli-parse", cliError, FurData.None);
                 }

@@ -12,7 +12,7 @@ public static class EngineIdentification
     {
         var regex = new System.Text.RegularExpressions.Regex(@"^jdbc:(?<subprotocol>[a-z]+):.*");
         var match = regex.Match(jdbcUrl);
-        if (!match.Success) throw new RgcException(ErrorCode.CliError, SensitiveString.From($"Expected jdbc url, but got {jdbcUrl}"));
+        if (!match.Success) throw new RgcException(ErrorCode.NotAJdbcUrl, SensitiveString.From($"Expected jdbc url, but got {jdbcUrl}"));
         return new EngineName(match.Groups["subprotocol"].Captures[0].Value);
     }
 
@@ -23,9 +23,9 @@ public static class EngineIdentification
         {
             return FromModelJsonFile(new FilePath(jsonFile).AssertExists());
         }
-        catch (RgcException e) when (e.ErrorCode == ErrorCode.CliFolderFileNotExist)
+        catch (RgcException e) when (e.ErrorCode == ErrorCode.InputFileNotFound)
         {
-            throw new RgcException(ErrorCode.FileSystemFileDoesNotExist, SensitiveString.From($"Expected {jsonFile} to exist inside a scripts folder, but it was not found"));
+            throw new RgcException(ErrorCode.InvalidScriptsFolder, SensitiveString.From($"Expected {jsonFile} to exist inside a scripts folder, but it was not found"));
         }
     }
 
@@ -46,7 +46,7 @@ public static class EngineIdentification
         }
         catch (Exception e)
         {
-            throw new RgcException(ErrorCode.CliFolderModelParsingFailed, SensitiveString.From($"Failed to parse {filePath} as json when determining database engine: {e.Message}"));
+            throw new RgcException(ErrorCode.InvalidModelFile, SensitiveString.From($"Failed to parse {filePath} as json when determining database engine: {e.Message}"));
         }
     }
 

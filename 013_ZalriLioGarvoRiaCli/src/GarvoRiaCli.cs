@@ -117,7 +117,7 @@ public class GarvoRiaCli
             .CancelOnProcessTermination()
             .UseOutputFormatOptions(loggerFactory)
             .UseDebugLoggingOption(loggerFactory)
-            .UseCustomParseErrorReporting(loggerFactory)
+            .UseCustomParseErrorReporting(loggerFactory, rgcTelemetryClientBuilder)
             .UseExceptionHandler((exception, context) =>
             {
                 // The outputter is fetched at failure time, so the error is written in whatever
@@ -125,8 +125,8 @@ public class GarvoRiaCli
                 loggerFactory.GetOutputter().OutputTerminatingError(exception);
                 context.ExitCode = 3;
             })
-            .UseEulaAgree(loggerFactory)
-            .UseDebugCommandLinesFlag(loggerFactory, rgcTelemetryClientBuilder)
+            .UseEulaAgree()
+            .UseDebugCommandLinesFlag()
             .Build()
             .InvokeAsync(args, new CustomConsole(writeToStdOut, writeToStdErr));
     }

@@ -4,6 +4,8 @@ using System.Text.Json;
 using ZalriLio.GarvoRia.CompareEngineApi;
 using ZalriLio.GarvoRia.CompareEngineApi.Output;
 using ZalriLio.GarvoRia.DomainTypes;
+using ZalriLio.GarvoRia.DomainTypes.Model;
+using ZalriLio.GarvoRia.DomainTypes.Options;
 using ZalriLio.GarvoRia.Error;
 using ZalriLio.GarvoRia.Reporting;
 
@@ -144,14 +146,14 @@ public class RgcDefaultLogger : IRgcLogger, IGarvoRiaOutputter
     }
 
     /// <summary>
-    /// Error-coded failures print only the message. A failure whose code is Success also prints the
+    /// Error-coded failures print only the message. A failure whose code is Unhandled also prints the
     /// stack trace. Any other exception is printed in full by its ToString.
     /// </summary>
     public void OutputTerminatingError(Exception e)
     {
         if (e is RgcException rgc)
         {
-            if (rgc.ErrorCode != ZalriLio.GarvoRia.Error.ErrorCode.Success)
+            if (rgc.ErrorCode != ZalriLio.GarvoRia.Error.ErrorCode.Unhandled)
             {
                 writeToStdErr(rgc.SensitiveMessage.UnsafeValue+"\n");
                 return;

@@ -23,4 +23,5 @@ public class RgcFeatureFlags(bool logExecutedSql = false) : IRgcFeatureFlags
     public bool PostgresPartitionedTables => Environment.GetEnvironmentVariable("GARVORIA_PARTITIONEDTABLES") != null;
     public bool Timescale => Environment.GetEnvironmentVariable("GARVORIA_TIMESCALE") != null;
     public bool PostgresPrivileges => true;
+    public bool Snowflake => Environment.GetEnvironmentVariable("GARVORIA_SNOWFLAKE") != null;
 }

@@ -3,6 +3,8 @@ using System.Text.Json;
 using ZalriLio.GarvoRia.CompareEngineApi;
 using ZalriLio.GarvoRia.CompareEngineApi.Output;
 using ZalriLio.GarvoRia.DomainTypes;
+using ZalriLio.GarvoRia.DomainTypes.Model;
+using ZalriLio.GarvoRia.DomainTypes.Options;
 using ZalriLio.GarvoRia.Error;
 using ZalriLio.GarvoRia.Reporting;
 
@@ -112,11 +114,11 @@ public class RgcJsonLogger : IRgcLogger, IGarvoRiaOutputter
 
     public void OutputTerminatingError(Exception e)
     {
-        // Exceptions other than RgcException are labelled with ErrorCode.Success. Their stack
+        // Exceptions other than RgcException are labelled with ErrorCode.Unhandled. Their stack
         // trace still goes out in the StackTrace field.
         var (ec, message) = e is RgcException rgc
             ? (rgc.ErrorCode, rgc.SensitiveMessage.UnsafeValue)
-            : (ErrorCode.Success, e.Message);
+            : (ErrorCode.Unhandled, e.Message);
 
         writeToStdErr(JsonSerializer.Serialize(new { Error = new { Message = message, ErrorNumberName = ec.ToString(), StackTrace = e.ToString() } }));
         writeToStdErr("\n");
@@ -126,7 +128,7 @@ public class RgcJsonLogger : IRgcLogger, IGarvoRiaOutputter
     {
         // Parse errors are joined with spaces into a single CliCommandLineProblem error, so JSON
         // consumers see one error shape for every failure.
-        OutputTerminatingError(new RgcException(ErrorCode.CliCommandLineProblem, SensitiveString.Join(" ", errors), Array.Empty<KeyValuePair<string, SensitiveString>>()));
+        OutputTerminatingError(new RgcException(ErrorCode.BadCliArguments, SensitiveString.Join(" ", errors), Array.Empty<KeyValuePair<string, SensitiveString>>()));
     }
 
     public void OutputSupportedEngines(IEnumerable<EngineName> engines)

@@ -55,7 +55,7 @@ public class EngineBuilder : IDisposable, IEngineBuilder
             "sqlite" => CreateGarvoRiaEngine(logger, _featureFlags, SqLiteDbEngineFactory.CreateEngine),
             "mysql" or "mariadb" => CreateGarvoRiaEngine(logger, _featureFlags, MysqlDbEngineFactory.CreateEngine),
             "snowflake" => CreateGarvoRiaEngine(logger, _featureFlags, SnowflakeDbEngineFactory.CreateEngine),
-            _ => throw new RgcException(ErrorCode.InvalidArgument,
+            _ => throw new RgcException(ErrorCode.UnsupportedDatabaseEngine,
                 SensitiveString.From($"Unknown database engine id: {engineName.JdbcString}. Run 'list-engines' command to see available database engines."))
         };
         // Only engines that implement IDisposable are tracked; the caller must not dispose a
@@ -83,7 +83,7 @@ public class EngineBuilder : IDisposable, IEngineBuilder
             "sqlite" => CreateGarvoRiaEngine2(logger, _featureFlags, SqLiteDbEngineFactory.CreateEngine),
             "mysql" or "mariadb" => CreateGarvoRiaEngine2(logger, _featureFlags, MysqlDbEngineFactory.CreateEngine),
             "snowflake" => CreateGarvoRiaEngine2(logger, _featureFlags, SnowflakeDbEngineFactory.CreateEngine),
-            _ => throw new RgcException(ErrorCode.InvalidArgument,
+            _ => throw new RgcException(ErrorCode.UnsupportedDatabaseEngine,
                 SensitiveString.From($"Unknown database engine id: {engineName.JdbcString}. Run 'list-engines' command to see available database engines."))
         };
         if (engine is IDisposable dependency)

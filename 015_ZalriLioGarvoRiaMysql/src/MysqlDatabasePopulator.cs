@@ -22,15 +22,15 @@ public class MysqlDatabasePopulator : IDatabasePopulator
     public Task<Database> PopulateDefault()
         => Task.FromResult(
             new Database(
-                engineName: new EngineName("mysql"),
-                properties: DatabaseProperties.Build(
+                EngineName: new EngineName("mysql"),
+                DatabaseLevelProperties: DatabaseProperties.Build(
                     new DatabaseEngineVersionInfo(new Version(8, 0, 29), MysqlDatabaseFlavor.Mysql)
                 ),
-                objects: new DatabaseObjectList(new DatabaseObject[0])
+                Objects: new DatabaseObjectList(new DatabaseObject[0])
             )
         );
 
-    public async Task<(Database Database, FurData FurData)> Populate(
+    public async Task<(Database model, FurData fur)> Populate(
         IDatabaseAdapter adapter,
         IRgcProgressReporter progressReporter
     )
@@ -57,9 +57,9 @@ public class MysqlDatabasePopulator : IDatabasePopulator
 
             return (
                 new Database(
-                        engineName: new EngineName("mysql"),
-                        properties: DatabaseProperties.Build(databaseVersion),
-                        objects: objectList
+                        EngineName: new EngineName("mysql"),
+                        DatabaseLevelProperties: DatabaseProperties.Build(databaseVersion),
+                        Objects: objectList
                     )
                     .FixUpObjectReferencesToIncludeParentObjects(), FurData.None
             );

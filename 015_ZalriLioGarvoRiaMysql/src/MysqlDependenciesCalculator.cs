@@ -5,6 +5,7 @@ using ZalriLio.GarvoRia.DomainTypes.Model.Dependencies;
 using ZalriLio.GarvoRia.DomainTypes.Model.Objects;
 using ZalriLio.GarvoRia.Mysql.Lexing;
 using ZalriLio.GarvoRia.Mysql.Model;
+using ZalriLio.GarvoRia.Model.Properties;
 
 namespace ZalriLio.GarvoRia.Mysql;
 
@@ -21,7 +22,7 @@ public class MysqlDependenciesCalculator : IDependenciesCalculator
             // Every qualified object depends on its database, whatever its type, and this is added
             // before the type-specific dependencies.
             if (TryGetDatabaseRefFromObjectRef(maybeObject.FullName, out var databaseReference))
-                result[maybeObject.FullName].Add(new Dependency(DependencyType.DependsOn, databaseReference));
+                result[maybeObject.FullName].Add(new Dependency(DependencyType.RequiresToBeCreatedBeforehand, databaseReference));
             if (maybeObject.ObjectType == MysqlObjectTypes.OTForeignKey)
             {
                 AddForeignKeyDependencies(result, maybeObject.AsForeignKey(), preprocessResult.TableLookup,
@@ -54,7 +55,7 @@ public class MysqlDependenciesCalculator : IDependenciesCalculator
         // A trigger depends on its table and on every column of that table, whether or not its
         // body uses them. A change to any column therefore orders around the trigger.
         var dependencies = result[trigger.Reference];
-        dependencies.Add(new Dependency(DependencyType.DependsOn,
+        dependencies.Add(new Dependency(DependencyType.RequiresToBeCreatedBeforehand,
             new ObjectReference(MysqlObjectTypes.OTTable, trigger.Table)));
 
         // If the table is missing from the lookup, for example because its name is duplicated or
@@ -63,7 +64,7 @@ public class MysqlDependenciesCalculator : IDependenciesCalculator
         {
             foreach (var column in table.Columns)
             {
-                dependencies.Add(new Dependency(DependencyType.DependsOn,
+                dependencies.Add(new Dependency(DependencyType.RequiresToBeCreatedBeforehand,
                     new ObjectReference(MysqlObjectTypes.OTTable, trigger.Table).SubObject(MysqlObjectTypes.OTColumn,
                         column.Name)));
             }
@@ -76,12 +77,12 @@ public class MysqlDependenciesCalculator : IDependenciesCalculator
     {
         var dependencies = result[foreignKey.Reference];
         dependencies.AddRange(foreignKey.ReferencingColumns.Select(referencingColumn => new Dependency(
-            DependencyType.DependsOn,
+            DependencyType.RequiresToBeCreatedBeforehand,
             new ObjectReference(MysqlObjectTypes.OTTable, foreignKey.ReferencingTable)
                 .SubObject("column", referencingColumn)))
         );
         dependencies.AddRange(foreignKey.ReferencedColumns.Select(referencedColumn => new Dependency(
-            DependencyType.DependsOn,
+            DependencyType.RequiresToBeCreatedBeforehand,
             new ObjectReference(MysqlObjectTypes.OTTable, foreignKey.ReferencedTable)
                 .SubObject("column", referencedColumn)))
         );
@@ -93,7 +94,7 @@ public class MysqlDependenciesCalculator : IDependenciesCalculator
             var primaryKey = referencedTable.PrimaryKey;
             if (primaryKey is not null)
             {
-                dependencies.Add(new Dependency(DependencyType.DependsOn, primaryKey.Reference));
+                dependencies.Add(new Dependency(DependencyType.RequiresToBeCreatedBeforehand, primaryKey.Reference));
             }
         }
 
@@ -106,7 +107,7 @@ public class MysqlDependenciesCalculator : IDependenciesCalculator
                 .Where(x => ColumnsCover(x.Columns, foreignKey.ReferencedColumns.ToArray()));
             foreach (var referencedIndex in referencedIndexesWithReferencedColumns)
             {
-                dependencies.Add(new Dependency(DependencyType.DependsOn, referencedIndex.Reference));
+                dependencies.Add(new Dependency(DependencyType.RequiresToBeCreatedBeforehand, referencedIndex.Reference));
             }
         }
 
@@ -117,7 +118,7 @@ public class MysqlDependenciesCalculator : IDependenciesCalculator
                 .Where(x => ColumnsCover(x.Columns, foreignKey.ReferencingColumns.ToArray()));
             foreach (var referencingIndex in referencingIndexesWithReferencingColumns)
             {
-                dependencies.Add(new Dependency(DependencyType.DependsOn, referencingIndex.Reference));
+                dependencies.Add(new Dependency(DependencyType.RequiresToBeCreatedBeforehand, referencingIndex.Reference));
             }
         }
     }
@@ -148,7 +149,7 @@ public class MysqlDependenciesCalculator : IDependenciesCalculator
             // The primary key depends on each of its own columns, so those columns must exist
             // before the key.
             result[primaryKey.Reference].AddRange(primaryKey.Columns.Select(c =>
-                new Dependency(DependencyType.DependsOn, primaryKey.TableReference.SubObject(MysqlObjectTypes.OTColumn,
+                new Dependency(DependencyType.RequiresToBeCreatedBeforehand, primaryKey.TableReference.SubObject(MysqlObjectTypes.OTColumn,
                     c)))
             );
         }
@@ -167,11 +168,11 @@ public class MysqlDependenciesCalculator : IDependenciesCalculator
                 if (referencedThing.ObjectType == MysqlObjectTypes.OTTable)
                 {
                     foreach (var column in referencedThing["columns"].AsDatabaseObjectList())
-                        dependencies.Add(new Dependency(DependencyType.DependsOn, column.FullName));
+                        dependencies.Add(new Dependency(DependencyType.RequiresToBeCreatedBeforehand, column.FullName));
                 }
                 else
                 {
-                    dependencies.Add(new Dependency(DependencyType.DependsOn, referencedThing.FullName));
+                    dependencies.Add(new Dependency(DependencyType.RequiresToBeCreatedBeforehand, referencedThing.FullName));
                 }
             }
         }
@@ -260,7 +261,7 @@ public class MysqlDependenciesCalculator : IDependenciesCalculator
             foreach (var referencedColumn in table.Columns)
             {
                 if (namesMaybeMentioned.Any(pn => pn == referencedColumn.Name))
-                    dependencies.Add(new Dependency(DependencyType.DependsOn, referencedColumn.Reference));
+                    dependencies.Add(new Dependency(DependencyType.RequiresToBeCreatedBeforehand, referencedColumn.Reference));
             }
         }
     }

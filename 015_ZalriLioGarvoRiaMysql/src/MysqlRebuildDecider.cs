@@ -60,7 +60,7 @@ namespace ZalriLio.GarvoRia.Mysql
             // Every property must be a rename; a single other change, such as a column list,
             // forces a rebuild. With no properties at all, All returns true and the rename path is
             // taken.
-            if (difference.Properties.All(x => x.Value.DifferenceType == DifferenceType.Renamed))
+            if (difference.Properties.All(x => x.Value.DifferenceType == DifferenceType.Equal))
             {
                 return AlterOnMysql57AndLater(context);
             }
@@ -87,7 +87,7 @@ namespace ZalriLio.GarvoRia.Mysql
         private static RebuildDecision RebuildUnlessOnlyCommentHasChanged(DatabaseObjectPropertyDifference difference)
         {
             //Bug 69208 we can alter procedures and functions if comment changes
-            if (difference.Properties.Where(x => x.Value.DifferenceType != DifferenceType.Renamed).All(x => x.Key == (PropertyName)"comment"))
+            if (difference.Properties.Where(x => x.Value.DifferenceType != DifferenceType.Equal).All(x => x.Key == (PropertyName)"comment"))
             {
                 return RebuildDecision.CanAlter();
             }

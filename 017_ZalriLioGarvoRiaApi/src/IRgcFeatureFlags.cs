@@ -9,10 +9,7 @@ public interface IRgcFeatureFlags
     bool ShuffleBeforeOrdering { get; }
     int? ShuffleSeed { get; }
     bool PostgresPrivileges { get; }
-    bool TimescaleRebuilds { get; }
+    bool PostgresPartitionedTables { get; }
     JdbcProxySettings JdbcProxy { get; }
-    bool V2Api { get; }
     bool Snowflake { get; }
-    bool DisableTelemetry { get; }
-    string[] EventSourcesToLog { get; }
 }

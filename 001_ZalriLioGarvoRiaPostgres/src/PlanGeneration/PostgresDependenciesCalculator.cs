@@ -454,7 +454,11 @@ public class PostgresDependenciesCalculator : IDependenciesCalculator
         TypeName sType = new(aggregate.SType, "");
         (_, TypeName[] inputTypes) = PostgresFunctionNameManipulation.SplitFunctionName(aggregate.NameIncludingArguments);
         TypeName[] orderedTypes = [sType, .. inputTypes];
-        // The name must have exactly two parts, schema and function, so it can be reassembled with
+        // A pg_catalog transition function is stored unqualified (TypeModelUtils.StringifyType)
+        // and is never part of the model, so there is nothing to depend on.
+        if (transitionFunctionName.Parts.Length == 1)
+            return;
+        // Otherwise the name must have exactly two parts, schema and function, so it can be reassembled with
         // the argument list.
         RgcAssertions.FailIf(transitionFunctionName.Parts.Length != 2, SensitiveString.From($"Expected transition function name to have two parts, but got {transitionFunctionName}. Please contact support."));
 

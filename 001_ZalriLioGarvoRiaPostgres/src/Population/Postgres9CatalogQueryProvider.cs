@@ -76,12 +76,12 @@ internal class Postgres9CatalogQueryProvider : ICatalogQueryProvider
             r.rolname AS owner,
             array(
                     SELECT attname FROM pg_attribute
-                    WHERE attrelid=pt.typrelid
+                    WHERE attrelid=pt.typrelid AND NOT attisdropped
                     ORDER BY attnum
             ) AS attnames,
             array(
                     SELECT format_type(atttypid, atttypmod) AS type FROM pg_attribute
-                    WHERE attrelid=pt.typrelid
+                    WHERE attrelid=pt.typrelid AND NOT attisdropped
                     ORDER BY attnum
             ) AS atttypes,
             array (
@@ -93,7 +93,7 @@ internal class Postgres9CatalogQueryProvider : ICatalogQueryProvider
                         '')
                     END
                 FROM pg_attribute a
-                WHERE attrelid=pt.typrelid
+                WHERE attrelid=pt.typrelid AND NOT attisdropped
                 ORDER BY attnum
             )::text[] as attcollations,
             pt.typacl::text[] as privileges

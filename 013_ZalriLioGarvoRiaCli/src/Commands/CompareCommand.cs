@@ -47,7 +47,7 @@ public class CompareCommand : RgCommand
             // before the engine is built.
             if (sourceEngine != targetEngine)
             {
-                throw new RgcException(ErrorCode.DifferingEngineTypesGiven,
+                throw new RgcException(ErrorCode.InconsistentEngineTypes,
                     SensitiveString.KnownSafe("Cannot compare two models from different database types"), Array.Empty<KeyValuePair<string, SensitiveString>>());
             }
 

@@ -52,7 +52,7 @@ public class GeneratePatchCommand : RgCommand
             // both must agree before any model is built.
             var engineFromTarget = EngineIdentification.FromFolder(targetFolder);
             if (engineFromSource != engineFromTarget)
-                throw new RgcException(ErrorCode.EnginesMustMatch,
+                throw new RgcException(ErrorCode.InconsistentEngineTypes,
                     KnownSafe("Cannot deploy between different database types"));
             EngineNameForUsageReporting = engineFromSource;
             // An empty selection becomes null so that every difference is included rather than

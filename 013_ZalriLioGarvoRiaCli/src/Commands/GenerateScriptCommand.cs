@@ -59,7 +59,7 @@ public class GenerateScriptCommand : RgCommand
             // Both models must come from the same engine, because one engine instance builds and
             // compares both.
             if (engineSource != engineTarget)
-                throw new RgcException(ErrorCode.EnginesMustMatch,
+                throw new RgcException(ErrorCode.InconsistentEngineTypes,
                     KnownSafe("Cannot deploy between different database types"));
             EngineNameForUsageReporting = engineSource;
             var engine = EngineBuilder.Build(logger, engineSource);

@@ -46,20 +46,20 @@ public class GetMetadataCommand : RgCommand
         var operations = new List<string>();
         foreach (var (name, flag) in new[]
                  {
-                     ("model-default", SupportedOperations.DefaultModels),
-                     ("model-live", SupportedOperations.LiveModels),
+                     ("model-default", SupportedOperations.ModelDefault),
+                     ("model-live", SupportedOperations.ModelLive),
                      ("model-folder", SupportedOperations.ModelFolder),
                      ("compare", SupportedOperations.Compare),
                      ("generate-script", SupportedOperations.GenerateScript |
-                                         SupportedOperations.OutputScript),
+                                         SupportedOperations.ModelFile),
                      ("generate-folder", SupportedOperations.GenerateFolder |
-                                         SupportedOperations.OutputScript),
-                     ("generate-patch", SupportedOperations.GeneratePatch |
+                                         SupportedOperations.ModelFile),
+                     ("generate-patch", SupportedOperations.GenerateGoalFolder |
                                         SupportedOperations.ModelFolder |
-                                        SupportedOperations.OutputScript),
-                     ("apply-patch", SupportedOperations.GeneratePatch |
+                                        SupportedOperations.ModelFile),
+                     ("apply-patch", SupportedOperations.GenerateGoalFolder |
                                      SupportedOperations.ModelFolder |
-                                     SupportedOperations.OutputScript),
+                                     SupportedOperations.ModelFile),
                      ("run-script", SupportedOperations.RunScript)
                  })
         {

@@ -28,30 +28,30 @@ public class MysqlSchemaMapper : ISchemaMapper
     {
         // Compares distinct count against total count; a repeated name makes the counts differ.
         bool NamesAreUnique(IEnumerable<string> names) => new HashSet<string>(names).Count == names.Count();
-        if (!NamesAreUnique(mappings.Mappings.Select(x => x.Source)))
+        if (!NamesAreUnique(mappings.Mappings.Select(x => x.SourceSchema)))
         {
-            throw new RgcException(ErrorCode.DatabaseComparisonFailure,
+            throw new RgcException(ErrorCode.InvalidSchemaMappings,
                 SensitiveString.KnownSafe("Source schema names must be unique"));
         }
 
-        if (!NamesAreUnique(mappings.Mappings.Select(x => x.Target)))
+        if (!NamesAreUnique(mappings.Mappings.Select(x => x.TargetSchema)))
         {
-            throw new RgcException(ErrorCode.DatabaseComparisonFailure,
+            throw new RgcException(ErrorCode.InvalidSchemaMappings,
                 SensitiveString.KnownSafe("Target schema names must be unique"));
         }
 
         // A schema on both sides must map to itself; otherwise it would be renamed into a name
         // that still holds its own objects.
         var schemasIncludedTwice =
-            mappings.Mappings.Select(x => x.Source).Intersect(mappings.Mappings.Select(x => x.Target)).ToList();
+            mappings.Mappings.Select(x => x.SourceSchema).Intersect(mappings.Mappings.Select(x => x.TargetSchema)).ToList();
 
         foreach (var schema in schemasIncludedTwice)
         {
             // Single cannot throw here because source names were checked to be unique.
-            var mapping = mappings.Mappings.Single(x => x.Source == schema);
-            if (mapping.Target != schema)
+            var mapping = mappings.Mappings.Single(x => x.SourceSchema == schema);
+            if (mapping.TargetSchema != schema)
             {
-                throw new RgcException(ErrorCode.DatabaseComparisonFailure,
+                throw new RgcException(ErrorCode.InvalidSchemaMappings,
                     SensitiveString.KnownSafe($"Schema '{schema}' is in both source and target mappings, but is not mapped to itself"));
             }
         }

@@ -26,7 +26,7 @@ public class DatabaseProperties
     /// </summary>
     internal static PropertyDictionary Build(DatabaseEngineVersionInfo databaseVersion) => new(new Dictionary<PropertyName, Property>
     {
-        { new PropertyName("database-version"), databaseVersion.VersionNumber.AsProperty() },
+        { new PropertyName("database-version"), databaseVersion.VersionNumber.ToString().AsProperty() },
         { new PropertyName("database-flavor"), FlavorName(databaseVersion).AsProperty() },
         { new PropertyName("model-version"), MysqlModelMigrator.CurrentModelVersionProperty }
     });
@@ -39,6 +39,6 @@ public class DatabaseProperties
     {
         MysqlDatabaseFlavor.MariaDb => "mariadb",
         MysqlDatabaseFlavor.Mysql => "mysql",
-        _ => throw GaltetorAssertions.UnhandledException(SensitiveString.KnownSafe($"Unexpected database flavor: {databaseVersion.Flavor}"))
+        _ => throw RgcAssertions.UnhandledException(SensitiveString.KnownSafe($"Unexpected database flavor: {databaseVersion.Flavor}"))
     };
 }

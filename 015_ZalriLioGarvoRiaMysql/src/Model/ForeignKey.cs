@@ -1,4 +1,5 @@
 using ZalriLio.GarvoRia.Api;
+using ZalriLio.GarvoRia.Api.Model.Properties;
 using ZalriLio.GarvoRia.DbSpecificInterfaces;
 using ZalriLio.GarvoRia.DomainTypes.Model;
 using ZalriLio.GarvoRia.DomainTypes.Model.Objects;

@@ -47,7 +47,7 @@ namespace ZalriLio.GarvoRia.Mysql.Model
         /// </summary>
         public static DatabaseObject Build(string columnName, string dataType, bool isNullable, string defaultValue, string comment)
         {
-            return Model.Build.DbObject(MysqlObjectTypes.OTColumn, new ObjectName(columnName))
+            return ZalriLio.GarvoRia.Model.Build.DbObject(MysqlObjectTypes.OTColumn, new ObjectName(columnName))
                 .WithProperty("type", dataType.AsProperty())
                 .WithOptionalProperty("null", isNullable == false, "NOT NULL".AsProperty())
                 .WithPropertyIfNotNull("default", defaultValue?.AsProperty())

@@ -39,7 +39,7 @@ namespace ZalriLio.GarvoRia.Mysql.Model
 
         public static DatabaseObject Build(string schema, string name, string table, string actionTiming, string action, string actionOrientation, string actionStatement)
         {
-            return Model.Build.DbObject(MysqlObjectTypes.OTTrigger, new ObjectName(schema, name))
+            return ZalriLio.GarvoRia.Model.Build.DbObject(MysqlObjectTypes.OTTrigger, new ObjectName(schema, name))
                 .WithProperty("table", table.AsProperty())
                 .WithProperty("actionTiming", actionTiming.AsProperty())
                 .WithProperty("action", action.AsProperty())

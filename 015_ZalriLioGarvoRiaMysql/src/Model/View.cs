@@ -37,7 +37,7 @@ namespace ZalriLio.GarvoRia.Mysql.Model
 
         public static DatabaseObject Build(string dbName, string viewName, string viewDefinition, string securityType)
         {
-            return Model.Build.DbObject(MysqlObjectTypes.OTView, new ObjectName(dbName, viewName))
+            return ZalriLio.GarvoRia.Model.Build.DbObject(MysqlObjectTypes.OTView, new ObjectName(dbName, viewName))
                 .WithProperty(new PropertyName("text"), viewDefinition.AsProperty())
                 .WithPropertyIfNotDefault("securityType", securityType, DefaultSecurityType);
         }

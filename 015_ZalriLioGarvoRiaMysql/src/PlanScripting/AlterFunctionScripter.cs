@@ -20,7 +20,7 @@ public class AlterFunctionScripter : ObjectScripter<AlterStep>
         // Only properties that differ are scripted, and the only one handled is the comment, which
         // takes its value from the source side. Any other changed property throws rather than
         // producing an incomplete ALTER.
-        var stuff = step.ObjectDifference.Properties.Where(x => x.Value.DifferenceType != DifferenceType.SourceAndTargetAreSimilar).Select(
+        var stuff = step.ObjectDifference.Properties.Where(x => x.Value.DifferenceType != DifferenceType.Equal).Select(
             propertyDifference =>
                 propertyDifference.Key.Name switch
                 {

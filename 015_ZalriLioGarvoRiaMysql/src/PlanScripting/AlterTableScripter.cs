@@ -19,7 +19,7 @@ public class AlterTableScripter : ObjectScripter<AlterStep>
     {
         // Column changes are scripted by their own steps, so they add nothing here. A removed
         // comment becomes COMMENT = '' rather than null.
-        var stuff = step.ObjectDifference.Properties.Where(x => x.Value.DifferenceType != DifferenceType.SourceAndTargetAreSimilar).SelectMany(
+        var stuff = step.ObjectDifference.Properties.Where(x => x.Value.DifferenceType != DifferenceType.Equal).SelectMany(
             IEnumerable<string> (x) => x.Key.Name switch
             {
                 "comment" => new[] { "COMMENT = " + ScriptingHelper.EscapeStringLiteral(((StringPropertyDifference)x.Value).ValueInSource?.String ?? "") },

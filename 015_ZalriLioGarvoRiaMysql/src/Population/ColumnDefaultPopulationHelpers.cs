@@ -9,13 +9,14 @@ namespace ZalriLio.GarvoRia.Mysql.Population;
 public static class ColumnDefaultPopulationHelpers
 {
     /// <summary>
-    /// On MySQL the catalog value is returned as is, except that the literal text NULL becomes a
-    /// real null. Other flavours are rebuilt step by step: quote, then parenthesise, then strip
-    /// backslashes, and the order matters because each check sees the output of the one before.
+    /// MariaDB's catalog already gives the default as SQL (literals quoted), so its value is returned
+    /// as is, except that the literal text NULL becomes a real null. MySQL's raw value is rebuilt step
+    /// by step: quote, then parenthesise, then strip backslashes, and the order matters because each
+    /// check sees the output of the one before.
     /// </summary>
     internal static string? UnmangleDefaultValue(string? defaultValue, string dataType, bool generated, DatabaseEngineVersionInfo databaseVersion)
     {
-        if (databaseVersion.Flavor == MysqlFlavor.MySql)
+        if (databaseVersion.Flavor == MysqlDatabaseFlavor.MariaDb)
         {
             if (defaultValue is "NULL")
                 return null;

@@ -47,7 +47,7 @@ internal static class FunctionPopulation
             if (functionDefinition is null)
             {
                 var functionObjectName = new ObjectName(functionSchemaName, functionName);
-                throw new RgcException(ErrorCode.Unknown,
+                throw new RgcException(ErrorCode.Unhandled,
                     $"Unable to view the definition of function {MysqlNameEscaping.Escaped(functionObjectName)}. "
                     + $"You may need to `grant select on *.*`, "
                     + $"connect as the user that created the function or connect as root.");

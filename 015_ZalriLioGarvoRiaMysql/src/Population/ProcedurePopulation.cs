@@ -54,7 +54,7 @@ static class ProcedurePopulation {
                 var escapedProcName = new ObjectName(schemaName, procName).Escaped();
                 // One hidden definition aborts the whole population, so no partial list is
                 // returned.
-                throw new RgcException(ErrorCode.DatabaseConnection, SensitiveString.From(
+                throw new RgcException(ErrorCode.ConnectionToDatabaseFailed, SensitiveString.From(
                         $"Unable to view the definition of procedure {escapedProcName}. " +
                         $"You may need to `grant select on *.*`, " +
                         $"connect as the user that created the procedure or connect as root."

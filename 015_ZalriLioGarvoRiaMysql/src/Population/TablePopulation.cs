@@ -54,7 +54,7 @@ internal static class TablePopulation
                 // default is interpreted.
                 ParseExtra(column.Extra, out var autoIncrement, out var onUpdateCurrentTimestamp, out var generatedType, out var defaultGenerated);
                 return TableColumn.Build(column.ColumnName, column.DataType, column.IsNullable.YesNoStringToBool(),
-                    ColumnDefaultPopulationHelpers.UnmangleDefaultValue(column.DefaultValue, column.DataType, defaultGenerated: defaultGenerated, database: databaseVersion), column.Comment);
+                    ColumnDefaultPopulationHelpers.UnmangleDefaultValue(column.DefaultValue, column.DataType, generated: defaultGenerated, databaseVersion: databaseVersion), column.Comment);
             }).ToArray());
 
         // GroupBy keeps source order, so primary key columns appear in the order the query returns
@@ -106,8 +106,9 @@ internal static class TablePopulation
                 // Split on spaces, this flag arrives as three separate tokens, so it is matched as
                 // one three-element pattern. For "DEFAULT_GENERATED on update CURRENT_TIMESTAMP",
                 // this case consumes the last three tokens after the first case has set
-                // defaultGenerated.
-                case ["on", "update", "CURRENT_TIMESTAMP", .. var rest]:
+                // defaultGenerated. MariaDB writes the function in lower case with its parentheses
+                // (current_timestamp(), current_timestamp(3)), MySQL may add a precision.
+                case ["on", "update", var function, .. var rest] when function.StartsWith("CURRENT_TIMESTAMP", StringComparison.OrdinalIgnoreCase):
                     onUpdateCurrentTimestamp = true;
                     extraValues = rest;
                     break;

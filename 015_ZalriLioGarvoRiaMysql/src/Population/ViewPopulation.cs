@@ -39,7 +39,7 @@ namespace ZalriLio.GarvoRia.Mysql.Population
             {
                 var escapedViewName = Escaped(new ObjectName(x.TableSchema, x.TableName));
                 throw new RgcException(
-                    ErrorCode.NoAccess,
+                    ErrorCode.SqlPermissionsError,
                     SensitiveString.From(
                         $"Unable to view the definition of view {escapedViewName}. " +
                         $"You may need to `grant select on *.*`, " +

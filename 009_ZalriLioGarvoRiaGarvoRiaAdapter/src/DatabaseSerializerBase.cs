@@ -17,6 +17,11 @@ namespace ZalriLio.GarvoRia.GarvoRiaAdapter
     /// </summary>
     public abstract class DatabaseSerializerBase : IDatabaseSerializer
     {
+        /// <summary>
+        /// Object files end in .rgm whatever their format; model.json names the format.
+        /// </summary>
+        const string ObjectFileExtension = ".rgm";
+
         private readonly IObjectToFilenameMapper _folderFilenameMapper;
 
         protected DatabaseSerializerBase(IObjectToFilenameMapper folderFilenameMapper)
@@ -34,8 +39,7 @@ namespace ZalriLio.GarvoRia.GarvoRiaAdapter
         {
             var modelPath = Path.Combine(folder.Value, FolderSerialization.ModelFileName);
             var (database, _) = FolderSerialization.FromModelJsonString(new FileContents(File.ReadAllText(modelPath)));
-            var files = Directory.GetFiles(folder.Value, "*." + Name, SearchOption.AllDirectories)
-                .Where(x => Path.GetFullPath(x) != Path.GetFullPath(modelPath))
+            var files = Directory.GetFiles(folder.Value, "*" + ObjectFileExtension, SearchOption.AllDirectories)
                 .Order(StringComparer.Ordinal)
                 .ToArray();
             var counter = progress.CountUpTo(files.Length);
@@ -63,7 +67,7 @@ namespace ZalriLio.GarvoRia.GarvoRiaAdapter
             {
                 counter.Report($"Writing {file.Key}");
                 var ordered = file.OrderByDescending(x => x.mapped.success).Select(x => x.obj).ToList();
-                scripts.Add(new ScriptFile($"{file.Key}.{Name}", ObjectsToFile(new DatabaseObjectList(ordered)).Contents));
+                scripts.Add(new ScriptFile(file.Key + ObjectFileExtension, ObjectsToFile(new DatabaseObjectList(ordered)).Contents));
             }
 
             return new ScriptCollection(scripts);

@@ -30,7 +30,7 @@ public class SnowflakeDependenciesCalculator : IDependenciesCalculator
         if (TryGetSchemaRefFromObjectRef(obj.FullName, out var schemaReference))
         {
             // MustExistBefore makes the schema get created ahead of the objects inside it.
-            result[obj.FullName].Add(new Dependency(DependencyType.MustExistBefore, schemaReference));
+            result[obj.FullName].Add(new Dependency(DependencyType.RequiresToBeCreatedBeforehand, schemaReference));
         }
     }
 

@@ -12,8 +12,9 @@ internal static class GraphPopulationExtensions
     public static void PopulateCreateObjectEdges(this PlanStepGraph graph, ObjectToPlanStepsLookup lookup,
         IEnumerable<Dependency> dependencies, CreateStep createStep)
     {
-        // Only mutation dependencies order steps; other dependency types add no edges.
-        var mutationObjectDependencies = dependencies.Where(dep => dep.DependencyType == DependencyType.Mutation)
+        // Only requires-to-be-created-beforehand dependencies order steps; other dependency types add
+        // no edges.
+        var mutationObjectDependencies = dependencies.Where(dep => dep.DependencyType == DependencyType.RequiresToBeCreatedBeforehand)
             .Select(dep => dep.Consumes);
         // Every step already recorded for a consumed object must run before the create, so the
         // create sees its dependencies in their final state.
@@ -33,7 +34,7 @@ internal static class GraphPopulationExtensions
         // object as it is before and after.
         var mutationObjectDependencies = sourceDependencies
             .Union(targetDependencies)
-            .Where(dep => dep.DependencyType == DependencyType.Mutation)
+            .Where(dep => dep.DependencyType == DependencyType.RequiresToBeCreatedBeforehand)
             .Select(dep => dep.Consumes);
 
         foreach (var prevStep in mutationObjectDependencies.SelectMany(r => lookup[r]))
@@ -66,7 +67,7 @@ internal static class GraphPopulationExtensions
         // Drops depend only on target dependencies, since the object being dropped exists only in
         // the target.
         var mutationObjectDependencies = targetDependencies
-            .Where(dep => dep.DependencyType == DependencyType.Mutation)
+            .Where(dep => dep.DependencyType == DependencyType.RequiresToBeCreatedBeforehand)
             .Select(dep => dep.Consumes);
 
         foreach (var step in mutationObjectDependencies.SelectMany(r => lookup[r])

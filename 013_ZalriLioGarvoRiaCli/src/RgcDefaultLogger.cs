@@ -11,7 +11,7 @@ using ZalriLio.GarvoRia.Reporting;
 
 namespace ZalriLio.GarvoRia.Cli;
 
-public class RgcDefaultLogger : IRgcLogger, IGarvoRiaOutputter
+public class RgcDefaultLogger : IRgcLogger, IGarvoRiaOutputter, IRgcProgressReporter
 {
     private readonly Action<string> writeToStdOut;
     private readonly Action<string> writeToStdErr;

@@ -14,7 +14,7 @@ namespace ZalriLio.GarvoRia.Cli;
 /// JSON counterpart of the default logger: stdout gets one serialized document per call and stderr
 /// gets one JSON object per line, so each can be parsed on its own.
 /// </summary>
-public class RgcJsonLogger : IRgcLogger, IGarvoRiaOutputter
+public class RgcJsonLogger : IRgcLogger, IGarvoRiaOutputter, IRgcProgressReporter
 {
     private readonly Action<string> writeToStdOut;
     private readonly Action<string> writeToStdErr;

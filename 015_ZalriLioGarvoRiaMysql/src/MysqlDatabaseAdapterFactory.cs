@@ -37,7 +37,7 @@ public partial class MysqlDatabaseAdapterFactory(IRgcLogger logger, IRgcFeatureF
         var match = MysqlUrlRegex().Match(connectionInfo.JdbcUrl);
         if (!match.Success)
         {
-            throw RgcAssertions.UnhandledException(SensitiveString.From($"Failed to parse {connectionInfo.JdbcUrl}"));
+            throw new RgcException(ErrorCode.FailedToParseJdbcUrl, SensitiveString.From($"Failed to parse {connectionInfo.JdbcUrl}"));
         }
 
         var properties = match.Groups["propName"].Captures.Select(x => x.Value)

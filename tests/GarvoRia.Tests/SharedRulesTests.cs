@@ -25,7 +25,7 @@ public class SharedRulesTests
 
     internal static string Table(string name, params (string column, string type)[] columns) =>
         $"{{\"objectType\":\"table\",\"fullName\":\"\\\"{name}\\\"\",\"columns\":[" +
-        string.Join(",", columns.Select(c => $"{{\"objectType\":\"column\",\"fullName\":\"\\\"{name}\\\".\\\"{c.column}\\\"\",\"type\":\"{c.type}\"}}")) + "]}";
+        string.Join(",", columns.Select(c => $"{{\"objectType\":\"column\",\"fullName\":\"\\\"{c.column}\\\"\",\"type\":\"{c.type}\"}}")) + "]}";
 
     static Database Read(string json) => DatabaseJsonDeserializer.DatabaseFromJson(new MemoryStream(Encoding.UTF8.GetBytes(json)));
 
@@ -42,7 +42,7 @@ public class SharedRulesTests
         {
             var folder = Directory.CreateTempSubdirectory().FullName;
             var scripts = serializer.DatabaseToFolder(database, SerializationOptions.Default, new NullProgressReporter());
-            Assert.Equal(["a." + serializer.Name, "b." + serializer.Name, "model.json"], scripts.Scripts.Select(x => x.ScriptName).Order());
+            Assert.Equal(["a.rgm", "b.rgm", "model.json"], scripts.Scripts.Select(x => x.ScriptName).Order());
             foreach (var script in scripts.Scripts) File.WriteAllText(Path.Combine(folder, script.ScriptName), script.ScriptContents);
             Assert.Equal(json, DatabaseJsonSerializer.ToJsonString(serializer.DatabaseFromFolder(new ExistingFolderPath(folder), new NullProgressReporter()), indented: true));
         }

@@ -39,6 +39,7 @@ public static class PostgresObjectTypes
     public static readonly ObjectTypeDescriptor[] AllTopLevel = new ObjectTypeDescriptor[]
     {
         new ObjectTypeDescriptor(OTAggregate, "Aggregate"),
+        new ObjectTypeDescriptor(OTCollation, "Collation"),
         new ObjectTypeDescriptor(OTCompositeType, "Composite"),
         new ObjectTypeDescriptor(OTDomain, "Domain"),
         new ObjectTypeDescriptor(OTEnum, "Enum"),

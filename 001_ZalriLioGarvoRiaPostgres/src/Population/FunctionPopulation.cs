@@ -44,7 +44,7 @@ static class FunctionPopulation
                     // function with no text.
                     if (string.IsNullOrEmpty(proc.Text))
                     {
-                        throw new RgcException(ErrorCode.NotSupportedVariation,
+                        throw new RgcException(ErrorCode.UnsupportedDatabaseFeature,
                             SensitiveString.From($"The function {proc.Name} was declared using the sql_body form, which is not yet supported."));
                     }
 

@@ -82,13 +82,13 @@ namespace ZalriLio.GarvoRia.Postgres.Population
 
             switch (ex)
             {
-                // Connection and authentication class errors map to DatabaseConnection, the same
+                // Connection and authentication class errors map to ConnectionToDatabaseFailed, the same
                 // code used for non-server Npgsql failures.
                 case PostgresException pe when
                     PostgresErrorCodes.MatchesErrorClass(pe, PostgresErrorCodes.ErrorClassConnectionException) ||
                     PostgresErrorCodes.MatchesErrorClass(pe, PostgresErrorCodes.ErrorClassInvalidAuth):
                     {
-                        throw new RgcException(ErrorCode.DatabaseConnection, SensitiveString.Unsafe(ex.Message), data.ToArray());
+                        throw new RgcException(ErrorCode.ConnectionToDatabaseFailed, SensitiveString.Unsafe(ex.Message), data.ToArray());
                     }
 
                 // SQLSTATE classes 2F and 38 cover errors raised inside SQL and external routines;
@@ -96,7 +96,7 @@ namespace ZalriLio.GarvoRia.Postgres.Population
                 case PostgresException pe when
                     pe.SqlState is "2F002" or "2F003" or "2F004" or "38002" or "38003" or "38004":
                     {
-                        throw new RgcException(ErrorCode.InvalidArgument, SensitiveString.Unsafe(ex.Message), data.ToArray());
+                        throw new RgcException(ErrorCode.FailedToRunSql, SensitiveString.Unsafe(ex.Message), data.ToArray());
                     }
 
                 case PostgresException pe
@@ -106,21 +106,21 @@ namespace ZalriLio.GarvoRia.Postgres.Population
                          PostgresErrorCodes.MatchesErrorClass(pe, PostgresErrorCodes.InternalError) ||
                          pe.SqlState is "HV001" or "HV014" or "HV00N":
                     {
-                        throw new RgcException(ErrorCode.UnknownRuntime, SensitiveString.Unsafe(ex.Message), data.ToArray());
+                        throw new RgcException(ErrorCode.DatabaseInternalError, SensitiveString.Unsafe(ex.Message), data.ToArray());
                     }
 
                 // Case order matters: this catch-all for server errors must stay after the more
                 // specific PostgresException cases.
                 case PostgresException:
                     {
-                        throw new RgcException(ErrorCode.DbadapterSqlException, SensitiveString.Unsafe(ex.Message), data.ToArray());
+                        throw new RgcException(ErrorCode.FailedToRunSql, SensitiveString.Unsafe(ex.Message), data.ToArray());
                     }
 
                 // Must come after every PostgresException case, because PostgresException derives
                 // from NpgsqlException.
                 case NpgsqlException:
                     {
-                        throw new RgcException(ErrorCode.DatabaseConnection, SensitiveString.Unsafe(ex.Message), data.ToArray());
+                        throw new RgcException(ErrorCode.ConnectionToDatabaseFailed, SensitiveString.Unsafe(ex.Message), data.ToArray());
                     }
             }
         }

@@ -1,5 +1,6 @@
 using ZalriLio.GarvoRia.CompareEngineApi.Engine;
 using ZalriLio.GarvoRia.DomainTypes.Model;
+using ZalriLio.GarvoRia.Reporting;
 using ZalriLio.GarvoRia.Telemetry;
 using System.CommandLine;
 using System.CommandLine.NamingConventionBinder;

@@ -1,6 +1,7 @@
 using ZalriLio.GarvoRia.Api;
 using ZalriLio.GarvoRia.DomainTypes.Model;
 using ZalriLio.GarvoRia.FileSystem;
+using ZalriLio.GarvoRia.Reporting;
 using ZalriLio.GarvoRia.Telemetry;
 using System.CommandLine;
 using System.CommandLine.NamingConventionBinder;

@@ -18,13 +18,13 @@ public class AlterFunctionScripter : ObjectScripter<AlterStep>
     protected override IEnumerable<string> Sql(AlterStep step, PlanScriptingContext context)
     {
         // Only properties that differ are scripted, and the only one handled is the comment, which
-        // takes its value from the source side. Any other changed property throws rather than
-        // producing an incomplete ALTER.
+        // takes its value from the source side (a removed comment becomes COMMENT ''). Any other
+        // changed property throws rather than producing an incomplete ALTER.
         var stuff = step.ObjectDifference.Properties.Where(x => x.Value.DifferenceType != DifferenceType.Equal).Select(
             propertyDifference =>
                 propertyDifference.Key.Name switch
                 {
-                    "comment" => "COMMENT " + ScriptingHelper.EscapeStringLiteral(((StringPropertyDifference)propertyDifference.Value).ValueInSource?.String),
+                    "comment" => "COMMENT " + ScriptingHelper.EscapeStringLiteral(((StringPropertyDifference)propertyDifference.Value).ValueInSource?.String ?? ""),
                     _ => throw RgcAssertions.UnhandledException(SensitiveString.From($"Don't know how to script property {propertyDifference.Key} in mysql function"))
                 }
         );

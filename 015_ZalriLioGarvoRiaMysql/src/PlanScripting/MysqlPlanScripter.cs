@@ -27,6 +27,7 @@ public class MysqlPlanScripter : PlanScripter
             new CreatePrimaryKeyScripter(),
             new DropPrimaryKeyScripter(),
             new CreateProcedureScripter(),
+            new AlterProcedureScripter(),
             new DropProcedureScripter(),
             new CreateTableScripter(),
             new AlterTableScripter(),

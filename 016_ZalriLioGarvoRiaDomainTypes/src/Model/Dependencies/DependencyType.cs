@@ -11,11 +11,6 @@ public enum DependencyType
     RequiresToBeCreatedBeforehand,
 
     /// <summary>
-    /// The dependent object changes the object it depends on (e.g. a sequence owned by a column)
-    /// </summary>
-    Mutation,
-
-    /// <summary>
     /// The dependent object is bound to the schema of the object it depends on, so it must be
     /// rebuilt when that object is rebuilt
     /// </summary>

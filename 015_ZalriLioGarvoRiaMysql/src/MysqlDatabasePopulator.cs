@@ -73,7 +73,7 @@ public class MysqlDatabasePopulator : IDatabasePopulator
         }
     }
 
-    private static MySql57CatalogQueryProvider GetCatalogQueryProvider(
+    internal static MySql57CatalogQueryProvider GetCatalogQueryProvider(
         DatabaseEngineVersionInfo versionInfo
     ) {
         if (versionInfo.Flavor == MysqlDatabaseFlavor.MariaDb)

@@ -126,9 +126,9 @@ public class Table
     }
 
     /// <summary>
-    /// Returns one pair per column difference, in that order. A column only in the target has no source, one
-    /// only in the source has no target, and the others have both. The cast throws if the columns
-    /// difference is not a list difference.
+    /// Returns one pair per column difference, in that order. A column only in the target has no
+    /// source, one only in the source has no target, and the others have both. The cast throws if
+    /// the columns difference is not a list difference.
     /// </summary>
     public static (TableColumn? Source, TableColumn? Target)[] GetMappedColumns(DatabaseObjectPropertyDifference mappedTables)
     {

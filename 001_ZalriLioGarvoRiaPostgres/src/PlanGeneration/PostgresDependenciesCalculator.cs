@@ -458,8 +458,8 @@ public class PostgresDependenciesCalculator : IDependenciesCalculator
         // and is never part of the model, so there is nothing to depend on.
         if (transitionFunctionName.Parts.Length == 1)
             return;
-        // Otherwise the name must have exactly two parts, schema and function, so it can be reassembled with
-        // the argument list.
+        // Otherwise the name must have exactly two parts, schema and function, so it can be
+        // reassembled with the argument list.
         RgcAssertions.FailIf(transitionFunctionName.Parts.Length != 2, SensitiveString.From($"Expected transition function name to have two parts, but got {transitionFunctionName}. Please contact support."));
 
         ObjectName nameIncludingArguments = PostgresFunctionNameManipulation.AssembleFunctionName(transitionFunctionName.Parts[0], transitionFunctionName.Parts[1], orderedTypes);

@@ -7,7 +7,8 @@ using ZalriLio.GarvoRia.Snowflake.Model;
 namespace ZalriLio.GarvoRia.Snowflake.PlanScripting.Table;
 
 /// <summary>
-/// A column's only property is its type, so a changed column is given the source's type.
+/// A column's only property is its type, so a changed column is given the source's type. Snowflake
+/// takes MODIFY for ALTER and lets SET DATA TYPE be left out.
 /// </summary>
 public class AlterColumnScripter : ObjectScripter<AlterStep>
 {
@@ -22,6 +23,6 @@ public class AlterColumnScripter : ObjectScripter<AlterStep>
         var (table, columnName) = step.ObjectDifference.TargetReference.Split(SnowflakeObjectTypes.OTTable, SnowflakeObjectTypes.OTColumn);
         var column = new TableColumn(step.ObjectDifference.ReconstructSourceObject());
 
-        yield return $@"ALTER TABLE {SnowflakeNameEscaping.Escaped(table)} ALTER COLUMN {SnowflakeNameEscaping.Escaped(columnName)} SET DATA TYPE {column.FormattedType};";
+        yield return $@"ALTER TABLE {SnowflakeNameEscaping.Escaped(table)} MODIFY COLUMN {SnowflakeNameEscaping.Escaped(columnName)} {column.FormattedType};";
     }
 }

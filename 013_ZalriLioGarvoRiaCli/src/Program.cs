@@ -43,7 +43,7 @@ public static class Program
         return await cli.Run(args);
     }
 
-    internal static IRgcTelemetryClient FromLogger(IRgcLogger? logger) =>
+    public static IRgcTelemetryClient FromLogger(IRgcLogger? logger) =>
         new LoggingTelemetryClient(logger,
             new RgcTelemetryClient(TelemetryClientFactory.CreateClient(new FeatureUsageIdReader(logger))));
 }

@@ -4,9 +4,6 @@
 //   dotnet run --project stubs/SnowflakeStandIn -- model-live jdbc:snowflake://ACCOUNT.snowflakecomputing.com/?db=DB --username U --password P --IAgreeToTheEula
 // The factory goes to every in-process engine, so this launcher is for jdbc:snowflake URLs only.
 using ZalriLio.GarvoRia.Cli;
-using ZalriLio.GarvoRia.Cli.AppInsights;
-using ZalriLio.GarvoRia.Reporting;
-using ZalriLio.GarvoRia.Telemetry;
 
 namespace ZalriLio.GarvoRia.SnowflakeStandIn;
 
@@ -21,13 +18,6 @@ public static class SnowflakeStandInLauncher
         Console.SetError(TextWriter.Null);
         Console.SetIn(TextReader.Null);
         using var databaseAdapterFactory = new SnowflakeStandInAdapterFactory();
-        return await Program.InnerMain(args, stdout, stderr, FromLogger, stdin, databaseAdapterFactory);
+        return await Program.InnerMain(args, stdout, stderr, Program.FromLogger, stdin, databaseAdapterFactory);
     }
-
-    /// <summary>
-    /// The same telemetry client as Program.FromLogger (internal to the program) builds.
-    /// </summary>
-    private static IRgcTelemetryClient FromLogger(IRgcLogger? logger) =>
-        new LoggingTelemetryClient(logger,
-            new RgcTelemetryClient(TelemetryClientFactory.CreateClient(new FeatureUsageIdReader(logger))));
 }

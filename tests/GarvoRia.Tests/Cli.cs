@@ -1,5 +1,6 @@
 using System.Text;
 using ZalriLio.GarvoRia.Cli;
+using ZalriLio.GarvoRia.DbSpecificInterfaces;
 
 namespace GarvoRia.Tests;
 
@@ -14,19 +15,23 @@ internal static class Cli
 
     public static Result Run(params string[] args) => RunWithStdin(null, args);
 
-    public static Result RunWithStdin(string? stdin, params string[] args)
+    public static Result RunWithStdin(string? stdin, params string[] args) => RunWith(stdin, null, args);
+
+    public static Result RunWith(string? stdin, IDatabaseAdapterFactory? databaseAdapterFactory, params string[] args)
     {
         var stdout = new StringBuilder();
         var stderr = new StringBuilder();
         var exitCode = Program.InnerMain(args.Append("--IAgreeToTheEula").ToArray(),
             s => { lock (stdout) stdout.Append(s); }, s => { lock (stderr) stderr.Append(s); },
-            Program.FromLogger, stdin == null ? null : () => stdin).GetAwaiter().GetResult();
+            Program.FromLogger, stdin == null ? null : () => stdin, databaseAdapterFactory).GetAwaiter().GetResult();
         return new Result(exitCode, stdout.ToString(), stderr.ToString());
     }
 
-    public static string Ok(params string[] args)
+    public static string Ok(params string[] args) => OkWith(null, args);
+
+    public static string OkWith(IDatabaseAdapterFactory? databaseAdapterFactory, params string[] args)
     {
-        var result = Run(args);
+        var result = RunWith(null, databaseAdapterFactory, args);
         Xunit.Assert.True(result.ExitCode == 0, $"exit {result.ExitCode}: {result.Err}");
         return result.Out;
     }

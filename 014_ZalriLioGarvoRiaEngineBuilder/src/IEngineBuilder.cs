@@ -7,7 +7,7 @@ namespace ZalriLio.GarvoRia.EngineBuilder
     public interface IEngineBuilder
     {
         /// <summary>
-        /// Throws RgcException with InvalidArgument for an id it does not know.
+        /// Throws RgcException with UnsupportedDatabaseEngine for an id it does not know.
         /// </summary>
         ICompareEngine Build(IRgcLogger logger, EngineName engineName);
 

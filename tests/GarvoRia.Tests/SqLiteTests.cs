@@ -46,3 +46,33 @@ public class SqLiteTests
         Assert.Equal(columns, string.Join(" ", syntax.Columns.Select(c => $"{c.Name}:{c.TypeName}")));
     }
 }
+
+/// <summary>
+/// The JDBC proxy path of DatabaseAdapterFactory, taken when GARVORIA_JDBC_PROXY, CLASSPATH and
+/// JAVA_HOME are set (the bridge is a stand-in).
+/// </summary>
+public class JdbcProxyTests
+{
+    [Fact]
+    public void ModelLiveThroughTheJdbcProxyGivesTheSameModel()
+    {
+        var path = Path.Combine(Cli.TempFolder(), "db.sqlite");
+        Cli.Ok("run-script", "jdbc:sqlite:" + path, Cli.TempFile("CREATE TABLE t (id INTEGER, name TEXT);", ".sql"));
+        var direct = Cli.Run("model-live", "jdbc:sqlite:" + path, "--debug");
+        Assert.DoesNotContain("JDBC proxy", direct.Err);
+
+        var variables = new[] { ("GARVORIA_JDBC_PROXY", "1"), ("CLASSPATH", "/opt/jdbc/drivers"), ("JAVA_HOME", "/usr/lib/jvm/default") };
+        try
+        {
+            foreach (var (name, value) in variables) Environment.SetEnvironmentVariable(name, value);
+            var proxied = Cli.Run("model-live", "jdbc:sqlite:" + path, "--debug");
+            Assert.Equal(0, proxied.ExitCode);
+            Assert.Contains("Connecting through the JDBC proxy (JAVA_HOME /usr/lib/jvm/default)", proxied.Err);
+            Assert.Equal(direct.Out, proxied.Out);
+        }
+        finally
+        {
+            foreach (var (name, _) in variables) Environment.SetEnvironmentVariable(name, null);
+        }
+    }
+}

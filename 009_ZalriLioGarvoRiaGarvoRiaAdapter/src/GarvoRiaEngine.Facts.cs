@@ -11,6 +11,11 @@ namespace ZalriLio.GarvoRia.GarvoRiaAdapter
     public partial class GarvoRiaEngine
     {
         /// <summary>
+        /// The migrating, format-switching serializer this engine reads and writes models with.
+        /// </summary>
+        internal IDatabaseSerializer DatabaseSerializer => _databaseSerializer;
+
+        /// <summary>
         /// The usage facts each operation reports: counts and sizes only, never names or SQL.
         /// </summary>
         internal static class DatabaseFurFacts
@@ -42,7 +47,7 @@ namespace ZalriLio.GarvoRia.GarvoRiaAdapter
         /// One difference as the CLI shows it: its id, its type's name, and each existing side
         /// with the SQL that creates it.
         /// </summary>
-        Difference WithCreationSql(DatabaseObjectPropertyDifference difference, ComparisonOptions comparisonOptions) =>
+        internal Difference WithCreationSql(DatabaseObjectPropertyDifference difference, ComparisonOptions comparisonOptions) =>
             new(engine.GenerateDifferenceId(difference, comparisonOptions),
                 difference.DifferenceType.ToString(),
                 WithSql(difference.SourceName, difference.ReconstructSourceObject, difference.ObjectType),

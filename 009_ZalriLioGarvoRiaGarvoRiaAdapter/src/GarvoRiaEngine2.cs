@@ -3,7 +3,6 @@ using System.Text.Json;
 using ZalriLio.GarvoRia.Api;
 using ZalriLio.GarvoRia.Api.Model.Properties;
 using ZalriLio.GarvoRia.CompareEngineApi.Engine;
-using ZalriLio.GarvoRia.CompareEngineApi.Output;
 using ZalriLio.GarvoRia.DbSpecificInterfaces;
 using ZalriLio.GarvoRia.DomainTypes;
 using ZalriLio.GarvoRia.DomainTypes.Model;
@@ -11,7 +10,6 @@ using ZalriLio.GarvoRia.DomainTypes.Model.Objects;
 using ZalriLio.GarvoRia.DomainTypes.Options;
 using ZalriLio.GarvoRia.EngineOptionsParsing;
 using ZalriLio.GarvoRia.FileSystem;
-using ZalriLio.GarvoRia.Model.Comparison;
 using ZalriLio.GarvoRia.Model.Properties;
 using ZalriLio.GarvoRia.Reporting;
 using ZalriLio.GarvoRia.Telemetry;
@@ -28,7 +26,6 @@ namespace ZalriLio.GarvoRia.GarvoRiaAdapter
     {
         private readonly IGarvoRia engine;
         private readonly IFurDataPopulator furDataPopulator;
-        private readonly IDatabaseSerializer _databaseSerializer;
         private readonly GarvoRiaEngine garvoRiaEngine;
 
         public GarvoRiaEngine2(IGarvoRia engine, IFurDataPopulator furDataPopulator, IObjectToFilenameMapper objectToFilenameMapper, IDatabaseModelMigrator modelMigrator)
@@ -36,12 +33,6 @@ namespace ZalriLio.GarvoRia.GarvoRiaAdapter
             this.engine = engine;
             this.furDataPopulator = furDataPopulator;
             garvoRiaEngine = new GarvoRiaEngine(engine, furDataPopulator, objectToFilenameMapper, modelMigrator);
-            // The same serializer stack as GarvoRiaEngine, so models read here are migrated alike.
-            _databaseSerializer = new MigratingDatabaseSerializer(
-                new FormatSwitchingDatabaseSerializer(
-                    new JsonDatabaseSerializer(objectToFilenameMapper),
-                    new RgmfDatabaseSerializer(objectToFilenameMapper)),
-                modelMigrator);
         }
 
         public ModelResult2 ModelLive(ConnectionInfo connection, GenericOptions options, IRgcProgressReporter progress) =>
@@ -98,9 +89,7 @@ namespace ZalriLio.GarvoRia.GarvoRiaAdapter
             var selected = result.Objects.Objects
                 .Select(difference => (id: engine.GenerateDifferenceId(difference, comparisonOptions), difference))
                 .Where(x => objects.Contains(x.id))
-                .Select(x => new Difference(x.id, x.difference.DifferenceType.ToString(),
-                    WithSql(x.difference.SourceName, x.difference.ReconstructSourceObject, x.difference.ObjectType),
-                    WithSql(x.difference.TargetName, x.difference.ReconstructTargetObject, x.difference.ObjectType)))
+                .Select(x => garvoRiaEngine.WithCreationSql(x.difference, comparisonOptions))
                 .ToArray();
             return new ComparisonResult(selected, GarvoRiaEngine.DatabaseFurFacts.GetFurDataForComparison(sourceModel, targetModel,
                 result.Objects, comparisonOptions.Filter, furDataPopulator));
@@ -140,8 +129,8 @@ namespace ZalriLio.GarvoRia.GarvoRiaAdapter
 
         private (Database, Database, ComparisonOptions, DatabaseDifference) CompareModels(ComparedModels compared, IRgcProgressReporter progress)
         {
-            var source = _databaseSerializer.DatabaseFromFile(new FileContents(compared.Source));
-            var target = _databaseSerializer.DatabaseFromFile(new FileContents(compared.Target));
+            var source = garvoRiaEngine.DatabaseSerializer.DatabaseFromFile(new FileContents(compared.Source));
+            var target = garvoRiaEngine.DatabaseSerializer.DatabaseFromFile(new FileContents(compared.Target));
             var comparisonOptions = OptionsParsing.ParseComparisonOptions(new GenericOptions(compared.Options));
             (source, target, comparisonOptions) = engine.MapDatabases(source, target, comparisonOptions);
             return (source, target, comparisonOptions, engine.Compare(source, target, comparisonOptions, progress).GetAwaiter().GetResult());
@@ -177,9 +166,5 @@ namespace ZalriLio.GarvoRia.GarvoRiaAdapter
 
         private static DiffSummaryObject SummaryObject(ObjectName name, ObjectType type) =>
             name == null ? null : new(type.Type, TwoPartNameChooser.NameWithoutSchema(name), TwoPartNameChooser.SchemaName(name));
-
-        private ObjectWithSql WithSql(ObjectName name, Func<DatabaseObject> obj, ObjectType type) =>
-            name == null ? null : new(type.Type, TwoPartNameChooser.NameWithoutSchema(name), TwoPartNameChooser.SchemaName(name),
-                engine.GenerateSingleObjectCreationSql(obj()));
     }
 }

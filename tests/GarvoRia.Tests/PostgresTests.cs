@@ -43,6 +43,15 @@ public class PostgresTests
 
         var deployed = Servers.Model(copy, Servers.PgUser, Servers.PgPassword);
         Assert.DoesNotMatch("<<|>>|!=", Cli.Ok("compare", model, deployed));
+
+        // An index cannot be altered: a changed one is dropped and created again.
+        Servers.RunSql(original, Servers.PgUser, Servers.PgPassword,
+            "DROP INDEX shop.orders_customer; CREATE INDEX orders_customer ON shop.orders (customer_id, number);");
+        var changed = Servers.Model(original, Servers.PgUser, Servers.PgPassword);
+        var rebuild = Cli.Ok("generate-script", changed, deployed);
+        Assert.InRange(rebuild.IndexOf("DROP INDEX shop.orders_customer", StringComparison.Ordinal), 0, rebuild.IndexOf("CREATE INDEX orders_customer", StringComparison.Ordinal));
+        Servers.RunSql(copy, Servers.PgUser, Servers.PgPassword, rebuild);
+        Assert.DoesNotMatch("<<|>>|!=", Cli.Ok("compare", changed, Servers.Model(copy, Servers.PgUser, Servers.PgPassword)));
     }
 
     [Fact]

@@ -13,8 +13,8 @@ using ZalriLio.GarvoRia.Reporting;
 namespace ZalriLio.GarvoRia.Comparison;
 
 /// <summary>
-/// Compares two database models. Every comparison yields a difference whose type is NewInTarget,
-/// RemovedFromTarget, Different or Same, built from nested differences.
+/// Compares two database models. Every comparison yields a difference whose type is OnlyInTarget,
+/// OnlyInSource, Different or Equal, built from nested differences.
 /// </summary>
 public class DatabaseComparer : IDatabaseComparer
 {
@@ -193,7 +193,7 @@ public class DatabaseComparer : IDatabaseComparer
 
     /// <summary>
     /// Lets a list-level result override the per-item results. For example, a list removed from the
-    /// target stays RemovedFromTarget even if none of its items were visited.
+    /// target stays OnlyInSource even if none of its items were visited.
     /// </summary>
     public static DifferenceType CalculateDifferenceType(DifferenceType objectListDifferenceType, IEnumerable<PropertyDifferenceBase> visitedDifferences)
     {
@@ -209,7 +209,7 @@ public class DatabaseComparer : IDatabaseComparer
     }
 
     /// <summary>
-    /// A null source wins over a null target. If both are null, the result is NewInTarget.
+    /// A null source wins over a null target. If both are null, the result is OnlyInTarget.
     /// </summary>
     internal static DifferenceType CalculateDifferenceType(object? sourceThing, object? targetThing, IEnumerable<PropertyDifferenceBase> subDifferences)
     {
@@ -291,7 +291,7 @@ public class DatabaseComparer : IDatabaseComparer
             .Select(x => CompareProperty(x.InSource, x.InTarget, parentType, parentProperty, options))
             .ToArray();
 
-        // The original, possibly null, arrays decide NewInTarget or RemovedFromTarget.
+        // The original, possibly null, arrays decide OnlyInTarget or OnlyInSource.
         return new PropertyArrayDifference(CalculateDifferenceType(sourceValue, targetValue, mapped), mapped);
 
     }

@@ -5,8 +5,8 @@ using ZalriLio.GarvoRia.Model.Properties;
 namespace ZalriLio.GarvoRia.Model;
 
 /// <summary>
-/// Produces a copy of a difference tree in which source and target swap sides, so Added becomes
-/// Removed and every source/target pair is exchanged.
+/// Produces a copy of a difference tree in which source and target swap sides, so OnlyInSource becomes
+/// OnlyInTarget and every source/target pair is exchanged.
 /// </summary>
 public class ReverseDifferences : DifferenceVisitor
 {
@@ -83,8 +83,8 @@ public class ReverseDifferences : DifferenceVisitor
     }
 
     /// <summary>
-    /// Changed, unchanged and any other kinds read the same from either side, so only Added and
-    /// Removed trade places.
+    /// Changed, unchanged and any other kinds read the same from either side, so only OnlyInSource and
+    /// OnlyInTarget trade places.
     /// </summary>
     private DifferenceType Reverse(DifferenceType input)
         => input switch

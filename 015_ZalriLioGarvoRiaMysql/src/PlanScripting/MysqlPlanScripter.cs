@@ -27,7 +27,6 @@ public class MysqlPlanScripter : PlanScripter
             new CreatePrimaryKeyScripter(),
             new DropPrimaryKeyScripter(),
             new CreateProcedureScripter(),
-            new AlterProcedureScripter(),
             new DropProcedureScripter(),
             new CreateTableScripter(),
             new AlterTableScripter(),

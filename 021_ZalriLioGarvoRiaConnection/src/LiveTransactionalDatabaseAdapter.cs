@@ -10,34 +10,23 @@ public class LiveTransactionalDatabaseAdapter(IDbConnection connection) : IDatab
     /// Commands run through the query path and commit; the placeholder row type only satisfies the
     /// generic parameter.
     /// </summary>
-    public Task ExecuteAsync(string sql) => this.RunSql<IDatabaseAdapter.PlaceholderDapperRow>(sql, t => t.Commit());
+    public Task ExecuteAsync(string sql) => this.RunSql(t => connection.QueryAsync<IDatabaseAdapter.PlaceholderDapperRow>(sql, transaction: t), t => t.Commit());
 
-    public Task<IEnumerable<T>> QueryAsync<T>(string sql) => this.RunSql<T>(sql, t => t.Rollback());
+    public Task<IEnumerable<T>> QueryAsync<T>(string sql) => this.RunSql(t => connection.QueryAsync<T>(sql, transaction: t), t => t.Rollback());
 
     /// <summary>
-    /// Rows are loaded into a table inside a transaction that is rolled back, so the returned reader
+    /// Rows are loaded into a table before the transaction is rolled back, so the returned reader
     /// stays usable after the transaction ends.
     /// </summary>
-    public Task<IDataReader> QueryReaderAsync(string sql)
+    public Task<IDataReader> QueryReaderAsync(string sql) => this.RunSql(t =>
     {
-        if (connection.State == ConnectionState.Closed)
-        {
-            connection.Open();
-        }
-
-        using var transaction = connection.BeginTransaction();
         var table = new DataTable();
-        using (var reader = connection.ExecuteReader(sql, transaction: transaction))
-        {
-            table.Load(reader);
-        }
-
-        transaction.Rollback();
-
+        using var reader = connection.ExecuteReader(sql, transaction: t);
+        table.Load(reader);
         return Task.FromResult<IDataReader>(table.CreateDataReader());
-    }
+    }, t => t.Rollback());
 
-    private async Task<IEnumerable<T>> RunSql<T>(string sql, Action<IDbTransaction> finishTransaction)
+    private async Task<TResult> RunSql<TResult>(Func<IDbTransaction, Task<TResult>> runQuery, Action<IDbTransaction> finishTransaction)
     {
         // Only a Closed connection is opened; other states are used as they are.
         if (connection.State == ConnectionState.Closed)
@@ -49,7 +38,7 @@ public class LiveTransactionalDatabaseAdapter(IDbConnection connection) : IDatab
 
         // Dapper buffers by default, so rows are fully read before the transaction ends; an
         // exception here skips finishTransaction and disposal rolls back.
-        var rows = await connection.QueryAsync<T>(sql, transaction: transaction);
+        var rows = await runQuery(transaction);
 
         finishTransaction(transaction);
 

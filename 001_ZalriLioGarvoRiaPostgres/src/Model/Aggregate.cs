@@ -34,9 +34,9 @@ public class Aggregate
         string transitionFunctionNamespace, string transitionFunctionName,
         string stateTypeNamespace, string stateTypeName)
     {
-        // Single() allows exactly one argument type; an empty array or more than one throws. For
+        // Argument types are joined with commas; an empty array gives an empty argument list. For
         // example, name "sum" with ["int4"] gives "sum(int4)".
-        var nameIncludingArgs = $"{name}({argTypeNames.Single()})";
+        var nameIncludingArgs = $"{name}({string.Join(",", argTypeNames)})";
 
         var aggregateName = new ObjectName(aggregateNamespace, nameIncludingArgs);
 

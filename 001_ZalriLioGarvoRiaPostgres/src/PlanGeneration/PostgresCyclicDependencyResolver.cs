@@ -157,8 +157,8 @@ public class PostgresCyclicDependencyResolver : ICyclicDependencyResolver
 
         // Earlier prerequisites now precede the sequence drop, which runs last.
         graph.AlwaysAddEdgeRange(tableOrParentColumnIncomingEdgeSteps.Select(x => new Edge<PlanStep>(x, sequenceStep)));
-        // Steps that followed the sequence now follow the ownership alter, the first step of the
+        // Steps that followed the sequence now follow the sequence drop, the last step of the
         // new chain.
-        graph.AlwaysAddEdgeRange(sequenceOutgoingEdgeSteps.Select(x => new Edge<PlanStep>(alterSequenceStep, x)));
+        graph.AlwaysAddEdgeRange(sequenceOutgoingEdgeSteps.Select(x => new Edge<PlanStep>(sequenceStep, x)));
     }
 }

@@ -36,7 +36,7 @@ namespace ZalriLio.GarvoRia.Postgres.PlanScripting
 
             // The source object is rebuilt from the owner difference so its name and formatted
             // owner can be read.
-            var sourceDomain = ownerDifference.ReconstructSourceObject().AsEnum();
+            var sourceDomain = ownerDifference.ReconstructSourceObject().AsDomain();
 
             yield return $"ALTER DOMAIN {sourceDomain.Name.Escaped()} OWNER TO {sourceDomain.FormattedOwner};";
         }

@@ -33,7 +33,7 @@ namespace ZalriLio.GarvoRia.Postgres.PlanScripting
             // keyword is added only for constraint triggers.
             return $"CREATE {(orReplace ? "OR REPLACE " : "")}{(trigger.IsConstraintTrigger ? "CONSTRAINT " : "")}TRIGGER {trigger.Name.Escaped()}\n" +
                    $"{trigger.Timing} {eventsClause}\n" +
-                   $"ON {trigger.TableOrViewName.Escaped()}{OptionalString.OptionalLine($"DEFERRABLE {trigger.DeferrableType}")}{OptionalString.OptionalLine($"REFERENCING OLD TABLE AS {trigger.OldTableReference}")}{OptionalString.OptionalLine($"REFERENCING NEW TABLE AS {trigger.NewTableReference}")}\n" +
+                   $"ON {trigger.TableOrViewName.Escaped()}{OptionalString.OptionalLine($"DEFERRABLE {trigger.DeferrableType}")}{OptionalString.OptionalLine($"REFERENCING OLD TABLE AS {trigger.OldTableReference}")}{(trigger.OldTableReference == null ? OptionalString.OptionalLine($"REFERENCING NEW TABLE AS {trigger.NewTableReference}") : OptionalString.OptionalLine($"NEW TABLE AS {trigger.NewTableReference}"))}\n" +
                    $"FOR EACH {trigger.Level}{OptionalString.OptionalLine($"WHEN ({trigger.WhenCondition})")}\n" +
                    $"EXECUTE PROCEDURE {functionClause};";
 

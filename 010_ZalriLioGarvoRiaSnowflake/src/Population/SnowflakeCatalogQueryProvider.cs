@@ -23,7 +23,8 @@ WHERE
 FROM
    information_schema.tables
 WHERE
-   table_schema != 'INFORMATION_SCHEMA';";
+   table_schema != 'INFORMATION_SCHEMA'
+   AND table_type != 'VIEW';";
     }
 
     /// <summary>
@@ -39,6 +40,10 @@ WHERE
 FROM
    information_schema.columns
 WHERE
-   table_schema != 'INFORMATION_SCHEMA';";
+   table_schema != 'INFORMATION_SCHEMA'
+ORDER BY
+   table_schema,
+   table_name,
+   ordinal_position;";
     }
 }

@@ -418,7 +418,7 @@ internal sealed class RebuildPlanGenerator(
         // them changes which rebuild wins when two decisions for the same object collide.
         var type = left.Type > right.Type ? left.Type : right.Type;
         var reason = MergeReasons(left.Because, right.Because);
-        return new RebuildDecision(type, reason);
+        return new RebuildDecision(type, reason, left.BindTarget ?? right.BindTarget);
     }
 
     /// <summary>

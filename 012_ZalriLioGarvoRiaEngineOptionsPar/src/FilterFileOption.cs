@@ -66,6 +66,13 @@ public class FilterFileOption : IEngineOption<Filter>
             error = (ex.ErrorCode, ex.SensitiveMessage);
             return false;
         }
+        catch (Exception e)
+        {
+            result = null;
+            error = (ErrorCode.InvalidFilterFile,
+                $"Failed to parse filter file: {e.Message}");
+            return false;
+        }
 
         error = null;
         return true;

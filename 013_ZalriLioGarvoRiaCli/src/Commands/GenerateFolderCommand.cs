@@ -41,7 +41,7 @@ public class GenerateFolderCommand : RgCommand
             var engine = EngineBuilder.Build(logger, engineName);
 
             var genericOptions = CommonOptions.ParseGenericOptions(option);
-            var file = await engine.ModelFile(modelPath, GenericOptions.Default);
+            var file = await engine.ModelFile(modelPath, genericOptions);
             var scriptCollection = await engine.GenerateFolder(file, genericOptions, progress);
 
             foreach (var (scriptName, contents) in scriptCollection.Scripts)

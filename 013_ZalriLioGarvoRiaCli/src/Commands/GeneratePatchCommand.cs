@@ -110,7 +110,10 @@ public class GeneratePatchCommand : RgCommand
         // "<tmp>/Tables" is created.
         static string GetOrCreateDirectory(TempFolder outputFolder, string scriptName)
         {
-            string fileName = Path.Combine(outputFolder.Path, scriptName);
+            string root = Path.TrimEndingDirectorySeparator(Path.GetFullPath(outputFolder.Path));
+            string fileName = Path.GetFullPath(Path.Combine(root, scriptName));
+            if (!fileName.StartsWith(root + Path.DirectorySeparatorChar, StringComparison.Ordinal))
+                throw new InvalidOperationException($"Generated script path is outside the output folder: {scriptName}");
             string? directory = Path.GetDirectoryName(fileName);
             if (directory != null)
                 Directory.CreateDirectory(directory);

@@ -64,7 +64,12 @@ public class PlanStepGraph
 
     public void AlwaysAddEdgeRange(IEnumerable<Edge<PlanStep>> steps)
     {
-        _underlying.AddEdgeRange(steps);
+        var edges = steps.ToArray();
+        _underlying.AddEdgeRange(edges);
+        foreach (var edge in edges)
+        {
+            _addedEdges.Add((edge.Source, edge.Target));
+        }
     }
 
     /// <summary>

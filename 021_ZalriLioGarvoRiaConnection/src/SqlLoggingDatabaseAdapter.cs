@@ -17,8 +17,9 @@ public class SqlLoggingDatabaseAdapter : IDatabaseAdapter
 
     public Task ExecuteAsync(string sql)
     {
-        // Routes through QueryAsync so executed statements are logged exactly once.
-        return QueryAsync<IDatabaseAdapter.PlaceholderDapperRow>(sql);
+        // Logs executed statements exactly once before running them on the wrapped adapter.
+        _logger.LogSupportInfoForRg($"Executing Sql: \"{sql}\"");
+        return _databaseAdapter.ExecuteAsync(sql);
     }
 
     public Task<IDataReader> QueryReaderAsync(string sql)

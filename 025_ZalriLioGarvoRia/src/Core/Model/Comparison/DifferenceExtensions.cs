@@ -51,7 +51,9 @@ public static class DifferenceExtensions
                     .ToArray())),
             DatabaseObjectPropertyDifference spd => new DatabaseObjectProperty(spd.ReconstructSourceObject()!),
             PropertyBagDifference spd => new PropertyBag(
-                new PropertyDictionary(spd.Properties.ToDictionary(property => property.Key,
+                new PropertyDictionary(spd.Properties
+                    .Where(property => property.Value.DifferenceType != DifferenceType.TargetOnly)
+                    .ToDictionary(property => property.Key,
                     property => ReconstructSourceProperty(property.Value)))),
             PropertyArrayDifference spd => new PropertyArray(spd.Members.Where(x => x.DifferenceType != DifferenceType.TargetOnly)
                 .Select(ReconstructSourceProperty).ToArray())
@@ -94,7 +96,9 @@ public static class DifferenceExtensions
                     .ToArray())),
             DatabaseObjectPropertyDifference spd => new DatabaseObjectProperty(spd.ReconstructTargetObject()!),
             PropertyBagDifference spd => new PropertyBag(
-                new PropertyDictionary(spd.Properties.ToDictionary(property => property.Key,
+                new PropertyDictionary(spd.Properties
+                    .Where(property => property.Value.DifferenceType != DifferenceType.SourceOnly)
+                    .ToDictionary(property => property.Key,
                     property => ReconstructTargetProperty(property.Value)))),
             PropertyArrayDifference spd => new PropertyArray(spd.Members.Where(x => x.DifferenceType != DifferenceType.SourceOnly)
                 .Select(ReconstructTargetProperty).ToArray())

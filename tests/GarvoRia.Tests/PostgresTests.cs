@@ -18,6 +18,10 @@ public class PostgresTests
         CREATE VIEW shop.happy_customers AS SELECT id, name FROM shop.customer WHERE mood = 'happy';
         CREATE TABLE shop."Order ""Notes""" ("Text" text, id integer REFERENCES shop.orders (id));
         CREATE FUNCTION shop.order_count(c integer) RETURNS bigint LANGUAGE sql AS $$ SELECT count(*) FROM shop.orders WHERE customer_id = c $$;
+        CREATE FUNCTION shop.audit() RETURNS trigger LANGUAGE plpgsql AS $$ BEGIN RETURN NULL; END $$;
+        CREATE TRIGGER customer_audit AFTER UPDATE ON shop.customer REFERENCING OLD TABLE AS old_rows NEW TABLE AS new_rows
+            FOR EACH STATEMENT EXECUTE FUNCTION shop.audit();
+        CREATE AGGREGATE shop.replaced(text, text) (SFUNC = replace, STYPE = text);
         """";
 
     [Fact]
@@ -27,7 +31,7 @@ public class PostgresTests
         Servers.RunSql(original, Servers.PgUser, Servers.PgPassword, Schema);
         var model = Servers.Model(original, Servers.PgUser, Servers.PgPassword);
         var json = File.ReadAllText(model);
-        foreach (var type in new[] { "schema", "enum", "sequence", "table", "primaryKey", "foreignKey", "index", "view", "function" })
+        foreach (var type in new[] { "schema", "enum", "sequence", "table", "primaryKey", "foreignKey", "index", "view", "function", "trigger", "aggregate" })
             Assert.Contains($"\"objectType\":\"{type}\"", json);
 
         var empty = Cli.TempFile(Cli.Ok("model-default", "postgresql"));

@@ -34,10 +34,11 @@ public class SnowflakeTests
         var user = Servers.NewName("gvsf");
         Servers.RunSql(Servers.MariaDbUrl("mariadb", "mysql"), Servers.MariaDbUser, Servers.MariaDbPassword,
             $"CREATE USER '{user}'@'%' IDENTIFIED BY 'pw'; GRANT ALL ON `{user}\\_%`.* TO '{user}'@'%';");
-        RunScript(user, $"CREATE DATABASE {user}_a; CREATE TABLE {user}_a.t1 (id int, new_col int); CREATE DATABASE {user}_b; CREATE TABLE {user}_b.t2 (id int);");
+        RunScript(user, $"CREATE DATABASE {user}_a; CREATE TABLE {user}_a.t1 (id int, new_col int); CREATE VIEW {user}_a.t1_ids AS SELECT id FROM {user}_a.t1; CREATE DATABASE {user}_b; CREATE TABLE {user}_b.t2 (id int);");
         var wanted = Model(user);
         var json = File.ReadAllText(wanted);
         Assert.Contains($"{user}_b", json);
+        Assert.DoesNotContain("t1_ids", json);
         Assert.DoesNotContain("performance_schema", json, StringComparison.OrdinalIgnoreCase);
         Assert.DoesNotContain("information_schema", json, StringComparison.OrdinalIgnoreCase);
 

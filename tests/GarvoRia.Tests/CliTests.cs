@@ -95,5 +95,9 @@ public class CliTests
         Assert.Equal(3, missing.ExitCode);
         using var error = JsonDocument.Parse(missing.Err.Trim().Split('\n').Last());
         Assert.Equal("InputFileNotFound", error.RootElement.GetProperty("Error").GetProperty("ErrorNumberName").GetString());
+
+        var badFilter = Cli.Run("compare", Source, Target, "--option", "filter-file=" + Cli.TempFile("{\"version\": "), "--output", "json");
+        Assert.Equal(3, badFilter.ExitCode);
+        Assert.Contains("\"ErrorNumberName\":\"InvalidFilterFile\"", badFilter.Err);
     }
 }

@@ -1,6 +1,6 @@
 // Stands in for the plug-in engines GarvoRia.SqlCompareEngine (sqlserver, folder sce) and
 // GarvoRia.SchemaCompareOracle (oracle, folder sco), other products that are not rebuilt here.
-// DynamicEngineLoader (014) loads the assembly, finds this single ICompareEngine and constructs
+// DynamicEngineLoader (EngineBuilder) loads the assembly, finds this single ICompareEngine and constructs
 // it with the logger. The engine id comes from the build (AssemblyMetadata "EngineId", see
 // PluginEngines.csproj). The stand-in answers GetMetadata and ModelDefault (the model of an empty
 // database of its engine) and refuses every other operation with an RgcException.

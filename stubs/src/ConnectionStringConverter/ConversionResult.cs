@@ -1,6 +1,6 @@
 // Stands in for the maker's outside library ZalriLio.ConnectionStringConverter (not served):
-// only the members garvoria calls, written from its callers (019 EngineShared/ConnectionStrings,
-// 001 PostgresDatabaseAdapterFactory).
+// only the members garvoria calls, written from its callers (EngineShared/ConnectionStrings,
+// PostgresDatabaseAdapterFactory).
 namespace ZalriLio.ConnectionStringConverter;
 
 public enum ConversionErrorType

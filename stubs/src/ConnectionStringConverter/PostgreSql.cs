@@ -1,6 +1,6 @@
 // Stands in for the maker's outside library ZalriLio.ConnectionStringConverter (not served):
 // the PostgreSQL JDBC URL -> Npgsql connection string conversion that
-// 001 PostgresDatabaseAdapterFactory calls, written from that caller.
+// PostgresDatabaseAdapterFactory calls, written from that caller.
 using System.Net;
 using Npgsql;
 

@@ -1,8 +1,0 @@
-using ZalriLio.GarvoRia.Api;
-
-namespace ZalriLio.GarvoRia.DbSpecificInterfaces;
-
-public interface IEscalationDecider
-{
-    bool ShouldEscalate(DatabaseObjectPropertyDifference parentDifference, DatabaseObjectPropertyDifference childDifference, EscalationDecisionContext context);
-}

@@ -9,6 +9,7 @@ public interface IPlanScripter
 {
     /// <summary>
     /// Turns a step into a collection of one or more SQL statements...
+    /// One step can yield several script strings, or none.
     /// </summary>
     /// <param name="step">The step to be scripted...</param>
     /// <param name="context">The scripting context, including the schemas of the intended comparands</param>

@@ -21,7 +21,7 @@ internal sealed class AlterCompositeTypeFieldScripter : ObjectScripter<AlterStep
 
     protected override IEnumerable<string> Sql(AlterStep alter, PlanScriptingContext context)
     {
-        var (table, fieldName) = alter.ObjectDifference.TargetReference.Split(
+        var (compositeType, fieldName) = alter.ObjectDifference.TargetReference.Split(
             PostgresObjectTypes.OTCompositeType,
             PostgresObjectTypes.OTField);
         // A missing "type" entry throws here, so every alter step for a field must carry a type
@@ -44,6 +44,6 @@ internal sealed class AlterCompositeTypeFieldScripter : ObjectScripter<AlterStep
         // both produce identical text.
         var commands = alterations.Distinct().Select(x => $"ALTER ATTRIBUTE {fieldName.Escaped()} {x}");
 
-        yield return $"ALTER TYPE {table.Escaped()} {string.Join(", ", commands)};";
+        yield return $"ALTER TYPE {compositeType.Escaped()} {string.Join(", ", commands)};";
     }
 }

@@ -24,9 +24,9 @@ namespace ZalriLio.GarvoRia.Postgres.PlanScripting
         {
             // Separates the owner difference from all other differences so each can be checked on
             // its own.
-            var (ownerDifference, restOfTheOwl) = step.ObjectDifference.SplitDifferences("owner");
+            var (ownerDifference, otherDifferences) = step.ObjectDifference.SplitDifferences("owner");
 
-            FailIf(restOfTheOwl.DifferenceType != DifferenceType.Equal,
+            FailIf(otherDifferences.DifferenceType != DifferenceType.Equal,
                 "Domain types other than owner changes should have caused a rebuild.");
 
             // If only non-owner properties were Equal and the owner is unchanged too, no statement

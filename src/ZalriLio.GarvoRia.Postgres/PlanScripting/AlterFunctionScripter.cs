@@ -22,12 +22,12 @@ internal sealed class AlterFunctionScripter : ObjectScripter<AlterStep>
     protected override IEnumerable<string> Sql(AlterStep step, PlanScriptingContext context)
     {
         // Owner changes are split off because CREATE OR REPLACE does not set ownership.
-        var (ownerDifference, sourceDifference) = step.ObjectDifference.SplitDifferences(
-            (PropertyName)"owner"
+        var (ownerDifference, definitionDifference) = step.ObjectDifference.SplitDifferences(
+            "owner"
         );
         var sourceObject = step.ObjectDifference.ReconstructSourceObject().AsFunction();
         // Any non-owner difference rewrites the whole definition with OR REPLACE.
-        if (sourceDifference.DifferenceType != DifferenceType.Equal)
+        if (definitionDifference.DifferenceType != DifferenceType.Equal)
             yield return CreateFunctionScripter.Sql(sourceObject, true);
         if (ownerDifference.DifferenceType != DifferenceType.Equal)
             yield return CreateFunctionScripter.AlterOwner(sourceObject);

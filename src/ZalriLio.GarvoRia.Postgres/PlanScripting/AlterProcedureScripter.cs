@@ -21,19 +21,19 @@ public class AlterProcedureScripter : ObjectScripter<AlterStep>
     protected override IEnumerable<string> Sql(AlterStep step, PlanScriptingContext context)
     {
         var (ownerDifference, definitionDifference) = step.ObjectDifference.SplitDifferences("owner");
-        var originalProcedure = step.ObjectDifference.ReconstructSourceObject().AsProcedure();
+        var sourceProcedure = step.ObjectDifference.ReconstructSourceObject().AsProcedure();
 
         // Any non-owner change is applied by CREATE OR REPLACE with the full source definition
         // rather than by piecemeal ALTERs.
         if (definitionDifference.DifferenceType is not DifferenceType.Equal)
         {
-            yield return CreateProcedureScripter.Sql(originalProcedure, true);
+            yield return CreateProcedureScripter.Sql(sourceProcedure, true);
         }
 
         // Ownership comes after the replace so it applies to the definition just written.
         if (ownerDifference.DifferenceType is not DifferenceType.Equal)
         {
-            yield return CreateProcedureScripter.AlterOwner(originalProcedure);
+            yield return CreateProcedureScripter.AlterOwner(sourceProcedure);
         }
     }
 }

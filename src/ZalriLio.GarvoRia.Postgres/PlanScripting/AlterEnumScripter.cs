@@ -25,7 +25,7 @@ public class AlterEnumScripter : ObjectScripter<AlterStep>
         // Separates the owner property from every other difference so each can be checked on its
         // own.
         var (ownerDifference, valuesDifference) = step.ObjectDifference.SplitDifferences(
-            (PropertyName)"owner"
+            "owner"
         );
         // Any non-owner change, such as to the values, must already have been planned as a drop
         // and recreate; reaching here with one is an internal error.

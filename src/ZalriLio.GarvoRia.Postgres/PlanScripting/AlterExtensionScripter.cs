@@ -41,7 +41,7 @@ internal sealed class AlterExtensionScripter : ObjectScripter<AlterStep>
             "version" => $"ALTER EXTENSION {name.Escaped()} "
                          + $"UPDATE TO {ScriptingHelpers.EscapeStringLiteral(prop.ValueInSource.String)};",
             "schema" => $"ALTER EXTENSION {name.Escaped()} "
-                        + $"SET SCHEMA {((Property)prop.ValueInSource).AsObjectName().Escaped()};",
+                        + $"SET SCHEMA {prop.ValueInSource.AsObjectName().Escaped()};",
             _ => throw RgcAssertions.UnhandledException(SensitiveString.From($"Unhandled extension property {key}"))
         };
     }

@@ -37,11 +37,10 @@ internal class CreateProcedureScripter : ObjectScripter<CreateStep>
     public static string Sql(Procedure procedure, bool orReplace)
     {
         var name = procedure.Name;
-        var procedureStatement =
+        return
             $@"CREATE {(orReplace ? "OR REPLACE " : "")}PROCEDURE {name.Escaped()}({Args(procedure.Arguments, true)})
 LANGUAGE {procedure.Language}
 AS $_${procedure.Text}$_$;";
-        return procedureStatement;
     }
 
     /// <summary>

@@ -17,7 +17,6 @@ internal sealed class DropProcedureScripter : ObjectScripter<DropStep>
     {
         // The name is formatted as a function name, which presumably carries the signature so a
         // drop targets one overload.
-        var procedureStatement = "DROP PROCEDURE " + step.ToDrop.FullName.FormatFunctionName() + ";";
-        return new[] { procedureStatement };
+        return new[] { "DROP PROCEDURE " + step.ToDrop.FullName.FormatFunctionName() + ";" };
     }
 }

@@ -16,7 +16,6 @@ internal class DropSequenceScripter : ObjectScripter<DropStep>
 
     protected override IEnumerable<string> Sql(DropStep step, PlanScriptingContext context)
     {
-        var dbObject = step.ToDrop;
-        yield return "DROP SEQUENCE " + dbObject.FullName.Escaped() + ";";
+        yield return "DROP SEQUENCE " + step.ToDrop.FullName.Escaped() + ";";
     }
 }

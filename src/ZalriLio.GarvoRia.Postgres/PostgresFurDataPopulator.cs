@@ -58,13 +58,13 @@ public class PostgresFurDataPopulator : IFurDataPopulator
     
     private static void AddProcedureFacts(IDictionary<string, string> facts, Database database)
     {
-        var functions = database.Objects.Where(x => x.ObjectType == PostgresObjectTypes.OTProcedure)
+        var procedures = database.Objects.Where(x => x.ObjectType == PostgresObjectTypes.OTProcedure)
             .Select(x => x.AsProcedure()).ToArray();
 
-        if (functions.Any())
+        if (procedures.Any())
         {
-            AddStatistics(facts, functions.Select(x => x.Text.Length), "procedure-text-size");
-            AddStatistics(facts, functions.Select(x => x.Arguments.Length), "procedure-arg-count");
+            AddStatistics(facts, procedures.Select(x => x.Text.Length), "procedure-text-size");
+            AddStatistics(facts, procedures.Select(x => x.Arguments.Length), "procedure-arg-count");
         }
     }
     

@@ -25,7 +25,7 @@ public class PostgresObjectToFilenameMapper : IObjectToFilenameMapper
         var schemaName = obj.FullName.Last().Parts.First();
         var objectName = obj.FullName.Last().Parts.Last();
         var type = obj.ObjectType;
-        bool shouldWriteSchema = true;
+        bool exportFile = true;
         
         // extensions + schemas are all top level, so the file containing the object export needs to be at most 1 level deep 
         if (type == PostgresObjectTypes.OTExtension)
@@ -55,7 +55,7 @@ public class PostgresObjectToFilenameMapper : IObjectToFilenameMapper
             typeToUse = PostgresObjectTypes.OTTable;
             var fk = obj.AsForeignKey();
             objectName = fk.Table.Parts.Last();
-            shouldWriteSchema = false;
+            exportFile = false;
         }
 
         if (type == PostgresObjectTypes.OTIndex)
@@ -64,7 +64,7 @@ public class PostgresObjectToFilenameMapper : IObjectToFilenameMapper
             typeToUse = PostgresObjectTypes.OTTable;
             var index = obj.AsIndex();
             objectName = index.Table.Parts.Last();
-            shouldWriteSchema = false;
+            exportFile = false;
         }
         
         if (type == PostgresObjectTypes.OTTrigger)
@@ -73,11 +73,11 @@ public class PostgresObjectToFilenameMapper : IObjectToFilenameMapper
             typeToUse = PostgresObjectTypes.OTTable;
             var trigger = obj.AsTrigger();
             objectName = trigger.TableOrViewName.Parts.Last();
-            shouldWriteSchema = false;
+            exportFile = false;
         }
 
         // The dictionary holds only top-level types, so any other type not redirected to a table
         // above throws KeyNotFoundException here.
-        return (shouldWriteSchema, $"{schemaName}/{FolderNamesByObjectType[typeToUse ?? type]}/{objectName}");
+        return (exportFile, $"{schemaName}/{FolderNamesByObjectType[typeToUse ?? type]}/{objectName}");
     }
 }

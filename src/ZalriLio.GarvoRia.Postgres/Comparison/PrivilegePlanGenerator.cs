@@ -130,13 +130,13 @@ internal class PrivilegePlanGenerator : IPlanGenerator
 
         // A rename counts as a change even when no other property differs, so the alter step must
         // survive.
-        var canAlterObject =
+        var isRenamed =
             DatabaseComparer.CalculateNameDiff(alterStep.ObjectDifference.SourceReference,
                     alterStep.ObjectDifference.TargetReference)
                 .DifferenceType !=
             DifferenceType.Equal;
 
-        if (objectDifferenceWithoutPrivileges.DifferenceType == DifferenceType.Equal && !canAlterObject)
+        if (objectDifferenceWithoutPrivileges.DifferenceType == DifferenceType.Equal && !isRenamed)
         {
             return null;
         }
@@ -215,7 +215,7 @@ internal class PrivilegePlanGenerator : IPlanGenerator
             var targetDatabaseObject = objectDifference.ReconstructTargetObject();
 
 
-            privilegeObject = privilegeObject = Privilege.Build(
+            privilegeObject = Privilege.Build(
                 granteeProperty.AsString(),
                 targetDatabaseObject,
                 privilegeTypesFromTarget);

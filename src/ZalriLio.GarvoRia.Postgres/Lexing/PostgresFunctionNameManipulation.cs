@@ -16,10 +16,10 @@ public static class PostgresFunctionNameManipulation
     {
         var (functionNameWithoutArgs, arguments) = SplitFunctionName(function);
 
-        var trimIdentifier = string.Join(", ", arguments.Select(x => x.ToString()));
+        var argumentList = string.Join(", ", arguments.Select(x => x.ToString()));
         var name = functionNameWithoutArgs.Escaped(false);
 
-        return $"{name}({trimIdentifier})";
+        return $"{name}({argumentList})";
     }
 
     public static (ObjectName functionName, TypeName[] arguments) SplitFunctionName(ObjectReference function) => SplitFunctionName(function.Single());
@@ -32,9 +32,9 @@ public static class PostgresFunctionNameManipulation
     public static (ObjectName functionName, TypeName[] arguments) SplitFunctionName(ObjectName name)
     {
         var nameWithoutArgs = name.Parts.SkipLast(1);
-        var arguments = name.Parts.Last();
+        var nameWithArguments = name.Parts.Last();
 
-        var tok = new PostgresTokenConsumer(Lex(arguments));
+        var tok = new PostgresTokenConsumer(Lex(nameWithArguments));
         var object_name = tok.ConsumeObjectName();
         tok.ConsumeLParen();
         var args = new List<TypeName>();

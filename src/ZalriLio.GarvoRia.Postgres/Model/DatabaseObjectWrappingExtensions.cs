@@ -28,15 +28,15 @@ public static class DatabaseObjectWrappingExtensions
     /// Matches only a table-then-column full name, so a composite-type field is not treated as a
     /// table column.
     /// </summary>
-    public static bool TryAsColumn(this DatabaseObject obj, [NotNullWhen(true)] out TableColumn? table)
+    public static bool TryAsColumn(this DatabaseObject obj, [NotNullWhen(true)] out TableColumn? column)
     {
         if (obj.FullName.Matches(new[] { PostgresObjectTypes.OTTable, PostgresObjectTypes.OTColumn }))
         {
-            table = new TableColumn(obj);
+            column = new TableColumn(obj);
             return true;
         }
 
-        table = null;
+        column = null;
         return false;
     }
 

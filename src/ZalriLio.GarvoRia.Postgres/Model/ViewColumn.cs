@@ -21,8 +21,8 @@ public class ViewColumn
 
     public static DatabaseObject Build(string name, ObjectName type)
     {
-        var (typeSchema, typeName) = TypeModelUtils.SplitFormattedTypeName(type);
-        return Build(name, typeSchema, typeName);
+        var (typeName, typeSchema) = TypeModelUtils.SplitFormattedTypeName(type);
+        return Build(name, typeName, typeSchema);
     }
 
     /// <summary>

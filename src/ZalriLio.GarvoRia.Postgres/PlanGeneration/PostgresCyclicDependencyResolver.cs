@@ -80,7 +80,7 @@ public class PostgresCyclicDependencyResolver : ICyclicDependencyResolver
         }
         // Dependencies are captured before the vertex is removed, because removing it also removes
         // its edges; the other member of the cycle is excluded so it is not re-linked to itself.
-        var tableOrParentColumnIncomingEdgeSteps = graph.StepsToDoBefore(sequenceStep).Except([tableOrParentColumnStep]);
+        var sequenceIncomingEdgeSteps = graph.StepsToDoBefore(sequenceStep).Except([tableOrParentColumnStep]);
         var sequenceOutgoingEdgeSteps = graph.StepsToDoAfter(sequenceStep).Except([tableOrParentColumnStep]);
         
         graph.RemoveVertex(sequenceStep);
@@ -113,7 +113,7 @@ public class PostgresCyclicDependencyResolver : ICyclicDependencyResolver
         graph.AlwaysAddEdge(tableOrParentColumnStep, alterSequenceStep);
         
         // Whatever had to run before the original sequence step now runs before the new create.
-        graph.AlwaysAddEdgeRange(tableOrParentColumnIncomingEdgeSteps.Select(x => new Edge<PlanStep>(x, createSequenceStep)));
+        graph.AlwaysAddEdgeRange(sequenceIncomingEdgeSteps.Select(x => new Edge<PlanStep>(x, createSequenceStep)));
         // Whatever had to run after the sequence now waits for the ownership alter, so it still
         // sees the sequence fully set up.
         graph.AlwaysAddEdgeRange(sequenceOutgoingEdgeSteps.Select(x => new Edge<PlanStep>(alterSequenceStep, x)));
@@ -134,7 +134,7 @@ public class PostgresCyclicDependencyResolver : ICyclicDependencyResolver
         {
             stepsByType.TryGetValue(PostgresObjectTypes.OTColumn, out tableOrParentColumnStep);
         }
-        var tableOrParentColumnIncomingEdgeSteps =
+        var sequenceIncomingEdgeSteps =
             graph.StepsToDoBefore(sequenceStep).Except([tableOrParentColumnStep]);
         var sequenceOutgoingEdgeSteps = graph.StepsToDoAfter(sequenceStep).Except([tableOrParentColumnStep]);
 
@@ -156,7 +156,7 @@ public class PostgresCyclicDependencyResolver : ICyclicDependencyResolver
         graph.AlwaysAddEdge(tableOrParentColumnStep, sequenceStep);
 
         // Earlier prerequisites now precede the sequence drop, which runs last.
-        graph.AlwaysAddEdgeRange(tableOrParentColumnIncomingEdgeSteps.Select(x => new Edge<PlanStep>(x, sequenceStep)));
+        graph.AlwaysAddEdgeRange(sequenceIncomingEdgeSteps.Select(x => new Edge<PlanStep>(x, sequenceStep)));
         // Steps that followed the sequence now follow the sequence drop, the last step of the
         // new chain.
         graph.AlwaysAddEdgeRange(sequenceOutgoingEdgeSteps.Select(x => new Edge<PlanStep>(sequenceStep, x)));

@@ -531,7 +531,7 @@ public class PostgresDependenciesCalculator : IDependenciesCalculator
         List<Dependency> depList = result[extension.Reference];
 
         // The extension is created after the schema it is installed into. It is not made to depend
-        // on other extensions, since line 108 excludes it.
+        // on other extensions, since MakeSchemaObjectsDependOnAllExtensions excludes it.
         ObjectReference schemaRef = new(PostgresObjectTypes.OTSchema, extension.Schema);
         depList.Add(new Dependency(DependencyType.RequiresToBeCreatedBeforehand, schemaRef));
     }
@@ -546,14 +546,14 @@ public class PostgresDependenciesCalculator : IDependenciesCalculator
         }
     }
 
-    private static ObjectReference? ResolveUdtName(ObjectName returnType, Dictionary<ObjectName, DatabaseObject[]> udtsLookup)
+    private static ObjectReference? ResolveUdtName(ObjectName typeName, Dictionary<ObjectName, DatabaseObject[]> udtsLookup)
     {
         // A name with no entry is treated as a built-in or external type and adds no dependency.
-        if (udtsLookup.TryGetValue(returnType, out DatabaseObject[]? udts))
+        if (udtsLookup.TryGetValue(typeName, out DatabaseObject[]? udts))
         {
             if (udts.Length != 1)
             {
-                throw RgcAssertions.UnhandledException(SensitiveString.From($"Expected exactly one UDT in the model to match name {returnType}, but found {SensitiveString.KnownSafe(udts.Length)}"));
+                throw RgcAssertions.UnhandledException(SensitiveString.From($"Expected exactly one UDT in the model to match name {typeName}, but found {SensitiveString.KnownSafe(udts.Length)}"));
             }
 
             return udts[0].FullName;

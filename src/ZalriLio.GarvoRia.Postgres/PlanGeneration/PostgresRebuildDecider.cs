@@ -93,10 +93,10 @@ public class PostgresRebuildDecider : BaseRebuildDecider
     /// Unchanged properties are ignored, so a difference with no changed properties counts as
     /// alterable.
     /// </summary>
-    private static bool ContainsDifferencesOnlyToAlterableProperties(DatabaseObjectPropertyDifference difference, IEnumerable<string> alterableEnumProperties)
+    private static bool ContainsDifferencesOnlyToAlterableProperties(DatabaseObjectPropertyDifference difference, IEnumerable<string> alterableProperties)
     {
         return difference.Properties.Where(diffEntry => diffEntry.Value.DifferenceType != DifferenceType.Equal)
-            .All(diffEntry => alterableEnumProperties.Contains(diffEntry.Key.Name));
+            .All(diffEntry => alterableProperties.Contains(diffEntry.Key.Name));
     }
 
     public override RebuildDecision RequiresRebuild(DatabaseObjectPropertyDifference consumerObjectDiff, Dependency dependency,

@@ -36,7 +36,7 @@ internal static class UserDefinedTypePopulation
                     ? PrivilegeFromCatalog.FromAclFormat(privileges, owner, false)?.ToArray()
                     : null;
 
-            var instancePrivileges = featureFlags.PostgresPrivileges ? owner : null;
+            var selectedOwner = featureFlags.PostgresPrivileges ? owner : null;
 
             // Only domains ('d') and enums ('e') become objects; rows of any other type kind are
             // dropped without error.
@@ -50,11 +50,11 @@ internal static class UserDefinedTypePopulation
                         // The catalog reports the database default collation as the quoted name
                         // "default"; it becomes null so the domain carries no explicit collation.
                         var collation = typCollName == "\"default\"" ? null : typCollName;
-                        objects.Add(Domain.Build(nspName, name, baseType, collation, formattedPrivileges, instancePrivileges));
+                        objects.Add(Domain.Build(nspName, name, baseType, collation, formattedPrivileges, selectedOwner));
                         break;
                     }
                 case 'e':
-                    objects.Add(Model.Enum.Build(nspName, name, enumvalues, formattedPrivileges, instancePrivileges));
+                    objects.Add(Model.Enum.Build(nspName, name, enumvalues, formattedPrivileges, selectedOwner));
                     break;
             }
         }

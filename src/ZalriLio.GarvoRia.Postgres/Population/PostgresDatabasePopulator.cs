@@ -27,7 +27,7 @@ public class PostgresDatabasePopulator : IDatabasePopulator
 		var serverInfo = await GetEngineVersion(adapter);
 		// server_version_num packs the version into one integer, e.g. 9.6.3 reads as 90603 and
 		// 14.4 as 140004, so anything below 90000 predates 9.0 and is rejected.
-		if (serverInfo.VersionNumber < 90000)
+		if (serverInfo.VersionNumber < PostgresVersions.vEarliestSupported)
 			throw new RgcException(ErrorCode.UnsupportedDatabaseVersion, SensitiveString.KnownSafe($"Postgres version unsupported: {serverInfo}"));
 
 		// The version check must come first because the provider is chosen from the same number
@@ -76,22 +76,22 @@ public class PostgresDatabasePopulator : IDatabasePopulator
 	{
 		// This repeats the check in Populate so the method also rejects old versions when called
 		// on its own.
-		if (engineVersion < 90000)
+		if (engineVersion < PostgresVersions.vEarliestSupported)
 			throw new RgcException(ErrorCode.UnsupportedDatabaseVersion, SensitiveString.KnownSafe($"Postgres version unsupported: {engineVersion}"));
 
 		// Each bound is the top of a major version, e.g. 109999 for 10. Every 9.x minor shares one
 		// provider, and 150000 and above all use the 15 provider.
-		if (engineVersion <= 99999)
+		if (engineVersion <= PostgresVersions.v9_MAX)
 			return new Postgres9CatalogQueryProvider();
-		else if (engineVersion <= 109999)
+		else if (engineVersion <= PostgresVersions.v10_MAX)
 			return new Postgres10CatalogQueryProvider();
-		else if (engineVersion <= 119999)
+		else if (engineVersion <= PostgresVersions.v11_MAX)
 			return new Postgres11CatalogQueryProvider();
-		else if (engineVersion <= 129999)
+		else if (engineVersion <= PostgresVersions.v12_MAX)
 			return new Postgres12CatalogQueryProvider();
-		else if (engineVersion <= 139999)
+		else if (engineVersion <= PostgresVersions.v13_MAX)
 			return new Postgres13CatalogQueryProvider();
-		else if (engineVersion <= 149999)
+		else if (engineVersion <= PostgresVersions.v14_MAX)
 			return new Postgres14CatalogQueryProvider();
 		else
 			return new Postgres15CatalogQueryProvider();

@@ -156,7 +156,6 @@ public static class PostgresTypeNameParser
     public static TypeName Parse(string input)
     {
         var consumer = new PostgresTokenConsumer(PostgresLexing.Lex(input));
-        var tn = consumer.ConsumeTypeName();
-        return tn;
+        return consumer.ConsumeTypeName();
     }
 }

@@ -46,7 +46,7 @@ public class Collation
     {
         // Null settings are left out rather than stored as empty, so a getter returns null for any
         // setting not supplied here.
-        return (DatabaseObject)ZalriLio.GarvoRia.Model.Build.DbObject(PostgresObjectTypes.OTCollation, new ObjectName(new[] { @namespace, name }))
+        return ZalriLio.GarvoRia.Model.Build.DbObject(PostgresObjectTypes.OTCollation, new ObjectName(new[] { @namespace, name }))
             .WithPropertyIfNotNull((PropertyName)"provider", provider?.AsProperty())
             .WithPropertyIfNotNull((PropertyName)"lc_collate", lcCollate?.AsProperty())
             .WithPropertyIfNotNull((PropertyName)"lc_ctype", lcType?.AsProperty())

@@ -46,7 +46,7 @@ public class CompositeType
     {
         // Fields are stored as a nested object collection; the Fields getter rebuilds a
         // CompositeTypeField wrapper for each one on every call.
-        return (DatabaseObject)ZalriLio.GarvoRia.Model.Build.DbObject(PostgresObjectTypes.OTCompositeType, new ObjectName(new[] { @namespace, name })).
+        return ZalriLio.GarvoRia.Model.Build.DbObject(PostgresObjectTypes.OTCompositeType, new ObjectName(new[] { @namespace, name })).
             WithCollection((PropertyName)"fields", fields).
             WithFormattedOwner(owner).
             WithPrivileges(privileges);

@@ -39,7 +39,7 @@ public class CompositeTypeField
     /// </summary>
     public static DatabaseObject Build(string name, string formattedTypeName, string? collation)
     {
-        return (DatabaseObject)ZalriLio.GarvoRia.Model.Build.DbObject(PostgresObjectTypes.OTField, new ObjectName(new[] { name })).
+        return ZalriLio.GarvoRia.Model.Build.DbObject(PostgresObjectTypes.OTField, new ObjectName(new[] { name })).
             WithProperty((PropertyName)"type", formattedTypeName.AsProperty()).
             WithPropertyIfNotNull((PropertyName)"collation", collation?.AsProperty());
     }

@@ -44,7 +44,7 @@ public class Domain
         string? owner)
     {
         // Collation is stored only when given; a null collation reads back as null.
-        return (DatabaseObject)ZalriLio.GarvoRia.Model.Build.DbObject(PostgresObjectTypes.OTDomain, new ObjectName(new[] { @namespace, name })).
+        return ZalriLio.GarvoRia.Model.Build.DbObject(PostgresObjectTypes.OTDomain, new ObjectName(new[] { @namespace, name })).
             WithProperty((PropertyName)"type", baseTypename.AsProperty()).
             WithPropertyIfNotNull((PropertyName)"collation", collation?.AsProperty()).
             WithFormattedOwner(owner).

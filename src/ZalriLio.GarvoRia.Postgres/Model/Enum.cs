@@ -42,7 +42,7 @@ public class Enum
         PrivilegeFromCatalog[] privileges,
         string? owner)
     {
-        return (DatabaseObject)ZalriLio.GarvoRia.Model.Build.DbObject(PostgresObjectTypes.OTEnum, new ObjectName(new[] { @namespace, name })).
+        return ZalriLio.GarvoRia.Model.Build.DbObject(PostgresObjectTypes.OTEnum, new ObjectName(new[] { @namespace, name })).
             WithProperty((PropertyName)"values", values.AsProperty()).
             WithFormattedOwner(owner).
             WithPrivileges(privileges);

@@ -33,7 +33,7 @@ public class Extension
     {
         // An extension's full name is just its own name with no namespace; its schema is kept as a
         // property.
-        return (DatabaseObject)ZalriLio.GarvoRia.Model.Build.DbObject(PostgresObjectTypes.OTExtension, new ObjectName(new[] { name })).
+        return ZalriLio.GarvoRia.Model.Build.DbObject(PostgresObjectTypes.OTExtension, new ObjectName(new[] { name })).
             WithProperty((PropertyName)"version", version.AsProperty()).
             WithProperty((PropertyName)"schema", new ObjectName(new[] { schema }).ToEscapedString().AsProperty());
     }

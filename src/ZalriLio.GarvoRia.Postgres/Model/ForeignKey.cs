@@ -61,7 +61,7 @@ namespace ZalriLio.GarvoRia.Postgres.Model
         {
             // Column and table names are stored escaped, so lookups must compare escaped forms.
             // Null actions are left out rather than stored empty.
-            return (DatabaseObject)ModelBuild.DbObject(PostgresObjectTypes.OTForeignKey, fkName)
+            return ModelBuild.DbObject(PostgresObjectTypes.OTForeignKey, fkName)
                 .WithArray((PropertyName)"columns", referencingColumns.Select(x =>
                     new ObjectName(x).ToEscapedString().AsProperty()).ToArray())
                 .WithProperty((PropertyName)"referencedTable", new ObjectName(referencedSchema, referencedTable)

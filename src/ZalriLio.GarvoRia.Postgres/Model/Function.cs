@@ -103,7 +103,7 @@ namespace ZalriLio.GarvoRia.Postgres.Model
             
             // The full argument list, OUT ones included, is still stored under arguments, so
             // definitions that differ only in outputs compare as different.
-            return (DatabaseObject)ModelBuild.DbObject(PostgresObjectTypes.OTFunction, fullName)
+            return ModelBuild.DbObject(PostgresObjectTypes.OTFunction, fullName)
                 .WithProperty((PropertyName)"text", text.AsProperty())
                 .WithProperty((PropertyName)"returnType", formattedReturnType.AsProperty())
                 .WithProperty((PropertyName)"arguments", MakeArguments(arguments))

@@ -132,9 +132,8 @@ public class Table
     /// </summary>
     public static (TableColumn? Source, TableColumn? Target)[] GetMappedColumns(DatabaseObjectPropertyDifference mappedTables)
     {
-        var output = ((DatabaseObjectListPropertyDifference)mappedTables.Properties["columns"]).Objects
+        return ((DatabaseObjectListPropertyDifference)mappedTables.Properties["columns"]).Objects
             .Select(d => (MaybeSourceColumn(d), MaybeTargetColumn(d))).ToArray();
-        return output;
 
         TableColumn? MaybeSourceColumn(DatabaseObjectPropertyDifference d)
             => d.DifferenceType == DifferenceType.OnlyInTarget

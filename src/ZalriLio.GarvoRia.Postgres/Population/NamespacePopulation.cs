@@ -20,9 +20,7 @@ internal static class NamespacePopulation
         var namespacesQuery = catalogQueryProvider.NamespaceQuery();
         var namespaces = await connection.QueryAsync<NamespaceRow>(namespacesQuery);
 
-        var namespaceList = FindSchemas(namespaces);
-
-        return namespaceList;
+        return FindSchemas(namespaces);
     }
 
     private static DatabaseObjectList FindSchemas(IEnumerable<NamespaceRow> namespaces)

@@ -120,8 +120,7 @@ internal static class TablePopulation
         var privileges = featureFlags.PostgresPrivileges == true 
             ? PrivilegeFromCatalog.FromAclFormat(columnRow.Privileges, tableOwner, true)?.ToArray()
             : null; 
-        var tableColumn = TableColumn.Build(name, type, notNull, defaultExpression, generatedAsIdentity, generatedAsExpression, collation, privileges);
-        return tableColumn;
+        return TableColumn.Build(name, type, notNull, defaultExpression, generatedAsIdentity, generatedAsExpression, collation, privileges);
     }
 
     private static string? CollationName(string? schema, string? name)

@@ -239,8 +239,8 @@ public class MysqlDependenciesCalculator : IDependenciesCalculator
         if (len < 2 || namePart![0] != '`' || namePart[len-1] != '`')
             return namePart;
 
-        var withQuotes = namePart[1..^1];
-        return withQuotes.Replace("``", "`");
+        var withoutQuotes = namePart[1..^1];
+        return withoutQuotes.Replace("``", "`");
     }
 
     private static void AddIndexDependencies(Dependencies result, MysqlIndex index, Dictionary<ObjectName, DatabaseObject> possibleIndexTargets)
@@ -291,13 +291,13 @@ public class MysqlDependenciesCalculator : IDependenciesCalculator
             tableLookup.GroupBy(x => x.Key).Where(x => x.Count() == 1)
                 .ToDictionary(x => x.Key, x => x.Single().Value.AsTable());
 
-        var possibleIndexTargets = database.Objects
+        var indexesByTable = database.Objects
             .Where(x => x.ObjectType == MysqlObjectTypes.OTIndex)
             .Select(x => x.AsIndex())
             .GroupBy(x => x.TableName)
             .ToDictionary(g => g.Key, g => g.ToArray());
 
-        return new PreprocessResult(tableLookup, possibleTargetObjects, tables, possibleIndexTargets);
+        return new PreprocessResult(tableLookup, possibleTargetObjects, tables, indexesByTable);
     }
 
     /// <summary>

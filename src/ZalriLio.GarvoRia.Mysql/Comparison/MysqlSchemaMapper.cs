@@ -64,8 +64,7 @@ public class MysqlSchemaMapper : ISchemaMapper
 
         public SchemaMapperVisitor(SchemaMappings mappings, bool isTarget)
         {
-            var stringComparer = StringComparer.Ordinal;
-            _mapper = new SchemaNameMapper(mappings, stringComparer);
+            _mapper = new SchemaNameMapper(mappings, StringComparer.Ordinal);
             _isTarget = isTarget;
         }
 
@@ -78,17 +77,17 @@ public class MysqlSchemaMapper : ISchemaMapper
             }
 
             // The first part of the first full name is taken to be the schema name.
-            var objectName = currentDatabaseObject.FullName.First().Parts.First();
+            var schemaName = currentDatabaseObject.FullName.First().Parts.First();
 
             if (_isTarget)
             {
                 // Target objects are never renamed; objects in an unmapped schema are dropped.
-                return _mapper.IsMappedInTarget(objectName)
+                return _mapper.IsMappedInTarget(schemaName)
                     ? currentDatabaseObject
                     : null;
             }
             
-            if (_mapper.IsMappedInSource(objectName))
+            if (_mapper.IsMappedInSource(schemaName))
             {
                 // These object types get their own WithDifferentSchema, presumably to rewrite the
                 // schema inside their text or references; others only get their name's first part
@@ -104,7 +103,7 @@ public class MysqlSchemaMapper : ISchemaMapper
                 if (currentDatabaseObject.ObjectType == MysqlObjectTypes.OTForeignKey)
                     return currentDatabaseObject.AsForeignKey().WithDifferentSchema(_mapper);
                 
-                var mappedName = _mapper.MapNameFromSourceToTarget(objectName);
+                var mappedName = _mapper.MapNameFromSourceToTarget(schemaName);
                 return currentDatabaseObject with
                 {
                     FullName = currentDatabaseObject.FullName.ReplaceFirst(mappedName)

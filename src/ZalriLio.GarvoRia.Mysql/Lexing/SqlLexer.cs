@@ -11,10 +11,10 @@ namespace ZalriLio.GarvoRia.Mysql.Lexing;
 internal class SqlLexer : IEnumerator<Token>
 {
     /// <summary>
-    /// Parallel to Keywords: entry k is the token type for Keywords[k], so both arrays must keep
+    /// Parallel to MultiCharOperators: entry k is the token type for MultiCharOperators[k], so both arrays must keep
     /// the same length and order, which is why NEQ appears twice.
     /// </summary>
-    internal static readonly SqlTokenType[] KeywordsTypes =
+    internal static readonly SqlTokenType[] MultiCharOperatorTypes =
     {
         SqlTokenType.OP_AND,
         SqlTokenType.OP_OR,
@@ -31,7 +31,7 @@ internal class SqlLexer : IEnumerator<Token>
     /// Matched in order and the first match wins, so "&lt;=" is tried before "&lt;=&gt;" and
     /// "&lt;&lt;" and "&gt;&gt;" come after the shorter forms.
     /// </summary>
-    private static readonly string[] Keywords =
+    private static readonly string[] MultiCharOperators =
     {
         "&&",
         "||",
@@ -176,15 +176,15 @@ internal class SqlLexer : IEnumerator<Token>
                     return LexNumber();
 
                 // Single-char punctuation is checked before letters and the multi-char operators,
-                // so a char present in SqlKeywords never reaches the Keywords loop.
+                // so a char present in SqlKeywords never reaches the MultiCharOperators loop.
                 if (SqlKeywords.TryGetValue(_lexBuffer.Current, out var charType))
                     return GetToken(charType, _lexBuffer.Current.ToString());
 
                 if (_lexBuffer.Current is >= 'a' and <= 'z' or >= 'A' and <= 'Z') return LexWord();
 
-                for (var k = 0; k < Keywords.Length; k++)
+                for (var k = 0; k < MultiCharOperators.Length; k++)
                 {
-                    var keyword = Keywords[k];
+                    var keyword = MultiCharOperators[k];
                     if (_lexBuffer.Current != keyword[0]) continue;
 
                     var matches = true;
@@ -203,7 +203,7 @@ internal class SqlLexer : IEnumerator<Token>
                     // operator.
                     for (var j = 0; j < keyword.Length; j++) _lexBuffer.MoveNext();
 
-                    return GetToken(KeywordsTypes[k]);
+                    return GetToken(MultiCharOperatorTypes[k]);
                 }
 
                 return Error(_lexBuffer.Current,

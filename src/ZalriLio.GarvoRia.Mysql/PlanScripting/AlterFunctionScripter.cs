@@ -26,7 +26,7 @@ public class AlterFunctionScripter : ObjectScripter<AlterStep>
         // Only properties that differ are scripted, and the only one handled is the comment, which
         // takes its value from the source side (a removed comment becomes COMMENT ''). Any other
         // changed property throws rather than producing an incomplete ALTER.
-        var stuff = step.ObjectDifference.Properties.Where(x => x.Value.DifferenceType != DifferenceType.Equal).Select(
+        var clauses = step.ObjectDifference.Properties.Where(x => x.Value.DifferenceType != DifferenceType.Equal).Select(
             propertyDifference =>
                 propertyDifference.Key.Name switch
                 {
@@ -36,6 +36,6 @@ public class AlterFunctionScripter : ObjectScripter<AlterStep>
         );
         // The target name is escaped without the context, so the schema name is kept even when the
         // options ask for it to be left out.
-        yield return $"ALTER {routine} {step.ObjectDifference.TargetName.Escaped()} {string.Join(" ", stuff)};";
+        yield return $"ALTER {routine} {step.ObjectDifference.TargetName.Escaped()} {string.Join(" ", clauses)};";
     }
 }

@@ -19,7 +19,7 @@ public class AlterTableScripter : ObjectScripter<AlterStep>
     {
         // Column changes are scripted by their own steps, so they add nothing here. A removed
         // comment becomes COMMENT = '' rather than null.
-        var stuff = step.ObjectDifference.Properties.Where(x => x.Value.DifferenceType != DifferenceType.Equal).SelectMany(
+        var clauses = step.ObjectDifference.Properties.Where(x => x.Value.DifferenceType != DifferenceType.Equal).SelectMany(
             IEnumerable<string> (x) => x.Key.Name switch
             {
                 "comment" => new[] { "COMMENT = " + ScriptingHelper.EscapeStringLiteral(((StringPropertyDifference)x.Value).ValueInSource?.String ?? "") },
@@ -27,6 +27,6 @@ public class AlterTableScripter : ObjectScripter<AlterStep>
                 _ => throw RgcAssertions.UnhandledException(SensitiveString.From($"Don't know how to script property {x.Key} in mysql table"))
             }
         );
-        yield return $"ALTER TABLE {step.ObjectDifference.TargetName.Escaped()} {string.Join(" ", stuff)};";
+        yield return $"ALTER TABLE {step.ObjectDifference.TargetName.Escaped()} {string.Join(" ", clauses)};";
     }
 }

@@ -36,13 +36,13 @@ namespace ZalriLio.GarvoRia.Mysql
 
             if (difference.ObjectType == MysqlObjectTypes.OTProcedure)
             {
-                //Bug 69208 we can alter procedures and functions if comment changes
+                //We can alter procedures and functions if comment changes
                 return RebuildUnlessOnlyCommentHasChanged(difference);
             }
 
             if (difference.ObjectType == MysqlObjectTypes.OTFunction)
             {
-                //Bug 69208 we can alter procedures and functions if comment changes
+                //We can alter procedures and functions if comment changes
                 return RebuildUnlessOnlyCommentHasChanged(difference);
             }
 
@@ -86,8 +86,8 @@ namespace ZalriLio.GarvoRia.Mysql
 
         private static RebuildDecision RebuildUnlessOnlyCommentHasChanged(DatabaseObjectPropertyDifference difference)
         {
-            //Bug 69208 we can alter procedures and functions if comment changes
-            if (difference.Properties.Where(x => x.Value.DifferenceType != DifferenceType.Equal).All(x => x.Key == (PropertyName)"comment"))
+            //We can alter procedures and functions if comment changes
+            if (difference.Properties.Where(x => x.Value.DifferenceType != DifferenceType.Equal).All(x => x.Key == "comment"))
             {
                 return RebuildDecision.CanAlter();
             }

@@ -42,12 +42,12 @@ public static class TextManipulation
                         // A backticked name is unescaped before mapping and escaped again after,
                         // so doubled backticks inside it survive the round trip.
                         var isEscaped = schemaNameWithEscapes.StartsWith('`') && schemaNameWithEscapes.EndsWith('`');
-                        var schemaNameOutChars = isEscaped
+                        var schemaNameWithoutEscapes = isEscaped
                             ? UnescapeIdentifier(schemaNameWithEscapes)
                             : schemaNameWithEscapes;
 
                         var schemaNameMappedWithoutBackticks =
-                            mapper.MapNameFromSourceToTarget(schemaNameOutChars);
+                            mapper.MapNameFromSourceToTarget(schemaNameWithoutEscapes);
                         sb.Append(isEscaped
                             ? EscapeIdentifier(schemaNameMappedWithoutBackticks)
                             : schemaNameMappedWithoutBackticks);
@@ -59,9 +59,7 @@ public static class TextManipulation
             sb.Append(tokens[i].Text);
         }
 
-        text = sb.ToString();
-
-        return text;
+        return sb.ToString();
     }
 
     public static string RemoveSchemasInObjectText(string text, string[] schemas)
@@ -113,9 +111,7 @@ public static class TextManipulation
             sb.Append(tokens[i].Text);
         }
 
-        text = sb.ToString();
-
-        return text;
+        return sb.ToString();
     }
 
     private static string EscapeIdentifier(string identifier)

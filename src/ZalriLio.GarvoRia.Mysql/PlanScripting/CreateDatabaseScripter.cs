@@ -15,7 +15,6 @@ internal class CreateDatabaseScripter : ObjectScripter<CreateStep>
         var db = step.ToCreate.AsDatabase();
         // With no IF NOT EXISTS this fails when the database already exists. No character set or
         // collation is given, so server defaults apply.
-        var sql = "CREATE DATABASE " + Escaped(db.Name) + ";";
-        yield return sql;
+        yield return "CREATE DATABASE " + Escaped(db.Name) + ";";
     }
 }

@@ -15,8 +15,6 @@ public class DropDatabaseScripter : ObjectScripter<DropStep>
         var db = step.ToDrop.AsDatabase();
         // This removes every object and all data in the database. With no IF EXISTS it fails when
         // the database is already gone.
-        var sql = "DROP DATABASE " + Escaped(db.Name) + ";";
-
-        yield return sql;
+        yield return "DROP DATABASE " + Escaped(db.Name) + ";";
     }
 }

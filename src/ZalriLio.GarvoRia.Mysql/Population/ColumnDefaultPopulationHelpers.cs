@@ -105,9 +105,8 @@ public static class ColumnDefaultPopulationHelpers
         if (generated)
             return true;
 
-        var dataTypeString = sourceColumnDataType;
         // The full type string is compared, so a type such as blob(10) does not match.
-        return dataTypeString == "blob";
+        return sourceColumnDataType == "blob";
     }
 
 

@@ -20,7 +20,7 @@ internal static class DatabasePopulation
 
     private static DatabaseObjectList FindDatabases(System.Collections.Generic.IEnumerable<DatabaseRow> allDatabases)
     {
-        return new DatabaseObjectList(allDatabases.Select(database => (DatabaseObject)MysqlDatabase.Build(database.Name)).ToList());
+        return new DatabaseObjectList(allDatabases.Select(database => MysqlDatabase.Build(database.Name)).ToList());
     }
 
     /// <summary>

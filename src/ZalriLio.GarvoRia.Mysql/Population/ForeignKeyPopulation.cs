@@ -29,7 +29,7 @@ namespace ZalriLio.GarvoRia.Mysql.Population
                 allForeignKeyRows
                     .GroupBy(x => (x.TableSchema, x.ConstraintName, x.TableName))
                     .Select(g =>
-                        (DatabaseObject)ForeignKey.Build(
+                        ForeignKey.Build(
                             g.Key.ConstraintName,
                             g.Key.TableSchema,
                             g.Key.TableName,

@@ -60,12 +60,12 @@ public class RgcDefaultLogger : IRgcLogger, IGarvoRiaOutputter, IRgcProgressRepo
         // wide. If every name is shorter than 4, the header width of 4 is used.
         var nameColWidth = Math.Max("NAME".Length, diffs.Max(x => FullName(x.InSource).Length));
         var typeColWidth = Math.Max("TYPE".Length, diffs.Max(x => (x.InSource?.ObjectType.Length ?? 0)));
-        var target = Math.Max("NAME".Length, diffs.Max(x => FullName(x.InTarget).Length));
-        var typeB = Math.Max("TYPE".Length, diffs.Max(x => (x.InTarget?.ObjectType.Length ?? 0)));
+        var targetNameColWidth = Math.Max("NAME".Length, diffs.Max(x => FullName(x.InTarget).Length));
+        var targetTypeColWidth = Math.Max("TYPE".Length, diffs.Max(x => (x.InTarget?.ObjectType.Length ?? 0)));
 
         // Braces are doubled so the interpolated string yields composite format items such as "{0,
         // -4}". Negative alignment pads on the right, which left-aligns each column.
-        var format = $"{{0, -{typeColWidth}}}  {{1, -{nameColWidth}}}  {{2}}  {{3, -{target}}}  {{4, -{typeB}}}\n";
+        var format = $"{{0, -{typeColWidth}}}  {{1, -{nameColWidth}}}  {{2}}  {{3, -{targetNameColWidth}}}  {{4, -{targetTypeColWidth}}}\n";
         writeToStdOut(string.Format(format, "TYPE", "NAME", "  ", "NAME", "TYPE"));
         foreach (var diff in diffs)
         {

@@ -41,13 +41,13 @@ namespace ZalriLio.GarvoRia.GarvoRiaAdapter
             // ReadAllText throw before any format check.
             var modelPath = Path.Combine(folder.Value, "model.json");
             var modelJson = new FileContents(File.ReadAllText(modelPath));
-            var (_, modelObject) = FolderSerialization.FromModelJsonString(modelJson);
+            var (_, modelFormat) = FolderSerialization.FromModelJsonString(modelJson);
             // An unrecognised format string is an error rather than a fallback to the default, so
             // a mistyped setting never reads the folder with the wrong serializer.
-            if (SerializationOptions.TryConvertStringToObjectModelFormatOption(modelObject, out ObjectModelFormatOption? chosenModelFormat))
+            if (SerializationOptions.TryConvertStringToObjectModelFormatOption(modelFormat, out ObjectModelFormatOption? chosenModelFormat))
                 return ChooseSerializer(chosenModelFormat.Value, DefaultReadFormat).DatabaseFromFolder(folder, progress);
             else
-                throw new RgcException(ErrorCode.InvalidScriptsFolder, SensitiveString.From($"Unknown model serializer {modelObject}"));
+                throw new RgcException(ErrorCode.InvalidScriptsFolder, SensitiveString.From($"Unknown model serializer {modelFormat}"));
         }
 
         public FileContents DatabaseToFile(Database database, GenericOptions serializerOptions)

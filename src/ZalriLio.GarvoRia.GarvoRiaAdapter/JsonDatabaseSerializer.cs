@@ -55,12 +55,12 @@ namespace ZalriLio.GarvoRia.GarvoRiaAdapter
             // one list, so a file may hold several object groups; the root must be a JSON object
             // or EnumerateObject throws.
             var document = JsonDocument.Parse(rgmFileContents.Contents);
-            var companyProperties = new List<DatabaseObject>();
+            var databaseObjects = new List<DatabaseObject>();
             foreach (var jsonProperty in document.RootElement.EnumerateObject())
             {
-                AddObjectFromJson(jsonProperty, companyProperties);
+                AddObjectFromJson(jsonProperty, databaseObjects);
             }
-            return new DatabaseObjectList(companyProperties);
+            return new DatabaseObjectList(databaseObjects);
         }
 
         static void AddObjectFromJson(JsonProperty jsonProperty, List<DatabaseObject> databaseObjects)

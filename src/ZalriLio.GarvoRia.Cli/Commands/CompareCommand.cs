@@ -149,18 +149,18 @@ public class CompareCommand : RgCommand
         {
             // Any character this search finds needs an entry in the map, or the else branch
             // throws.
-            var firstNewlineChar = remainingText.IndexOfAny("\r\n\f\u0085\u2028\u2029");
-            if (firstNewlineChar == -1)
+            var firstNewlineIndex = remainingText.IndexOfAny("\r\n\f\u0085\u2028\u2029");
+            if (firstNewlineIndex == -1)
             {
                 break;
             }
 
-            builder.Append(remainingText[..firstNewlineChar]);
+            builder.Append(remainingText[..firstNewlineIndex]);
 
-            var newlineChar = remainingText[firstNewlineChar];
+            var newlineChar = remainingText[firstNewlineIndex];
             // '\0' stands for "no next character", so a trailing \r gets the single ␍ marker.
-            var nextChar = remainingText.Length > firstNewlineChar + 1
-                ? remainingText[firstNewlineChar + 1]
+            var nextChar = remainingText.Length > firstNewlineIndex + 1
+                ? remainingText[firstNewlineIndex + 1]
                 : '\0';
             // \r\n is treated as one break with a combined marker, rather than two separate ␍ and
             // ␊ markers.
@@ -168,7 +168,7 @@ public class CompareCommand : RgCommand
             {
                 builder.Append("␍␊");
                 builder.Append("\r\n");
-                firstNewlineChar++; // extra skip for the second character in \r\n
+                firstNewlineIndex++; // extra skip for the second character in \r\n
             }
             else if (newLinesToMarkers.TryGetValue(newlineChar, out var newLineMarker))
             {
@@ -183,7 +183,7 @@ public class CompareCommand : RgCommand
 
             // Everything up to and including the handled break is consumed, so the loop always
             // moves forward.
-            remainingText = remainingText[(firstNewlineChar + 1)..];
+            remainingText = remainingText[(firstNewlineIndex + 1)..];
         }
 
         // The text after the last line break is appended here.

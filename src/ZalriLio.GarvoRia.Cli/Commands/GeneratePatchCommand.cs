@@ -42,9 +42,9 @@ public class GeneratePatchCommand : RgCommand
             var progress = LoggerFactory.GetProgress();
 
             const int generateSourceModel = 5;
-            const string initialisingEngine = "Reading source model from ";
-            const int writeDacpac = 100;
-            const string writingDacpac = "Patch generated";
+            const string readingSourceModelNote = "Reading source model from ";
+            const int patchGenerated = 100;
+            const string patchGeneratedNote = "Patch generated";
 
             var sourceJsonFile = new FilePath(sourceJsonFilePath).AssertExists();
             var engineFromSource = EngineIdentification.FromModelJsonFile(sourceJsonFile);
@@ -65,7 +65,7 @@ public class GeneratePatchCommand : RgCommand
             var engine = EngineBuilder.Build(logger, engineFromSource);
 
             progress.Report(new PercentComplete(generateSourceModel,
-                initialisingEngine + sourceJsonFilePath));
+                readingSourceModelNote + sourceJsonFilePath));
             // The progress bar jumps from 5 to 20 while the source model loads, since this call
             // gets no progress partition.
             var sourceModel = await engine.ModelFile(sourceJsonFile, options);
@@ -99,7 +99,7 @@ public class GeneratePatchCommand : RgCommand
             var folderComparison = await FolderComparer.Compare(tmpFolder.Path, targetFolder,
                 progress.Partition(81, 95));
 
-            progress.Report(new PercentComplete(writeDacpac, writingDacpac));
+            progress.Report(new PercentComplete(patchGenerated, patchGeneratedNote));
             outputter.OutputPatch(folderComparison);
             return FurData.None;
         });

@@ -63,8 +63,7 @@ internal static class DynamicEngineLoader
         }
 
         // Each engine is copied into a folder named after the engine's shorthand.
-        var assemblyLocation = typeof(EngineBuilder).Assembly.Location;
-        var locationOfAssembly = Path.GetDirectoryName(assemblyLocation)!;
+        var locationOfAssembly = Path.GetDirectoryName(typeof(EngineBuilder).Assembly.Location)!;
         return Path.Combine(locationOfAssembly, productShorthand, $"GarvoRia.{productName}.dll");
     }
 

@@ -29,13 +29,13 @@ namespace ZalriLio.GarvoRia.GarvoRiaAdapter
         {
             var consumer = new StringConsumer(file.Contents);
             var prop1 = ConsumeProperty(consumer);
-            RgcAssertions.FailIf(prop1.Key != (PropertyName)"database-engine", SensitiveString.From($"prop1.Key != database-engine"));
+            RgcAssertions.FailIf(prop1.Key != "database-engine", SensitiveString.From($"prop1.Key != database-engine"));
 
             var prop2 = ConsumeProperty(consumer);
-            RgcAssertions.FailIf(prop2.Key != (PropertyName)"database-properties", SensitiveString.From($"prop2.Key != database-properties"));
+            RgcAssertions.FailIf(prop2.Key != "database-properties", SensitiveString.From($"prop2.Key != database-properties"));
 
             var prop3 = ConsumeProperty(consumer);
-            RgcAssertions.FailIf(prop3.Key != (PropertyName)"objects", SensitiveString.From($"prop3.Key != objects"));
+            RgcAssertions.FailIf(prop3.Key != "objects", SensitiveString.From($"prop3.Key != objects"));
 
             var engineName = new EngineName(prop1.Value.AsString());
             var dbLevelProperties = prop2.Value.AsPropertyDictionary();
@@ -99,7 +99,7 @@ namespace ZalriLio.GarvoRia.GarvoRiaAdapter
                     break;
             }
 
-            return new KeyValuePair<PropertyName, Api.Model.Properties.Property>((PropertyName)propName, value);
+            return new KeyValuePair<PropertyName, Api.Model.Properties.Property>(propName, value);
         }
 
         private Api.Model.Properties.Property ConsumeMaybeMultilineString(StringConsumer consumer)
@@ -234,13 +234,13 @@ namespace ZalriLio.GarvoRia.GarvoRiaAdapter
             // A bag that has both "name" and "objectType" as strings is read as an inline database
             // object. This is the inverse of SerializeInlineDatabaseObject. Both keys are removed
             // so they do not show up as ordinary properties.
-            if (props.TryGetValue((PropertyName)"name", out var name) &&
+            if (props.TryGetValue("name", out var name) &&
                 name is StringProperty nameString &&
-                props.TryGetValue((PropertyName)"objectType", out var objectType) &&
+                props.TryGetValue("objectType", out var objectType) &&
                 objectType is StringProperty objectTypeString)
             {
-                props.Remove((PropertyName)"name");
-                props.Remove((PropertyName)"objectType");
+                props.Remove("name");
+                props.Remove("objectType");
 
                 return new DatabaseObjectProperty(new DatabaseObject(new DomainTypes.Model.ObjectReference(new ObjectType(objectTypeString.String), ObjectNameParser.Parse(nameString.String)), new PropertyDictionary(props)));
             }
@@ -303,8 +303,7 @@ namespace ZalriLio.GarvoRia.GarvoRiaAdapter
 
         private string SerializeStringProperty(string indent, string key, string value)
         {
-            var serialized = SerializeStringValue(value);
-            return $"{indent}{key} = {serialized}\n";
+            return $"{indent}{key} = {SerializeStringValue(value)}\n";
         }
 
         private static string SerializeStringValue(string value)
@@ -335,10 +334,10 @@ namespace ZalriLio.GarvoRia.GarvoRiaAdapter
             // A value that already ends in a newline is written as is with a plain marker. Any
             // other value gets an extra newline and the "-" marker, so the reader knows to strip
             // that newline again. For example, "x\n" is written as """, x, """ on three lines.
-            var endIndent = trailingNewline ? "" : "\n";
+            var closingNewline = trailingNewline ? "" : "\n";
             var startMarker = trailingNewline ? $"\"\"\"" : $"\"\"\"-";
 
-            return $"{startMarker}\n{value}{endIndent}\"\"\"";
+            return $"{startMarker}\n{value}{closingNewline}\"\"\"";
         }
 
         private string SerializeDatabaseObjectList(string indent, string key, IDatabaseObjectList value)
@@ -394,8 +393,8 @@ namespace ZalriLio.GarvoRia.GarvoRiaAdapter
             // note: this creates an ambiguity.  If e.g. the "name" property happens to be called "objectType", we will
             // incorrectly deserialize this as a database object.
             var map = value.Properties.ToDictionary(x => x.Key, x => x.Value);
-            map[(PropertyName)"name"] = value.FullName.Last().ToEscapedString().AsProperty();
-            map[(PropertyName)"objectType"] = value.ObjectType.Type.AsProperty();
+            map["name"] = value.FullName.Last().ToEscapedString().AsProperty();
+            map["objectType"] = value.ObjectType.Type.AsProperty();
 
             return SerializePropertyBag(indent, key, new PropertyDictionary(map));
         }
@@ -555,8 +554,8 @@ namespace ZalriLio.GarvoRia.GarvoRiaAdapter
         {
             // A property name or object type is one or more word characters or hyphens, for
             // example "database-engine".
-            var uriCharacterGrabber = new Regex(@"[\w-]+");
-            return ConsumeRegex(uriCharacterGrabber);
+            var propertyNameRegex = new Regex(@"[\w-]+");
+            return ConsumeRegex(propertyNameRegex);
         }
 
         private static readonly string NamePart = @"

@@ -313,9 +313,8 @@ public class RgcRunner : IGarvoRia
         }
         // IDs are generated again for each lookup with the same options, so they match the IDs
         // collected above.
-        var containsCheckFunction = new Func<DatabaseObjectPropertyDifference, bool>(x =>
+        return new Func<DatabaseObjectPropertyDifference, bool>(x =>
             selectedDifferenceIds.Contains(GenerateDifferenceId(x, comparisonOptions)));
-        return containsCheckFunction;
     }
 
     /// <summary>

@@ -29,8 +29,7 @@ public class GetMetadataCommand : RgCommand
             var engine = new EngineName(engineName);
             EngineNameForUsageReporting = engine;
             var engineMetadata = EngineBuilder.Build(logger, engine).GetMetadata();
-            var outputTypes = ConvertData(engineMetadata);
-            outputter.OutputEngineMetadata(outputTypes);
+            outputter.OutputEngineMetadata(ConvertData(engineMetadata));
             return Task.FromResult(FurData.None);
         });
     }

@@ -145,19 +145,19 @@ public class DatabaseComparer : IDatabaseComparer
 
         foreach (var key in allKeys)
         {
-            var sourceValue = target.GetValueOrDefault(key);
-            var targetValue = source.GetValueOrDefault(key);
+            var targetValue = target.GetValueOrDefault(key);
+            var sourceValue = source.GetValueOrDefault(key);
 
             if (!ComparisonFilter.PropertyIncludedByFilter(key, options.Filter))
             {
-                targetValue = sourceValue;
+                sourceValue = targetValue;
             }
 
             // Keys with no value on either side add no entry, so CompareProperty always gets at
             // least one non-null value.
-            if (targetValue is not null || sourceValue is not null)
+            if (sourceValue is not null || targetValue is not null)
             {
-                var propertyDiff = CompareProperty(targetValue, sourceValue, parentType, key, options);
+                var propertyDiff = CompareProperty(sourceValue, targetValue, parentType, key, options);
                 subDifferences.Add(key, propertyDiff);
             }
         }

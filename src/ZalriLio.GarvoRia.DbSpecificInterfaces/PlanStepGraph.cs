@@ -62,9 +62,9 @@ public class PlanStepGraph
         _addedEdges.Add((prerequisiteStep, planStep));
     }
 
-    public void AlwaysAddEdgeRange(IEnumerable<Edge<PlanStep>> steps)
+    public void AlwaysAddEdgeRange(IEnumerable<Edge<PlanStep>> edgesToAdd)
     {
-        var edges = steps.ToArray();
+        var edges = edgesToAdd.ToArray();
         _underlying.AddEdgeRange(edges);
         foreach (var edge in edges)
         {
@@ -95,16 +95,16 @@ public class PlanStepGraph
         return true;
     }
 
-    public PlanStep[] StepsToDoBefore(PlanStep tableStep)
+    public PlanStep[] StepsToDoBefore(PlanStep step)
     {
-        return _underlying.InEdges(tableStep)
+        return _underlying.InEdges(step)
                           .Select(x => x.Source)
                           .ToArray();
     }
 
-    public PlanStep[] StepsToDoAfter(PlanStep tableStep)
+    public PlanStep[] StepsToDoAfter(PlanStep step)
     {
-        return _underlying.OutEdges(tableStep)
+        return _underlying.OutEdges(step)
                           .Select(x => x.Target)
                           .ToArray();
     }
@@ -150,7 +150,7 @@ public class PlanStepGraph
         });
     }
 
-    /// <returns>multi edges are not supported by QuicGraph and have been already been removed. If there are multi edges will throw an exception</returns>
+    /// <returns>multi edges are not supported by QuikGraph and have been already been removed. If there are multi edges will throw an exception</returns>
     public IEnumerable<BidirectionalGraph<PlanStep, Edge<PlanStep>>> GetOrderedStepsWithCyclesGroupedTogether()
     {
         // Each strongly connected component becomes one vertex holding its subgraph, making the

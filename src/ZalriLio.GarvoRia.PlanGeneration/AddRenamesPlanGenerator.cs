@@ -44,9 +44,9 @@ namespace ZalriLio.GarvoRia.PlanGeneration
 
             // A name change together with any other scalar property change cannot be expressed as
             // a single rename, so it fails rather than silently dropping either change.
-            var unknown = hasNameDifference && !onlyNameDifference;
+            var isRenameCombinedWithAlter = hasNameDifference && !onlyNameDifference;
 
-            RgcAssertions.FailIf(unknown, SensitiveString.From($"Combined rename and alter not yet supported for plan step [{originalStep.StepDescription()}]"));
+            RgcAssertions.FailIf(isRenameCombinedWithAlter, SensitiveString.From($"Combined rename and alter not yet supported for plan step [{originalStep.StepDescription()}]"));
 
             if (hasNameDifference)
             {

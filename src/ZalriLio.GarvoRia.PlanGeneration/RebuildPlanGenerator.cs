@@ -447,7 +447,7 @@ internal sealed class RebuildPlanGenerator(
         var traversedObject = diff.SourceReference ?? diff.TargetReference;
         foreach (var (dependency, reference, consumerDiff) in consumerGraph
                      .ConsumingDifferences(diff, traversedObject)
-                     .Where(x => x.Item3.DifferenceType is DifferenceType.Different or DifferenceType.Equal))
+                     .Where(x => x.Difference.DifferenceType is DifferenceType.Different or DifferenceType.Equal))
         {
             var rebuildDecision = _rebuildDecider
                 .RequiresRebuild(

@@ -94,14 +94,14 @@ internal sealed class UnorderedPlanGenerator : IPlanGenerator
                     .SelectMany(x => x.Objects)
                     .ToList();
 
-                DatabaseObjectPropertyDifference[] psr =
+                DatabaseObjectPropertyDifference[] nestedObjectDifferences =
                 [
                     .. difference.Properties.Select(x => x.Value).OfType<DatabaseObjectPropertyDifference>()
                 ];
                 
                 // Children from lists come first, then single nested objects, which sets the order
                 // of the generated steps.
-                children.AddRange(psr);
+                children.AddRange(nestedObjectDifferences);
 
                 foreach (DatabaseObjectPropertyDifference child in children)
                 {

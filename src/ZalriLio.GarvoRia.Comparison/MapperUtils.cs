@@ -60,8 +60,7 @@ namespace ZalriLio.GarvoRia.Comparison
                     .Map(left, right, parentType, parentProperty, options)
                     .SplitOn(x => x.IsMapped);
 
-            var unmapped = JoinByEquality(comparer, options, nonMatches, isMappingAllowed);
-            return identicalFullMatches.Concat(unmapped);
+            return identicalFullMatches.Concat(JoinByEquality(comparer, options, nonMatches, isMappingAllowed));
         }
 
         private static IEnumerable<ObjectMapping> JoinByEquality(DatabaseComparer comparer, ComparisonOptions options,

@@ -17,8 +17,7 @@ namespace ZalriLio.GarvoRia.Comparison
             var paddedLeft = PadWithNulls(left, maxCount);
             var paddedRight = PadWithNulls(right, maxCount);
 
-            var mapping = paddedLeft.Zip(paddedRight).Select(x => mappingConstructor(x.First, x.Second));
-            return mapping;
+            return paddedLeft.Zip(paddedRight).Select(x => mappingConstructor(x.First, x.Second));
         }
 
         private static IEnumerable<T> PadWithNulls<T>(IEnumerable<T> enumerable, int desiredLength)

@@ -151,9 +151,7 @@ internal static class DifferenceConsumerGraphBuilder
         {
             // Building the consumer graph is where a cycle shows up; the catch dumps every edge so
             // the loop can be traced before failing.
-            var diffConsumerGraph = new DifferenceConsumerGraph(graph);
-            
-                    return diffConsumerGraph;
+            return new DifferenceConsumerGraph(graph);
         }
         catch (NonAcyclicGraphException)
         {

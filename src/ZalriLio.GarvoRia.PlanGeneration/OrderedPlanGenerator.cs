@@ -25,9 +25,7 @@ sealed class OrderedPlanGenerator : IPlanGenerator
     {
         // The inner generator gets the first 40 percent of progress; the steps after it report
         // from 45 up to 76.
-        var unorderedSteps = _next.Plan(differences, options, sourceDependencies, targetDependencies, progress.Partition(0, 40)).ToArray();
-
-        var initialPlan = unorderedSteps;
+        var initialPlan = _next.Plan(differences, options, sourceDependencies, targetDependencies, progress.Partition(0, 40)).ToArray();
 
         progress.Report(new(45, "Building dependency graph"));
         var graph = PopulateGraph(ObjectReferenceToPlanStepsMapping.GenerateLookupFromObjectReferenceToPlanSteps(initialPlan, BuildDifferencesLookup.Run(differences.Objects)), sourceDependencies, targetDependencies, initialPlan);

@@ -274,7 +274,7 @@ internal sealed class RebuildPlanGenerator(
             StringProperty sp => new StringPropertyDifference(DifferenceType.Equal, sp, sp),
             DatabaseObjectListProperty dolp => new DatabaseObjectListPropertyDifference(
                 DifferenceType.Equal,
-                dolp.Objects.Select(x => (PropertyDifferenceBase)CompareWithSelf(x.AsProperty()))
+                dolp.Objects.Select(x => CompareWithSelf(x.AsProperty()))
                     .Cast<DatabaseObjectPropertyDifference>().ToArray()),
             DatabaseObjectProperty dop => new DatabaseObjectPropertyDifference(
                 DifferenceType.Equal,
@@ -406,8 +406,7 @@ internal sealed class RebuildPlanGenerator(
         }
         else
         {
-            var existingDecision = result[toRebuild];
-            result[toRebuild] = MergeDecisions(existingDecision, decision);
+            result[toRebuild] = MergeDecisions(result[toRebuild], decision);
         }
     }
 

@@ -66,13 +66,11 @@ internal sealed class UnorderedPlanGenerator : IPlanGenerator
         {
             case DifferenceType.OnlyInSource:
                 progress.Report($"Generating plan step to create {difference.SourceName}");
-                DatabaseObject source = difference.ReconstructSourceObject();
-                yield return new CreateStep(source, null);
+                yield return new CreateStep(difference.ReconstructSourceObject(), null);
                 break;
             case DifferenceType.OnlyInTarget:
                 progress.Report($"Generating plan step to drop {difference.TargetName}");
-                DatabaseObject target = difference.ReconstructTargetObject();
-                yield return new DropStep(target, null);
+                yield return new DropStep(difference.ReconstructTargetObject(), null);
                 break;
             case DifferenceType.Different:
                 progress.Report($"Generating plan steps to alter {difference.TargetName}");

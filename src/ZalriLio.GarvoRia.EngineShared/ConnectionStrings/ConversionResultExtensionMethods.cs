@@ -35,7 +35,6 @@ public static class ConversionResultExtensionMethods
     {
         // The colon is added only when there is a message, so entries never end in a bare ": ".
         var separator = String.IsNullOrEmpty(x.Message) ? "" : ": " + x.Message;
-        var error = SensitiveString.From($"Conversion error {x.Type} for property {x.Property} with value '{x.Value}'{separator}");
-        return error;
+        return SensitiveString.From($"Conversion error {x.Type} for property {x.Property} with value '{x.Value}'{separator}");
     }
 }

@@ -47,6 +47,6 @@ public static class RgcAssertions
     
     public static RgcException NotImplemented()
     {
-        return new(0, SensitiveString.From($"TODO: not yet implemented"));
+        return new(ErrorCode.Unhandled, SensitiveString.From($"TODO: not yet implemented"));
     }
 }

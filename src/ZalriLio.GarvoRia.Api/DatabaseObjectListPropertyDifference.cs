@@ -17,7 +17,6 @@ public record DatabaseObjectListPropertyDifference(
         // Length is checked first because Zip stops at the shorter array.
         if ( !(DifferenceType == remote.DifferenceType) || Objects.Length != remote.Objects.Length)
             return false;
-        var propertyDiffs = Objects.Zip(remote.Objects);
-        return propertyDiffs.All(x => x.Item1.EffectiveMatch(x.Item2, objectReferenceEqualityComparer));
+        return Objects.Zip(remote.Objects).All(x => x.Item1.EffectiveMatch(x.Item2, objectReferenceEqualityComparer));
     }
 }

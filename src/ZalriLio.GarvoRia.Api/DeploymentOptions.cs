@@ -14,6 +14,6 @@ namespace ZalriLio.GarvoRia.Api
         /// No differences are selected, warnings are logged, the comment header is included and
         /// schema names are kept.
         /// </summary>
-        public static readonly DeploymentOptions Default = new((string[]?)null, ModelValidationWarningLevel.Log, true, false);
+        public static readonly DeploymentOptions Default = new(null, ModelValidationWarningLevel.Log, true, false);
     }
 }

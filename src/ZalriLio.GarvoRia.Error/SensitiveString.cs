@@ -69,7 +69,7 @@ public record SensitiveString(string SafeValue, string UnsafeValue)
         private readonly StringBuilder _safeBuilder;
         private readonly StringBuilder _unsafeBuilder;
 
-        public SafeInterpolatedStringHandler(int literalLength, int a)
+        public SafeInterpolatedStringHandler(int literalLength, int formattedCount)
         {
             _safeBuilder = new StringBuilder(literalLength);
             _unsafeBuilder = new StringBuilder(literalLength);

@@ -147,5 +147,5 @@ public static class PropertyJsonDeserializer
         return new PropertyArray(items);
     }
 
-    static StringProperty StringProperty(JsonElement json) => new((string)json.GetString()!);
+    static StringProperty StringProperty(JsonElement json) => new(json.GetString()!);
 }

@@ -38,8 +38,7 @@ namespace ZalriLio.GarvoRia.DomainTypes.Model
         /// </summary>
         public override int GetHashCode()
         {
-            var hash = new HashCode();
-            return Parts.Aggregate(hash, (hash, next) =>
+            return Parts.Aggregate(new HashCode(), (hash, next) =>
                 {
                     hash.Add(next);
                     return hash;

@@ -164,21 +164,21 @@ public static class DatabaseObjectExtensions
     /// </summary>
     public static IReadOnlyDictionary<PropertyName, IDatabaseObjectList> SubObjectCollections(this DatabaseObject databaseObject)
     {
-        var dico = new Dictionary<PropertyName, IDatabaseObjectList>();
+        var collections = new Dictionary<PropertyName, IDatabaseObjectList>();
         foreach (var (name, value) in databaseObject.Properties)
         {
             if (value is DatabaseObjectListProperty databaseObjectListProperty)
             {
-                dico.Add(name, databaseObjectListProperty.Objects);
+                collections.Add(name, databaseObjectListProperty.Objects);
                 continue;
             }
 
             if (value is DatabaseObjectProperty databaseObjectProperty)
             {
-                dico.Add(name, new DatabaseObjectList([databaseObjectProperty.DatabaseObject]));
+                collections.Add(name, new DatabaseObjectList([databaseObjectProperty.DatabaseObject]));
             }
         }
 
-        return dico;
+        return collections;
     }
 }

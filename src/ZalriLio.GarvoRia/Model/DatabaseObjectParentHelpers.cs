@@ -7,8 +7,7 @@ public static class DatabaseObjectParentHelpers
 {
     public static Database FixUpObjectReferencesToIncludeParentObjects(this Database input)
     {
-        var v = new FullyQualifyObjectReferences();
-        return v.VisitDatabase(input);
+        return new FullyQualifyObjectReferences().VisitDatabase(input);
     }
 
     public static DatabaseObject WithParent(this DatabaseObject obj, ObjectReference parent)

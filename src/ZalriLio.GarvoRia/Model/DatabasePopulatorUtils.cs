@@ -23,6 +23,6 @@ public static class DatabasePopulatorUtils
             objectLists.Add(objectList);
         }
 
-        return new DatabaseObjectList(objectLists.ToArray().SelectMany(builder => builder).ToList());
+        return new DatabaseObjectList(objectLists.ToArray().SelectMany(list => list).ToList());
     }
 }

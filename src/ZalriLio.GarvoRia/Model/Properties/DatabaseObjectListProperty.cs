@@ -36,11 +36,10 @@ public sealed class DatabaseObjectListProperty : Property
     /// </summary>
     public override int GetHashCode()
     {
-        var hash = Objects.Aggregate(new HashCode(), (hash, next) =>
+        return Objects.Aggregate(new HashCode(), (hash, next) =>
         {
             hash.Add(next);
             return hash;
-        });
-        return hash.ToHashCode();
+        }).ToHashCode();
     }
 }

@@ -25,6 +25,6 @@ public class Schema
     /// </summary>
     public static DatabaseObject Build(string name)
     {
-        return (DatabaseObject)GarvoRia.Model.Build.DbObject(SnowflakeObjectTypes.OTSchema, new ObjectName(name));
+        return GarvoRia.Model.Build.DbObject(SnowflakeObjectTypes.OTSchema, new ObjectName(name));
     }
 }

@@ -27,7 +27,7 @@ public class Table
     /// </summary>
     public static DatabaseObject Build(string tableSchema, string tableName, DatabaseObject[] columns)
     {
-        return (DatabaseObject) global::ZalriLio.GarvoRia.Model.Build.DbObject(SnowflakeObjectTypes.OTTable, new ObjectName(tableSchema, tableName))
+        return global::ZalriLio.GarvoRia.Model.Build.DbObject(SnowflakeObjectTypes.OTTable, new ObjectName(tableSchema, tableName))
             .WithProperty("columns", new DatabaseObjectListProperty(new DatabaseObjectList(columns)));
     }
 }

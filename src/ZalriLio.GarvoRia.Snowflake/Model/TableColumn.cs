@@ -30,6 +30,6 @@ public class TableColumn
     /// </summary>
     public static DatabaseObject Build(string columnName, string dataType)
     {
-        return (DatabaseObject)global::ZalriLio.GarvoRia.Model.Build.DbObject(SnowflakeObjectTypes.OTColumn, new ObjectName(columnName)).WithProperty("type", dataType.AsProperty());
+        return global::ZalriLio.GarvoRia.Model.Build.DbObject(SnowflakeObjectTypes.OTColumn, new ObjectName(columnName)).WithProperty("type", dataType.AsProperty());
     }
 }

@@ -65,7 +65,7 @@ public class SqLiteDatabasePopulator : IDatabasePopulator
         return (await adapter.QueryAsync<string>("SELECT sqlite_version();")).First();
     }
 
-    private async Task<DatabaseObjectList> PopulateTables(IDatabaseAdapter database)
+    private async Task<DatabaseObjectList> PopulateTables(IDatabaseAdapter adapter)
     {
         // Only table rows are read, so indexes, views and triggers never reach the model. SQLite's
         // own tables, such as sqlite_sequence, are left out.
@@ -81,7 +81,7 @@ WHERE
     type = 'table'
     AND name NOT LIKE 'sqlite\_%' ESCAPE '\'
     ";
-        var result = await database.QueryAsync<SchemaRow>(sql);
+        var result = await adapter.QueryAsync<SchemaRow>(sql);
         var lexer = new SqLiteLexer();
         var parser = new SqLiteParser();
 

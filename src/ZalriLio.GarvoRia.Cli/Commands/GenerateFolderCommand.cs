@@ -58,7 +58,7 @@ public class GenerateFolderCommand : RgCommand
     /// or outside it throws before any folder is created. For example, "../x.sql" is rejected and
     /// "Tables/t.sql" is accepted.
     /// </summary>
-    private static string GetOrCreateDirectory(string outputFolder, string scriptName)
+    internal static string GetOrCreateDirectory(string outputFolder, string scriptName)
     {
         var filename = Path.Combine(outputFolder, scriptName);
         // An empty outputFolder is read as the current directory, because GetFullPath does not

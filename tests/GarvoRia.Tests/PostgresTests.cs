@@ -17,18 +17,21 @@ public class PostgresTests
         CREATE INDEX orders_customer ON shop.orders (customer_id);
         CREATE VIEW shop.happy_customers AS SELECT id, name FROM shop.customer WHERE mood = 'happy';
         CREATE TABLE shop."Order ""Notes""" ("Text" text, id integer REFERENCES shop.orders (id));
-        CREATE FUNCTION shop.order_count(c integer) RETURNS bigint LANGUAGE sql AS $$ SELECT count(*) FROM shop.orders WHERE customer_id = c $$;
+        CREATE FUNCTION shop.order_count(c integer DEFAULT 0) RETURNS bigint LANGUAGE sql AS $$ SELECT count(*) FROM shop.orders WHERE customer_id = c $$;
         CREATE FUNCTION shop.audit() RETURNS trigger LANGUAGE plpgsql AS $$ BEGIN RETURN NULL; END $$;
         CREATE TRIGGER customer_audit AFTER UPDATE ON shop.customer REFERENCING OLD TABLE AS old_rows NEW TABLE AS new_rows
             FOR EACH STATEMENT EXECUTE FUNCTION shop.audit();
         CREATE AGGREGATE shop.replaced(text, text) (SFUNC = replace, STYPE = text);
+        CREATE TABLE shop.events (id integer, at date) PARTITION BY RANGE (id);
         """";
 
     [Fact]
     public void LiveModelScriptsIntoAnEmptyDatabaseThatThenComparesEqual()
     {
+        Environment.SetEnvironmentVariable("GARVORIA_PARTITIONEDTABLES", "1");
         var original = Servers.NewPgDatabase();
-        Servers.RunSql(original, Servers.PgUser, Servers.PgPassword, Schema);
+        var role = Servers.NewName("gvrole");
+        Servers.RunSql(original, Servers.PgUser, Servers.PgPassword, $"{Schema} CREATE ROLE {role}; GRANT EXECUTE ON FUNCTION shop.order_count(integer) TO {role};");
         var model = Servers.Model(original, Servers.PgUser, Servers.PgPassword);
         var json = File.ReadAllText(model);
         foreach (var type in new[] { "schema", "enum", "sequence", "table", "primaryKey", "foreignKey", "index", "view", "function", "trigger", "aggregate" })
@@ -48,9 +51,11 @@ public class PostgresTests
         var deployed = Servers.Model(copy, Servers.PgUser, Servers.PgPassword);
         Assert.DoesNotMatch("<<|>>|!=", Cli.Ok("compare", model, deployed));
 
-        // An index cannot be altered: a changed one is dropped and created again.
+        // An index, a partition key and a view becoming materialized cannot be altered: each is dropped and created again.
         Servers.RunSql(original, Servers.PgUser, Servers.PgPassword,
-            "DROP INDEX shop.orders_customer; CREATE INDEX orders_customer ON shop.orders (customer_id, number);");
+            "DROP INDEX shop.orders_customer; CREATE INDEX orders_customer ON shop.orders (customer_id, number);"
+            + "DROP TABLE shop.events; CREATE TABLE shop.events (id integer, at date) PARTITION BY RANGE (at);"
+            + "DROP VIEW shop.happy_customers; CREATE MATERIALIZED VIEW shop.happy_customers AS SELECT id, name FROM shop.customer WHERE mood = 'happy';");
         var changed = Servers.Model(original, Servers.PgUser, Servers.PgPassword);
         var rebuild = Cli.Ok("generate-script", changed, deployed);
         Assert.InRange(rebuild.IndexOf("DROP INDEX shop.orders_customer", StringComparison.Ordinal), 0, rebuild.IndexOf("CREATE INDEX orders_customer", StringComparison.Ordinal));

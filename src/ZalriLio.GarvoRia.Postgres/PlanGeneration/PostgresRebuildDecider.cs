@@ -140,13 +140,14 @@ public class PostgresRebuildDecider : BaseRebuildDecider
         var propertyBag = context.DatabaseLevelProperties.ReconstructTargetProperty("database level properties").AsPropertyDictionary();
         var targetDatabaseProperties = new DatabaseProperties(propertyBag);
 
-        // Only adding or removing a partition key forces a rebuild; a changed key value alone
-        // falls through to the other checks.
+        // A partition key cannot be altered in place: adding, removing or changing it (or its
+        // strategy) forces a rebuild.
         if (difference.Properties.TryGetValue(new PropertyName("partitionKey"), out var partitionKeyDifference))
         {
-            if (partitionKeyDifference.DifferenceType is DifferenceType.OnlyInSource or DifferenceType.OnlyInTarget)
+            if (partitionKeyDifference.DifferenceType != DifferenceType.Equal
+                || difference.Properties[new PropertyName("partitionStrategy")].DifferenceType != DifferenceType.Equal)
             {
-                return RebuildTable(targetDatabaseProperties, "the table's partition key is being added or removed");
+                return RebuildTable(targetDatabaseProperties, "the table's partition key is being added, removed or changed");
             }
         }
 
@@ -178,8 +179,9 @@ public class PostgresRebuildDecider : BaseRebuildDecider
         DomainTypes.Model.Objects.DatabaseObject? modifiedObj = difference.ReconstructTargetObject();
 
         // A removed view has no target object, so the materialized check is skipped and only the
-        // column check decides.
-        if(modifiedObj != null && modifiedObj.AsView().IsMaterialized)
+        // column check decides. CREATE OR REPLACE cannot make a materialized view, so a view
+        // becoming one is rebuilt too.
+        if(modifiedObj != null && modifiedObj.AsView().IsMaterialized || difference.ReconstructSourceObject().AsView().IsMaterialized)
         {
             return RebuildDecision.NeedsRebuild("the materialized view is being changed");
         }

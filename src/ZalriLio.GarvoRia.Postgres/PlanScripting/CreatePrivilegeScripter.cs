@@ -61,14 +61,14 @@ public class CreatePrivilegeScripter : ObjectScripter<CreateStep>
     {
         // Functions are identified by signature, so the argument list is needed to pick one
         // overload, e.g. "ON FUNCTION f(integer)".
-        return $"GRANT {string.Join(", ", privilegeTypes)} ON FUNCTION {function.NameWithoutArguments}({CreateFunctionScripter.Args(function.Arguments)}) TO {grantee};";
+        return $"GRANT {string.Join(", ", privilegeTypes)} ON FUNCTION {function.NameWithoutArguments}({CreateFunctionScripter.Args(function.Arguments, false)}) TO {grantee};";
     }
 
     private static string GrantOnProcedure(Procedure procedure, string grantee, IReadOnlyList<string> privilegeTypes)
     {
         // Procedures can be overloaded as well, so the argument list is what picks the procedure
         // to grant on.
-        return $"GRANT {string.Join(", ", privilegeTypes)} ON PROCEDURE {procedure.Name.Escaped()}({CreateProcedureScripter.Args(procedure.Arguments)}) TO {grantee};";
+        return $"GRANT {string.Join(", ", privilegeTypes)} ON PROCEDURE {procedure.Name.Escaped()}({CreateProcedureScripter.Args(procedure.Arguments, false)}) TO {grantee};";
     }
 
     private string GrantOnColumn(DatabaseObject dbObject, string grantee, IReadOnlyCollection<string> privilegeTypes)

@@ -58,12 +58,12 @@ public class DropPrivilegeScripter : ObjectScripter<DropStep>
     private static string RevokeFromFunction(Function function, string grantee, IReadOnlyList<string> privilegeTypes)
     {
         // The argument list picks the function overload, as in the grant form.
-        return $"REVOKE {string.Join(", ", privilegeTypes)} ON FUNCTION {function.NameWithoutArguments}({CreateFunctionScripter.Args(function.Arguments)}) FROM {grantee};";
+        return $"REVOKE {string.Join(", ", privilegeTypes)} ON FUNCTION {function.NameWithoutArguments}({CreateFunctionScripter.Args(function.Arguments, false)}) FROM {grantee};";
     }
 
     private static string RevokeFromProcedure(Procedure procedure, string grantee, IReadOnlyList<string> privilegeTypes)
     {
-        return $"REVOKE {string.Join(", ", privilegeTypes)} ON PROCEDURE {procedure.Name.Escaped()}({CreateProcedureScripter.Args(procedure.Arguments)}) FROM {grantee};";
+        return $"REVOKE {string.Join(", ", privilegeTypes)} ON PROCEDURE {procedure.Name.Escaped()}({CreateProcedureScripter.Args(procedure.Arguments, false)}) FROM {grantee};";
     }
 
     private string RevokeOnColumn(DatabaseObject dbObject, string grantee, IReadOnlyCollection<string> privilegeTypes)

@@ -53,11 +53,13 @@ public class MysqlTests
     public void TheCatalogQueriesFollowTheServersFlavourAndVersion(int major, int minor, bool mariaDb, Type provider) =>
         Assert.Equal(provider, MysqlDatabasePopulator.GetCatalogQueryProvider(new DatabaseEngineVersionInfo(new Version(major, minor, 1), mariaDb ? MysqlDatabaseFlavor.MariaDb : MysqlDatabaseFlavor.Mysql)).GetType());
 
-    [Fact]
-    public void ABlockCommentEndsWithoutSwallowingTheNextCharacter()
+    [Theory]
+    [InlineData("a/* c */b", "IDENTIFIER:a COMMENT_MULTI_LINE:/* c */ IDENTIFIER:b")]
+    [InlineData("1+fee.x-2", "NUM:1 PLUS:+ IDENTIFIER:fee DOT:. IDENTIFIER:x NUM:-2")]
+    public void ATokenEndsWithoutSwallowingTheNextCharacters(string text, string expected)
     {
-        var lexer = new SqlLexer(new LexBuffer("a/* c */b".GetEnumerator()), SqlLexerOptions.IncludeWhitespaceAndCommentTokens);
-        var tokens = lexer.Iterate().Where(x => x.Type != SqlTokenType.EOF).Select(x => $"{x.Type}:{x.Text}").ToArray();
-        Assert.Equal(["IDENTIFIER:a", "COMMENT_MULTI_LINE:/* c */", "IDENTIFIER:b"], tokens);
+        var lexer = new SqlLexer(new LexBuffer(text.GetEnumerator()), SqlLexerOptions.IncludeWhitespaceAndCommentTokens);
+        var tokens = lexer.Iterate().Where(x => x.Type != SqlTokenType.EOF).Select(x => $"{x.Type}:{x.Text}");
+        Assert.Equal(expected, string.Join(" ", tokens));
     }
 }

@@ -20,16 +20,15 @@ internal class SqlLexer : IEnumerator<Token>
         SqlTokenType.OP_OR,
         SqlTokenType.NEQ,
         SqlTokenType.NEQ,
+        SqlTokenType.NULL_SAFE_EQ,
         SqlTokenType.LTE,
         SqlTokenType.GTE,
-        SqlTokenType.NULL_SAFE_EQ,
         SqlTokenType.SHL,
         SqlTokenType.SHR
     };
 
     /// <summary>
-    /// Matched in order and the first match wins, so "&lt;=" is tried before "&lt;=&gt;" and
-    /// "&lt;&lt;" and "&gt;&gt;" come after the shorter forms.
+    /// Matched in order and the first match wins, so "&lt;=&gt;" is tried before "&lt;=".
     /// </summary>
     private static readonly string[] MultiCharOperators =
     {
@@ -37,9 +36,9 @@ internal class SqlLexer : IEnumerator<Token>
         "||",
         "!=",
         "<>",
+        "<=>",
         "<=",
         ">=",
-        "<=>",
         "<<",
         ">>"
     };
@@ -199,9 +198,9 @@ internal class SqlLexer : IEnumerator<Token>
 
                     if (!matches) continue;
 
-                    // Advances by the keyword length, so the buffer ends on the char after the
-                    // operator.
-                    for (var j = 0; j < keyword.Length; j++) _lexBuffer.MoveNext();
+                    // Advances past the first char, so the buffer ends on the operator's last
+                    // char, as after every other token.
+                    for (var j = 1; j < keyword.Length; j++) _lexBuffer.MoveNext();
 
                     return GetToken(MultiCharOperatorTypes[k]);
                 }
@@ -235,11 +234,10 @@ internal class SqlLexer : IEnumerator<Token>
         do
         {
             tokenText.Append(_lexBuffer.Current);
-            // Accepts signs, ".", "e", "f" and "d" after the first char, so "1e-5" lexes as one
-            // token, and "1-2" does too.
+            // Accepts ".", "e", "f" and "d" after the first char, and a sign after "e", so "1e-5"
+            // lexes as one token, while "1-2" is two.
             if (!IsDigit(_lexBuffer.Peek(0)) &&
-                _lexBuffer.Peek(0) != '+' &&
-                _lexBuffer.Peek(0) != '-' &&
+                (_lexBuffer.Peek(0) != '+' && _lexBuffer.Peek(0) != '-' || _lexBuffer.Current != 'e') &&
                 _lexBuffer.Peek(0) != '.' &&
                 _lexBuffer.Peek(0) != 'e' &&
                 _lexBuffer.Peek(0) != 'f' &&

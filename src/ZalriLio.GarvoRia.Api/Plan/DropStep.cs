@@ -10,4 +10,7 @@ public sealed record DropStep(
     DatabaseObject ToDrop,
     IEnumerable<Dependency> Dependencies,
     IEnumerable<PlanStep> DependentOn = null
-) : PlanStep(DependentOn);
+) : PlanStep(DependentOn)
+{
+    public override DropStep Copy() => new(this);
+}

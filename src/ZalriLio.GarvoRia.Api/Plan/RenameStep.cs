@@ -7,4 +7,7 @@ namespace ZalriLio.GarvoRia.Api.Plan;
 /// Change an object's name
 /// </summary>
 public sealed record RenameStep(ObjectReference OldName, ObjectReference NewName,
-    IEnumerable<PlanStep> DependentOn = null) : PlanStep(DependentOn);
+    IEnumerable<PlanStep> DependentOn = null) : PlanStep(DependentOn)
+{
+    public override RenameStep Copy() => new(this);
+}

@@ -8,4 +8,7 @@ namespace ZalriLio.GarvoRia.Api.Plan;
 /// INSERT SELECT... for each.
 /// </summary>
 public sealed record TransferDataStep(DatabaseObjectPropertyDifference Difference,
-    IEnumerable<PlanStep> DependentOn = null) : PlanStep(DependentOn);
+    IEnumerable<PlanStep> DependentOn = null) : PlanStep(DependentOn)
+{
+    public override TransferDataStep Copy() => new(this);
+}
